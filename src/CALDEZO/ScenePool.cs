@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using ECS;
+using Motion;
+using UnityEngine;
+using UniRx;
+using Sirenix.OdinInspector;
+using Vectrosity;
+using UniRx.Triggers;
+
+namespace CALDEZO
+{
+    /// <summary>
+    /// Asset-backed pool wrapper that also tracks, in Entities, the entities it has handed out and
+    /// that are still enabled.
+    /// </summary>
+    [CreateAssetMenu(fileName = "ScenePool", menuName = "Config/Pool")]
+    public class ScenePool : SerializedScriptableObject, IEntityCollectionProvider
+    {
+        [SerializeField]
+        private Pooling.Config config;
+
+        private Pooling.Pool pool;
+
+        public ReactiveCollection<Entity> Entities { get; } = new ReactiveCollection<Entity>();
+
+        private void Awake()
+        {
+            // The pool is registered in Awake, so calls made before Awake hit a null pool.
+            pool = Scene.RegisterPool(config);
+        }
+
+        public Entity GetAvaiable()
+        {
+            Entity entity = Pooling.GetAvailable(pool);
+            // A new subscription is added on every fetch, so an entity reused from the pool
+            // collects several handlers.
+            entity.GameObject.OnEntityDisableAsObservable().Subscribe(Observer.Create<Entity>(OnEntityDisable));
+            Entities.Add(entity);
+            return entity;
+        }
+
+        public Entity GetAvaiable(Point pos, Quaternion rot)
+        {
+            Entity entity = Pooling.GetAvailable(pool, pos, rot);
+            entity.GameObject.OnEntityDisableAsObservable().Subscribe(Observer.Create<Entity>(OnEntityDisable));
+            Entities.Add(entity);
+            return entity;
+        }
+
+        private void OnEntityDisable(Entity e)
+        {
+            // Removes the entity from the handed-out set when its GameObject is disabled.
+            Entities.Remove(e);
+        }
+
+        public Pooling.Pool GetPool => pool;
+    }
+}

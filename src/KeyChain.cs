@@ -1,0 +1,10 @@
+using Bolt;
+using BoltInternal;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using PlayFab;
+using PlayFab.ClientModels;
+
+public class KeyChain
+{
+}

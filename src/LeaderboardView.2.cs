@@ -1,0 +1,87 @@
+using System.Collections ;
+using System.Collections.Generic;
+using PlayFab.ClientModels;
+using UnityEngine;
+using SchizoCore.AI;
+using UnityEngine.SceneManagement;
+using Gameplay;
+
+public class LeaderboardView : MonoBehaviour {
+
+	[SerializeField]
+    Leaderboard leaderboard;
+    [SerializeField]
+	GameObject playerRankPreFab;
+    [SerializeField]
+	GameObject leaderboardPlayerSlotPrefab;
+    [SerializeField]
+	GameObject leaderboardPlayerSlotTopPrefab;
+    [SerializeField]
+	GameObject verticalBox;
+
+	
+
+	public GameObject PlayerRankPreFab {
+		get {
+			return playerRankPreFab;
+		}
+	}
+
+	public GameObject LeaderboardPlayerSlotPrefab {
+		get {
+			return leaderboardPlayerSlotPrefab;
+		}
+	}
+
+	public GameObject LeaderboardPlayerSlotTopPrefab {
+		get {
+			return leaderboardPlayerSlotTopPrefab;
+		}
+	}
+
+	public GameObject VerticalBox {
+		get {
+			return verticalBox;
+		}
+	}
+
+    /// <summary>
+    /// Requests the TopScore leaderboard and waits until its player list has entries.
+    /// </summary>
+    IEnumerator Start()
+    {
+        leaderboard.GetLeaderBoard(0, "TopScore", 0);
+		
+		// If the leaderboard returns no entries, this wait never ends.
+		yield return new WaitUntil(()=> leaderboard.playerList.Count > 0);
+
+		List<PlayerLeaderboardEntry> playerList = leaderboard.playerList;
+        foreach (PlayerLeaderboardEntry player in playerList)
+        {
+			int rank = player.Position;
+			string name = player.DisplayName;
+			int score = player.StatValue;
+			// Positions are zero-based. Positions 0 through 2 use the top prefab and are shown as
+			// ranks 1 through 3.
+			if(rank<3)
+			{
+				GameObject instantiatedView = Instantiate(LeaderboardPlayerSlotTopPrefab, VerticalBox.transform, false);
+				// This local hides the leaderboard field for the rest of this block.
+				LeaderboardPlayerSlotTop3View leaderboard = instantiatedView.GetComponent<LeaderboardPlayerSlotTop3View>();
+				leaderboard.PlayerRank.text = (rank+1).ToString();
+				leaderboard.RankImage.sprite = leaderboard.RankSprites[rank];
+				leaderboard.PlayerName.text = name;
+				leaderboard.Score.text = score.ToString();
+			}
+			else
+			{
+				GameObject instantiatedView = Instantiate(LeaderboardPlayerSlotPrefab, VerticalBox.transform, false);
+				LeaderboardPlayerSlot leaderboard = instantiatedView.GetComponent<LeaderboardPlayerSlot>();
+				leaderboard.PlayerRank.text = (rank+1).ToString();
+				leaderboard.PlayerName.text = name;
+				leaderboard.Score.text = score.ToString();
+			}
+        }
+    }
+    
+}

@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public class OnDeathEvent : MonoBehaviour
+{
+
+    public GameObject sharkDeathVFX;
+    public GameObject boatDeathVFX;
+
+    private void OnTriggerEnter(Collider other)
+    {
+        // Radar colliders are skipped, so sensing never spawns a death effect.
+        if (other.GetComponent<Radar>())
+            return;
+
+        PlayerBehavior otherShark = other.GetComponentInParent<PlayerBehavior>();
+
+        if (otherShark != null && otherShark.state.PlayerInfo.IsShark)
+        {
+            if (sharkDeathVFX != null)
+                Instantiate(sharkDeathVFX, transform.position, transform.rotation);
+        }
+        else if (otherShark != null && !otherShark.state.PlayerInfo.IsDisabled)
+        {
+            if (boatDeathVFX != null)
+                Instantiate(boatDeathVFX, transform.position, transform.rotation);
+        }
+    }
+}

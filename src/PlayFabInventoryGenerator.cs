@@ -1,0 +1,16 @@
+using AutoBuild;
+using PlayFab.ServerModels;
+using PlayFab;
+
+public static class PlayFabInventoryGenerator {
+
+    public static void GenerateInventory(GetCatalogItemsResult result)
+    {
+     
+    }
+
+    public static void ServerCallError(PlayFabError error)
+    {
+        UnityEngine.Debug.LogError(error.GenerateErrorReport());
+    }
+}
