@@ -111,7 +111,7 @@ public class Account : MonoBehaviour {
             FunctionName = "GetTitleDataAB",
             FunctionParameter = new Dictionary<string, string>()
             {
-                {"TitleKey", "ShowBannerAds"}
+                {"TitleKey", key}
             },
             GeneratePlayStreamEvent = true,
             RevisionSelection = CloudScriptRevisionOption.Specific,

@@ -181,7 +181,7 @@ public class Analytics : MonoBehaviour
 
     public static void LogCurrentScene(int funnelCount)
     {
-        Scene scene = SceneManager.GetActiveScene();
+        var scene = SceneManager.GetActiveScene();
 
         PlayFabLog("InitialRetentionLogEvent", new Dictionary<string, object> {
             { "CurrentScene", scene.name },

@@ -1,10 +1,8 @@
 using System;
 using CALDEZO;
-using Stores;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using UniLinq;
 using Sirenix.OdinInspector;
 using UniRx;
 using Sirenix.Serialization;

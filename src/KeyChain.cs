@@ -1,5 +1,4 @@
 using Bolt;
-using BoltInternal;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using PlayFab;

@@ -2,9 +2,7 @@ using System.Collections ;
 using System.Collections.Generic;
 using PlayFab.ClientModels;
 using UnityEngine;
-using SchizoCore.AI;
 using UnityEngine.SceneManagement;
-using Gameplay;
 
 public class LeaderboardView : MonoBehaviour {
 

@@ -6,7 +6,7 @@ using Bolt;
 using Bolt.Matchmaking;
 using I2.Loc;
 using CALDEZO;
-using CALDEZO.GameRules;
+using static CALDEZO.GameRules;
 using CALDEZO.IO;
 using UdpKit;
 using UdpKit.Platform.Photon;

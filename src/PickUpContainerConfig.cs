@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SRF;
 using Sirenix.OdinInspector;
 using UnityEngine;
 using Random = UnityEngine.Random;

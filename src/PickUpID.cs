@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using SRF;
 using UnityEngine;
 
 [Serializable]

@@ -1,4 +1,3 @@
-using AutoBuild;
 using PlayFab.ServerModels;
 using PlayFab;
 

@@ -7,7 +7,6 @@ using CALDEZO.Extensions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;
-using SRF;
 
 public class PlayerObject
 {

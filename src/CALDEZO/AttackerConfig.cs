@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ECS;
+using static CALDEZO.ECS;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 

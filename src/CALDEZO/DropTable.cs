@@ -11,18 +11,19 @@ namespace CALDEZO {
 		[SerializeField]
 		private DropChance[] dropChances;
 
-		private readonly float totalRange;
-		private readonly DropChance[] ranges;
+		private float totalRange;
+		private DropChance[] ranges;
 
-		public DropTable() {
+		// Built on first use: the serialized weights are filled in after construction.
+		void BuildRanges() {
 			// With no entries, ranges stays null and totalRange stays zero.
 			if ((dropChances == null) || (dropChances.Length == 0)) {
 				Debug.LogWarning("What the hell am I supposed to do with no weights?");
 				return;
 			}
 
-			// ranges holds running totals, and the first entry starts at zero. For example,
-			// weights 2, 3 and 5 give 0, 3 and 8.
+			// ranges holds where each entry starts, and the first entry starts at zero. For
+			// example, weights 2, 3 and 5 give 0, 2 and 5, out of a total of 10.
 			ranges = new DropChance[dropChances.Length];
 			ranges[0] = new DropChance() {
 				id = dropChances[0].id,
@@ -32,17 +33,19 @@ namespace CALDEZO {
 			for (int i = 1; i < dropChances.Length; i++) {
 				ranges[i] = new DropChance() {
 					id = dropChances[i].id,
-					weight = dropChances[i].weight + ranges[i-1].weight,
+					weight = dropChances[i-1].weight + ranges[i-1].weight,
 				};
 			}
 
-			totalRange = ranges.Sum(dc => dc.weight);
+			totalRange = dropChances.Sum(dc => dc.weight);
 		}
 
 		public T GetRandom() {
-			// Random.value is in [0, 1], so roll lies in [0, totalRange].
+			if (ranges == null) BuildRanges();
+			// Random.value is in [0, 1], so roll lies in [0, totalRange]; the last start at or
+			// below it wins.
 			var roll = UnityEngine.Random.value * totalRange;
-			foreach (var range in ranges) {
+			foreach (var range in ranges.Reverse()) {
 				if (roll >= range.weight) {
 					return range.id;
 				}

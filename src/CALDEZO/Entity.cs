@@ -8,8 +8,9 @@ using Sirenix.Serialization;
 namespace CALDEZO {
   public static partial class ECS {
     public abstract partial class Entity : SerializedMonoBehaviour {
-      public GameObject GameObject { get; protected set; }
-      public Transform Transform { get; protected set; }
+      // Read through, not cached in Awake: a pooled clone of an inactive prefab has not woken yet.
+      public GameObject GameObject => gameObject;
+      public Transform Transform => transform;
 
       [OdinSerialize]
       public ECS.EntityId Id { get; private set; }
@@ -29,8 +30,6 @@ namespace CALDEZO {
       /// and OnAwake runs last, so subclasses see a fully attached entity.
       /// </summary>
       private void Awake() {
-        GameObject = gameObject;
-        Transform = transform;
         InstanceId = gameObject.GetInstanceID();
 
         // Only RhinoComponents on this GameObject are picked up; two of the same concrete type
@@ -62,9 +61,7 @@ namespace CALDEZO {
 
       public Option<T> GetCompSafe<T>()
         where T : ECS.RhinoComponent {
-        // Indexes the dictionary the same way, so a missing type still throws instead of giving an
-        // empty option.
-        return components[typeof(T)] as T;
+        return components.Lookup(typeof(T)).Map(c => c as T);
       }
 
       public void AddComp(ECS.RhinoComponent comp) {

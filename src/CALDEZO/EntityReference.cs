@@ -1,4 +1,4 @@
-using ECS;
+using static CALDEZO.ECS;
 using UnityEngine;
 
 namespace CALDEZO

@@ -1,5 +1,5 @@
 using System;
-using ECS;
+using static CALDEZO.ECS;
 using UnityEngine;
 
 namespace CALDEZO

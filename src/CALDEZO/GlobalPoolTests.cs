@@ -1,4 +1,4 @@
-using ECS;
+using static CALDEZO.ECS;
 using NUnit.Framework;
 using UnityEngine;
 
@@ -28,6 +28,8 @@ namespace CALDEZO
                 config1.SetPrivateField(prefab1, "prefab");
                 config2.SetPrivateField(prefab1, "prefab");
                 config3.SetPrivateField(prefab2, "prefab");
+                // Scene.Awake makes the master pool that RegisterPool fills.
+                new GameObject("Scene", typeof(Scene));
             }
 
             [TearDown]
@@ -45,38 +47,36 @@ namespace CALDEZO
             [Test]
             public void PoolGetsAdded()
             {
-                var go1 = new GameObject("GO1");
-                // This test has no assertion, so it passes whenever no exception is thrown.
-                go1.WithActiveFlag(false);
+                var pool = Scene.RegisterPool(config1);
+                Assert.That(Scene.MasterPool.Pools.Count == 1);
+                Assert.That(Scene.MasterPool.Pools[0] == pool);
             }
 
             [Test]
             public void PoolsGetsSharedWhenConfigHasTheSamePrefab()
             {
-                // These tests only deactivate the objects they create and assert nothing about
-                // pooling.
-                var go1 = new GameObject("GO1");
-                var go2 = new GameObject("GO2");
-                go1.WithActiveFlag(false);
-                go2.WithActiveFlag(false);
+                var pool1 = Scene.RegisterPool(config1);
+                var pool2 = Scene.RegisterPool(config2);
+                Assert.That(pool1 == pool2);
+                Assert.That(Scene.MasterPool.Pools.Count == 1);
             }
 
             [Test]
             public void SamePoolsHaveTheSamePrefabInstance()
             {
-                var go1 = new GameObject("GO1");
-                var go2 = new GameObject("GO2");
-                go1.WithActiveFlag(false);
-                go2.WithActiveFlag(false);
+                var pool1 = Scene.RegisterPool(config1);
+                var pool2 = Scene.RegisterPool(config2);
+                Assert.That(pool1.Prefab == prefab1);
+                Assert.That(pool2.Prefab == prefab1);
             }
 
             [Test]
             public void NewPoolGetsCreatedWhenDifferentPrefabs()
             {
-                var go1 = new GameObject("GO1");
-                var go2 = new GameObject("GO2");
-                go1.WithActiveFlag(false);
-                go2.WithActiveFlag(false);
+                var pool1 = Scene.RegisterPool(config1);
+                var pool3 = Scene.RegisterPool(config3);
+                Assert.That(pool1 != pool3);
+                Assert.That(Scene.MasterPool.Pools.Count == 2);
             }
         }
     }

@@ -109,11 +109,10 @@ namespace CALDEZO
 					isMaxChange = isMaxChange
 			};
 
-			// The type is worked out before Amount is written, so GetChangeType sees the amount
-			// before the change.
+			// Amount is written first, so GetChangeType sees the new amount and its Delta.
+			Amount = newAmount;
 			healthChange.healthChangeType = GetChangeType (healthChange);
 
-			Amount = newAmount;
 			lastHealthChange = healthChange;
 
 			// Observers are iterated directly, so an observer that removes itself inside OnNext

@@ -1,5 +1,5 @@
 using System;
-using ECS;
+using static CALDEZO.ECS;
 using UniRx;
 using UnityEngine;
 
@@ -32,6 +32,14 @@ namespace CALDEZO
 		/// Completed and disposed in OnDestroy; calls made after that find the field null.
 		/// </summary>
 		[NonSerialized] Subject<HealthChange> healthChange = new Subject<HealthChange> ();
+
+		/// <summary>
+		/// Feeds the streams below from the Health on the same GameObject.
+		/// </summary>
+		public override void Attach (Entity owner) {
+			base.Attach (owner);
+			GetComponent<Health> ().HealthChangeObservers.Add (healthChange);
+		}
 
 		public IObservable<HealthChange> ObserveDamage () {
 			return healthChange.Where (hc => hc.healthChangeType == HealthChangeType.Damage && HasFlag (HealthEventType.Damaged));

@@ -1,5 +1,5 @@
 using System;
-using ECS;
+using static CALDEZO.ECS;
 using Sirenix.OdinInspector;
 using UniRx;
 using UnityEngine;
@@ -66,6 +66,7 @@ namespace CALDEZO
 			var healthChangeType = healthModifierType == HealthModifierType.Attacker ? health.Decrease (Owner, Apply (health.Owner as ECS.Entity)) : health.Increase (Owner, Apply (health.Owner as ECS.Entity));
 
 			var result = new HealthModResult { target = health, modifier = this, modifyResults = healthChangeType.healthChangeType };
+			Modified.Value = result;
 			return result;
 		}
 	}

@@ -1,5 +1,4 @@
-using ECS;
-using ModMan;
+using static CALDEZO.ECS;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,13 +1,18 @@
 using NUnit.Framework;
 using Unity.Linq;
 using UnityEngine;
-using ECS;
+using static CALDEZO.ECS;
 using System.Linq;
 
 namespace CALDEZO
 {
     namespace Tests
     {
+        /// <summary>
+        /// The concrete entity the tests' prefabs carry; a pool hands out ECS.Entity instances.
+        /// </summary>
+        public class PooledEntity : ECS.Entity { }
+
         public class PoolingTests
         {
             Pooling.MasterPool mp;
@@ -19,7 +24,7 @@ namespace CALDEZO
             {
                 var config = new Pooling.Config();
                 // Every test begins with one pool registered in the master pool for this prefab.
-                prefab = new GameObject("Test");
+                prefab = new GameObject("Test", typeof(PooledEntity));
                 config.SetPrivateField(prefab, "prefab");
                 mp = new Pooling.MasterPool("Master Pool");
                 pool = Pooling.CreatePool(mp, config);
@@ -36,7 +41,7 @@ namespace CALDEZO
                     {
                         // Object.Destroy is deferred until the end of the frame, so cleanup
                         // finishes after the next test may already have set up.
-                        Object.Destroy(entity);
+                        Object.Destroy(entity.gameObject);
                     }
                 }
                 Object.Destroy(prefab);
@@ -172,7 +177,7 @@ namespace CALDEZO
                 // The field names are set by reflection, so renaming them in Config breaks these
                 // tests at runtime.
                 config.SetPrivateField(5, "startAmount");
-                config.SetPrivateField(new GameObject("Test1"), "prefab");
+                config.SetPrivateField(new GameObject("Test1", typeof(PooledEntity)), "prefab");
                 var pool2 = Pooling.CreatePool(mp, config);
                 Assert.That(pool2.Entities.Count == 5);
                 // With no parent set, the initial instances go under the master pool holder.
@@ -185,7 +190,7 @@ namespace CALDEZO
                 var config = new Pooling.Config();
                 var dummyPoddingParent = new GameObject("Parent");
                 config.SetPrivateField(5, "startAmount");
-                config.SetPrivateField(new GameObject("Test1"), "prefab");
+                config.SetPrivateField(new GameObject("Test1", typeof(PooledEntity)), "prefab");
                 config.SetPrivateField(dummyPoddingParent, "parentGO");
                 // The holder must start empty so the count afterwards reflects only the pool's own
                 // instances.

@@ -1,5 +1,5 @@
 using System.Collections;
-using ECS;
+using static CALDEZO.ECS;
 using UnityEngine;
 using System.Collections.Generic;
 

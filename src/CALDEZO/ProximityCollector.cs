@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ECS;
+using static CALDEZO.ECS;
 using MoreLinq;
 using UniRx;
 using UnityEngine;
@@ -55,11 +55,12 @@ namespace CALDEZO
 
 		public Option<ECS.Entity> GetCurrentClosest () {
 			// Handles the empty case, a single entity, and many entities; the closest is found by
-			// squared distance, so no square root is taken.
+			// squared distance, so no square root is taken. MinBy is named through MoreEnumerable,
+			// as System.Linq has one too; it yields every closest entity, and the first is taken.
 			return Entities.Match (
 				() => Functional.None,
 				Functional.Some,
-				ts => Functional.Some (ts.MinBy (tar => Vector.DistSqr (tar.GetPos (), transform.GetPos ())))
+				ts => Functional.Some (MoreEnumerable.MinBy (ts, tar => Vector.DistSqr (tar.GetPos (), transform.GetPos ())).First ())
 			);
 		}
 

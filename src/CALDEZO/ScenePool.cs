@@ -1,11 +1,10 @@
 using System;
 using System.Collections.Generic;
-using ECS;
-using Motion;
+using static CALDEZO.ECS;
+using static CALDEZO.Motion;
 using UnityEngine;
 using UniRx;
 using Sirenix.OdinInspector;
-using Vectrosity;
 using UniRx.Triggers;
 
 namespace CALDEZO

@@ -1,6 +1,6 @@
-using ECS;
+using static CALDEZO.ECS;
 using UnityEngine;
-using GameRules;
+using static CALDEZO.GameRules;
 
 namespace CALDEZO
 {

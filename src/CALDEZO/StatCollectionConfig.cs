@@ -1,4 +1,4 @@
-using ECS;
+using static CALDEZO.ECS;
 using Sirenix.OdinInspector;
 using Sirenix.Serialization;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
-using ECS;
-using Motion;
+using static CALDEZO.ECS;
+using static CALDEZO.Motion;
 using System;
 using System.Linq;
 using UniRx;

@@ -36,7 +36,7 @@ namespace CALDEZO
         /// keyed by an enum is not serializable by Unity's Json Utility,
         /// which is why this class is a SerializedMonoBehaviour.
         /// </summary>
-        [OdinSerialize] public ReactiveDictionary<PlayFabCurrency.CurrencyName, int> Currencies { get; private set; }
+        [OdinSerialize] public ReactiveDictionary<PlayFabCurrency.CurrencyName, int> Currencies { get; private set; } = new ReactiveDictionary<PlayFabCurrency.CurrencyName, int>();
 
         /// <summary>
         /// The subject is created lazily on first subscription; fetches before anyone subscribes
@@ -49,8 +49,7 @@ namespace CALDEZO
 
         public int GetCurrency(PlayFabCurrency.CurrencyName currency)
         {
-            // Throws KeyNotFoundException for a currency not yet fetched, and fails while
-            // Currencies is still null.
+            // Throws KeyNotFoundException for a currency not yet fetched.
             return Currencies[currency];
         }
 

@@ -7,7 +7,7 @@ using UnityEngine.AI;
 using UniRx;
 using System.Linq;
 using UniRx.Triggers;
-using Motion;
+using static CALDEZO.Motion;
 
 namespace CALDEZO
 {

@@ -1,0 +1,79 @@
+// The player's actions as the engine's input system would deliver them: clicks, toggles, typing, keys, and a
+// print of what the visible screen shows.
+using System;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Actions
+{
+	static T Find<T>(string name) where T : Component
+		=> UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(c => c.name == name)
+			?? throw new InvalidOperationException($"no visible {typeof(T).Name} named '{name}'");
+
+	public static void Click(string name)
+	{
+		var button = Find<Button>(name);
+		button.OnPointerClick(new PointerEventData(EventSystem.current));
+	}
+
+	public static void Toggle(string arg)
+	{
+		var parts = arg.Split(' ');
+		var toggle = Find<Toggle>(parts[0]);
+		if (!toggle.interactable) { Console.WriteLine($"! {parts[0]} is not interactable"); return; }
+		toggle.isOn = parts.Length > 1 ? parts[1] == "on" : !toggle.isOn;
+	}
+
+	public static void Type(string arg)
+	{
+		var parts = arg.Split(' ', 2);
+		var text = parts.Length > 1 ? parts[1] : "";
+		var tmp = Find<TMP_InputField>(parts[0]);
+		tmp.text = text;
+		tmp.onEndEdit.Invoke(text);
+	}
+
+	public static void Press(KeyCode key)
+	{
+		EngineDriver.SetKey(key, true);
+		EngineDriver.Step();
+		EngineDriver.SetKey(key, false);
+	}
+
+	/// Prints the names and texts of the active UI objects, in hierarchy order.
+	public static void Show()
+	{
+		foreach (var root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
+			Show(root.transform, 0);
+	}
+
+	static void Show(Transform t, int depth)
+	{
+		if (!t.gameObject.activeInHierarchy) return;
+		var line = Describe(t.gameObject);
+		if (line != null) Console.WriteLine(new string(' ', depth * 2) + line);
+		foreach (Transform child in t) Show(child, line != null ? depth + 1 : depth);
+	}
+
+	static string Describe(GameObject go)
+	{
+		if (go.GetComponent<Button>() is Button b) return $"[Button] {go.name}{(b.interactable ? "" : " (disabled)")}{Label(go)}";
+		if (go.GetComponent<Toggle>() is Toggle t) return $"[Toggle] {go.name}: {(t.isOn ? "on" : "off")}{(t.interactable ? "" : " (disabled)")}";
+		if (go.GetComponent<Slider>() is Slider s) return $"[Slider] {go.name}: {s.value:0.##}";
+		if (go.GetComponent<TMP_InputField>() is TMP_InputField tf) return $"[Field] {go.name}: \"{tf.text}\"";
+		if (go.GetComponent<Text>() is Text text && text.enabled && !string.IsNullOrEmpty(text.text) && go.GetComponentInParent<Button>() == null) return $"[Text] {go.name}: {text.text}";
+		if (go.GetComponent<TMP_Text>() is TMP_Text tmp && tmp.enabled && !string.IsNullOrEmpty(tmp.text) && go.GetComponentInParent<Button>() == null) return $"[Text] {go.name}: {tmp.text}";
+		if (go.GetComponent<Image>() != null) return $"[Image] {go.name}";
+		if (go.transform.parent == null) return $"[{go.name}]";
+		return null;
+	}
+
+	static string Label(GameObject go)
+	{
+		var text = go.GetComponentInChildren<Text>()?.text ?? go.GetComponentInChildren<TMP_Text>()?.text;
+		return string.IsNullOrEmpty(text) ? "" : $" \"{text}\"";
+	}
+}

@@ -1,0 +1,3 @@
+// Imported by PlayerObject.cs; the library's extension classes live in CALDEZO itself.
+namespace CALDEZO.Extensions {
+}

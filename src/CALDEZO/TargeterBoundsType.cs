@@ -1,0 +1,8 @@
+namespace CALDEZO
+{
+    public enum TargeterBoundsType
+    {
+        Box,
+        Sphere
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks the real-money store service.
+/// </summary>
+public interface IPurchasing
+{
+}

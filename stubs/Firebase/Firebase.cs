@@ -1,0 +1,55 @@
+// Stand-in for Firebase (app and cloud messaging): dependencies are always available; once they are checked,
+// messaging issues a registration token and hands it to the TokenReceived listeners on the first frame that has one.
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using UnityEngine;
+
+namespace Firebase
+{
+    public enum DependencyStatus { Available }
+
+    public class FirebaseApp
+    {
+        public static Task<DependencyStatus> CheckAndFixDependenciesAsync()
+        {
+            Messaging.FirebaseMessaging.Start();
+            return Task.FromResult(DependencyStatus.Available);
+        }
+    }
+}
+
+namespace Firebase.Messaging
+{
+    public class TokenReceivedEventArgs : EventArgs { public string Token { get; } public TokenReceivedEventArgs(string token) => Token = token; }
+    public class FirebaseMessage { public string From { get; set; } }
+    public class MessageReceivedEventArgs : EventArgs { public FirebaseMessage Message { get; } public MessageReceivedEventArgs(FirebaseMessage message) => Message = message; }
+
+    public static class FirebaseMessaging
+    {
+        public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
+        public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
+        static bool started;
+        static FirebaseMessaging() => EngineDriver.OnReset += () => { started = false; TokenReceived = null; MessageReceived = null; };
+
+        internal static void Start()
+        {
+            if (started) return;
+            started = true;
+            Deliver(Guid.NewGuid().ToString("N"));
+        }
+
+        // Listeners may subscribe from a worker thread (a task continuation), so the frame loop looks for them.
+        static void Deliver(string token) => EngineDriver.Later(() =>
+        {
+            var listeners = Volatile.Read(ref TokenReceived);
+            if (listeners != null) listeners(null, new TokenReceivedEventArgs(token));
+            else if (started) Deliver(token);
+        });
+    }
+}
+
+namespace Firebase.Extensions
+{
+    public static class TaskExtension { } // the game imports this namespace but calls nothing in it
+}

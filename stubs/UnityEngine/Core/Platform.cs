@@ -1,0 +1,217 @@
+// Stand-in for Unity's Time, Input, Screen, Application, SystemInfo, QualitySettings and PlayerPrefs.
+// It reports the editor on Linux; input is the state the host or a test sets through EngineDriver.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+	public enum DeviceType { Unknown, Handheld, Console, Desktop }
+	public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
+	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+	public enum SystemLanguage { English = 10, Unknown = 42 }
+	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+
+	public static class Time
+	{
+		public static float time { get; private set; }
+		public static float deltaTime { get; private set; }
+		public static float unscaledTime { get; private set; }
+		public static float unscaledDeltaTime { get; private set; }
+		public static float timeScale { get; set; } = 1f;
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float realtimeSinceStartup => unscaledTime;
+		public static float timeSinceLevelLoad => time - levelLoadTime;
+		public static int frameCount { get; private set; }
+		internal static float levelLoadTime;
+
+		internal static void Advance(float dt)
+		{
+			frameCount++;
+			unscaledDeltaTime = dt;
+			unscaledTime += dt;
+			deltaTime = dt * timeScale;
+			time += deltaTime;
+		}
+
+		internal static void ResetTime()
+		{
+			time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0f;
+			timeScale = 1f;
+			frameCount = 0;
+		}
+	}
+
+	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	public static class Input
+	{
+		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), heldLastFrame = new HashSet<KeyCode>(), pressed = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> downNow = new HashSet<KeyCode>(), upNow = new HashSet<KeyCode>();
+		internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
+		static Dictionary<string, float> axesThisFrame = new Dictionary<string, float>(), axesLastFrame = new Dictionary<string, float>();
+		internal static Vector3 mousePositionValue;
+		internal static Touch[] touchesValue = new Touch[0];
+		internal static string[] joystickNames = new string[0];
+
+		internal static void Set(KeyCode key, bool down)
+		{
+			if (down) { held.Add(key); pressed.Add(key); }
+			else held.Remove(key);
+		}
+
+		internal static void BeginFrame()
+		{
+			downNow.Clear(); upNow.Clear();
+			foreach (var k in pressed.Where(k => !heldLastFrame.Contains(k))) downNow.Add(k);
+			foreach (var k in heldLastFrame.Where(k => !held.Contains(k))) upNow.Add(k);
+			foreach (var k in pressed.Where(k => !held.Contains(k))) upNow.Add(k);
+			pressed.Clear();
+			axesLastFrame = axesThisFrame;
+			axesThisFrame = new Dictionary<string, float>(axes);
+			heldLastFrame.Clear();
+			heldLastFrame.UnionWith(held);
+		}
+
+		internal static void ResetInput()
+		{
+			held.Clear(); heldLastFrame.Clear(); pressed.Clear(); downNow.Clear(); upNow.Clear(); axes.Clear();
+			mousePositionValue = Vector3.zero;
+			touchesValue = new Touch[0];
+			joystickNames = new string[0];
+		}
+
+		public static bool multiTouchEnabled { get; set; } = true;
+		public static Vector3 mousePosition => mousePositionValue;
+		public static Touch[] touches => touchesValue.ToArray();
+		public static int touchCount => touchesValue.Length;
+		public static Touch GetTouch(int index) => touchesValue[index];
+		public static bool GetKey(KeyCode key) => held.Contains(key) || downNow.Contains(key);
+		public static bool GetKeyDown(KeyCode key) => downNow.Contains(key);
+		public static bool GetKeyUp(KeyCode key) => upNow.Contains(key);
+		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
+		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
+		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
+		public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
+		public static float GetAxisRaw(string axisName) => GetAxis(axisName);
+		public static bool GetButtonDown(string buttonName) => GetAxis(buttonName) != 0f && !(axesLastFrame.TryGetValue(buttonName, out var v) && v != 0f);
+		public static string[] GetJoystickNames() => joystickNames.ToArray();
+	}
+
+	public struct Resolution
+	{
+		public int width { get; set; }
+		public int height { get; set; }
+		public int refreshRate { get; set; }
+		public override string ToString() => $"{width} x {height} @ {refreshRate}Hz";
+	}
+
+	public static class Screen
+	{
+		public static int width { get; private set; } = 1080;
+		public static int height { get; private set; } = 1920;
+		public static float dpi => 440f;
+		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+		public static bool fullScreen { get; set; } = true;
+		public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
+		public static Rect safeArea => new Rect(0, 0, width, height);
+	}
+
+	public static class Application
+	{
+		public static bool isEditor => true;
+		public static bool isPlaying => true;
+		public static bool isMobilePlatform => false;
+		public static RuntimePlatform platform => RuntimePlatform.LinuxEditor;
+		public static int targetFrameRate { get; set; } = -1;
+		public static string version => "1.0";
+		public static string productName => "Game";
+		public static string identifier => "com.game.app";
+		public static string persistentDataPath => Path.Combine(Path.GetTempPath(), "game-data");
+		public static string dataPath => AppContext.BaseDirectory;
+		public static SystemLanguage systemLanguage => SystemLanguage.English;
+		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static bool runInBackground { get; set; }
+		public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
+		public static void Quit()
+		{
+			if (EngineDriver.QuitRequested) return;
+			EngineDriver.SendApplicationMessage("OnApplicationQuit");
+			PlayerPrefs.Save();
+			EngineDriver.QuitRequested = true;
+			Debug.Log("Application.Quit");
+		}
+	}
+
+	public static class SystemInfo
+	{
+		public static string deviceUniqueIdentifier { get; set; } = "editor-" + Environment.MachineName;
+		public static string deviceModel => "PC";
+		public static string deviceName => Environment.MachineName;
+		public static DeviceType deviceType => DeviceType.Desktop;
+		public static string operatingSystem => "Linux";
+		public static OperatingSystemFamily operatingSystemFamily => OperatingSystemFamily.Linux;
+		public static int systemMemorySize => 16384;
+	}
+
+	public static class QualitySettings
+	{
+		static int level = 5;
+		public static void SetQualityLevel(int index) => level = index;
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) => level = index;
+		public static int GetQualityLevel() => level;
+	}
+
+	public static class PlayerPrefs
+	{
+		static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+		static string file;
+
+		/// Stand-in extra: keeps the prefs in a file (the host's saved game); loads it now.
+		public static void UseFile(string path)
+		{
+			file = path;
+			values.Clear();
+			if (!File.Exists(path)) return;
+			foreach (var line in File.ReadAllLines(path))
+			{
+				var parts = line.Split('\t');
+				if (parts.Length < 3) continue;
+				var v = Uri.UnescapeDataString(parts[2]);
+				values[Uri.UnescapeDataString(parts[1])] = parts[0] == "i" ? int.Parse(v) : parts[0] == "f" ? float.Parse(v, System.Globalization.CultureInfo.InvariantCulture) : (object)v;
+			}
+		}
+
+		internal static void ResetPrefs() { values.Clear(); file = null; }
+
+		public static void Save()
+		{
+			if (file == null) return;
+			File.WriteAllLines(file, values.Select(kv => $"{(kv.Value is int ? "i" : kv.Value is float ? "f" : "s")}\t{Uri.EscapeDataString(kv.Key)}\t"
+				+ Uri.EscapeDataString(kv.Value is float f ? f.ToString(System.Globalization.CultureInfo.InvariantCulture) : kv.Value.ToString())));
+		}
+
+		public static bool HasKey(string key) => values.ContainsKey(key);
+		public static void DeleteKey(string key) => values.Remove(key);
+		public static void DeleteAll() => values.Clear();
+		public static void SetInt(string key, int value) => values[key] = value;
+		public static void SetFloat(string key, float value) => values[key] = value;
+		public static void SetString(string key, string value) => values[key] = value;
+		public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
+		public static float GetFloat(string key, float defaultValue = 0f) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
+		public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
+	}
+}
