@@ -43,6 +43,15 @@ public static class Actions
 		EngineDriver.SetKey(key, false);
 	}
 
+	/// Holds a gamepad's stick at "X Y" (each -1 to 1); "0 0" lets it go.
+	public static void Stick(string arg)
+	{
+		var xy = arg.Split(' ').Select(v => float.Parse(v, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+		EngineDriver.SetJoystickNames("Gamepad");
+		EngineDriver.SetAxis("Horizontal", xy[0]);
+		EngineDriver.SetAxis("Vertical", xy[1]);
+	}
+
 	/// Prints the names and texts of the active UI objects, in hierarchy order.
 	public static void Show()
 	{

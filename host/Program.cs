@@ -41,6 +41,7 @@ public static class Program
 			case "toggle": Actions.Toggle(arg); break;
 			case "type": Actions.Type(arg); break;
 			case "escape": Actions.Press(KeyCode.Escape); break;
+			case "stick": Actions.Stick(arg); break;
 			case "wait": EngineDriver.RunSeconds(float.Parse(arg, CultureInfo.InvariantCulture)); break;
 			case "show": Actions.Show(); break;
 			case "quit": Application.Quit(); break;

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using CALDEZO.Tests;
 using UnityEngine;
 using UnityEngine.UI;
@@ -16,12 +17,43 @@ public static class Scenes
 	public static void Start(string prefsFile = null)
 	{
 		EngineDriver.Reset();
+		NewSession();
 		if (prefsFile != null) PlayerPrefs.UseFile(prefsFile);
 		EngineDriver.RegisterScene(Boot, 0, BuildBoot);
 		EngineDriver.RegisterScene(LegalNotice, 1, BuildLegalNotice);
 		EngineDriver.RegisterScene(Menu, 2, BuildMenu);
 		UnityEngine.SceneManagement.SceneManager.LoadScene(Boot);
 		EngineDriver.Step();
+	}
+
+	/// A new play session starts with the service layer's static state cleared, as the engine's domain reload does.
+	static void NewSession()
+	{
+		void Clear(Type type, params string[] fields)
+		{
+			foreach (var name in fields)
+			{
+				var f = type.GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+				f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+			}
+		}
+		Clear(typeof(ServicesInitializer), "didInit");
+		Clear(typeof(Account), "isLoggedIn", "playerID", "LoggedIn", "TitleDataRecieved");
+		Clear(typeof(Analytics), "CanLog");
+		Clear(typeof(Messaging), "registered");
+		Clear(typeof(Purchasing), "isPurchasing", "isRestoringPurchases");
+		Clear(typeof(Progress), "AddedNewEntry");
+		Clear(typeof(AchievementTracker), "AchievementCompleted");
+		Vibrations.canVibrate = true;
+		Clear(typeof(GameLogic), "gameData", "sceneRefs", "showInterstitialAd");
+		GameLogic.currentPlayers.Clear();
+		GameLogic.pickUpsInScene.Clear();
+		GameLogic.infoDisplays.Clear();
+		PlayerObjectRegistry.players.Clear();
+		Match.nickname = string.Empty;
+		Clear(typeof(Match), "usePlayerSkills");
+		LobbyUIManager.inMainScreen = true;
+		Clear(typeof(LobbyUIManager), "EscapeButtonPressed");
 	}
 
 	static void BuildBoot()
@@ -45,20 +77,18 @@ public static class Scenes
 			go.AddComponent<T>();
 			return go;
 		}
-		var gameConfig = ScriptableObject.CreateInstance<GameConfig>();
-		gameConfig.gameData = JsonUtility.FromJson<GameData>(File.ReadAllText(ConfigFile("GameData.json")));
 		var achievements = ScriptableObject.CreateInstance<AchievementsConfig>();
-		foreach (var row in File.ReadLines(ConfigFile("Achievements.tsv")).Skip(1).Select(l => l.Split('\t')))
+		foreach (var row in File.ReadLines(Assets.DataFile("Achievements.tsv")).Skip(1).Select(l => l.Split('\t')))
 		{
 			var achievement = new Achievement
 			{
 				Id = Enum.Parse<AchievementId>(row[0]), Counts = Enum.Parse<Achievement.Counter>(row[1]), Amount = int.Parse(row[2]),
-				Reward = Enum.Parse<CatalogID>(row[3]), RewardOption = Enum.Parse<RewardOption>(row[4]), RewardSkin = EngineDriver.CreatePrefab(row[3])
+				Reward = Enum.Parse<CatalogID>(row[3]), RewardOption = Enum.Parse<RewardOption>(row[4]), RewardSkin = Assets.Prefab(row[3])
 			};
 			if (achievement.RewardOption == RewardOption.DeviceSpecific)
 			{
-				achievement.IosSkin = EngineDriver.CreatePrefab(row[3] + "_ios");
-				achievement.AndroidSkin = EngineDriver.CreatePrefab(row[3] + "_android");
+				achievement.IosSkin = Assets.Prefab(row[3] + "_ios");
+				achievement.AndroidSkin = Assets.Prefab(row[3] + "_android");
 			}
 			achievements.Achievements.Add(achievement);
 		}
@@ -70,7 +100,7 @@ public static class Scenes
 		};
 		prefabs[4].GetComponent<AchievementTracker>().SetPrivateField(achievements, "achieveConfig");
 		var rewards = prefabs[10].GetComponent<RewardedAdManager>();
-		rewards.gameConfig = gameConfig;
+		rewards.gameConfig = Assets.GameConfig;
 		rewards.weightedPrizes = new List<RewardedAdManager.WeightedPrize>
 		{
 			new RewardedAdManager.WeightedPrize { amount = 25, weight = 6 }, new RewardedAdManager.WeightedPrize { amount = 50, weight = 3 },
@@ -79,9 +109,6 @@ public static class Scenes
 		rewards.jawsModePrize = 100;
 		return prefabs;
 	}
-
-	/// A config data file the game ships (src/Config).
-	static string ConfigFile(string name) => Path.Combine(AppContext.BaseDirectory, "Config", name);
 
 	static void BuildLegalNotice()
 	{
@@ -100,10 +127,7 @@ public static class Scenes
 		view.SetPrivateField(new[] { logo, notice }, "graphicElements");
 	}
 
-	static void BuildMenu()
-	{
-		Ui.Canvas("MenuCanvas");
-	}
+	static void BuildMenu() => MenuScene.Build();
 }
 
 /// Builds UI objects as the scenes hold them.

@@ -45,7 +45,6 @@ public class AudioManager : MonoBehaviour
 
     void OnApplicationPause(bool pauseStatus)
     {
-        // Resuming restores every channel to 0 dB, not to the saved slider levels.
         if (!pauseStatus)
         {
             UnmuteEverything();
@@ -62,9 +61,9 @@ public class AudioManager : MonoBehaviour
 
     public void UnmuteEverything()
     {
-        masterMixer.SetFloat("musicVol", 0f);
-        masterMixer.SetFloat("matchMusicVol", 0f);
-        masterMixer.SetFloat("gameEffectsVol", 0f);
+        masterMixer.SetFloat("musicVol", PlayerPrefs.GetFloat("musicVol"));
+        masterMixer.SetFloat("matchMusicVol", PlayerPrefs.GetFloat("musicVol"));
+        masterMixer.SetFloat("gameEffectsVol", PlayerPrefs.GetFloat("gameEffectsVol"));
     }
 
     public void SetMusicVolume(float musicLvl)

@@ -115,5 +115,7 @@ public class ClientCallbacks : GlobalEventListener
         // playerBehavior is expected to be found for the controlled entity; the joystick then
         // drives it.
         joystick.JoyStickMoved += playerBehavior.OnJoystickMoved;
+
+        GameLogic.gameData.myPlayer = entity;
     }
 }

@@ -42,18 +42,18 @@ public class Inventory : SerializedMonoBehaviour
 
     public IEnumerable<ItemInstance> GetGroupFromItems(PlayFabInventory.ItemClass classId)
     {
-        var groupList = items.Where(kvp => kvp.Value.ItemClass == classId.ToString()).Select(kvp => kvp.Value);
+        var groupList = items.Where(kvp => kvp.Value.ItemClass == classId.ToPlayFabId()).Select(kvp => kvp.Value);
         return groupList;
     }
     public IEnumerable<ItemInstance> GetGroupFromBundles(PlayFabInventory.ItemClass classId)
     {
-        var groupList = bundles.Where(kvp => kvp.Value.ItemClass == classId.ToString()).Select(kvp => kvp.Value);
+        var groupList = bundles.Where(kvp => kvp.Value.ItemClass == classId.ToPlayFabId()).Select(kvp => kvp.Value);
         return groupList;
     }
 
     public IEnumerable<ItemInstance> GetGroupFromContainers(PlayFabInventory.ItemClass classId)
     {
-        var groupList = containers.Where(kvp => kvp.Value.ItemClass == classId.ToString()).Select(kvp => kvp.Value);
+        var groupList = containers.Where(kvp => kvp.Value.ItemClass == classId.ToPlayFabId()).Select(kvp => kvp.Value);
         return groupList;
     }
     #endregion
@@ -80,8 +80,8 @@ public class Inventory : SerializedMonoBehaviour
         var customData = new CustomDataObject { Data = new Dictionary<string, string>() };
         var itemData = items[id];
         customData.ItemId = itemData.ItemId;
-        //item needs to have level custom data else it throws an error
-        int oldLevel = itemData.CustomData[statName] != null ? int.Parse(itemData.CustomData[statName]) : 1;
+        // A stat the item does not have yet starts at level 1.
+        int oldLevel = itemData.CustomData != null && itemData.CustomData.TryGetValue(statName, out var level) ? int.Parse(level) : 1;
         int newLevel = oldLevel + 1;
 
         customData.Data.Add(statName, newLevel.ToString());
@@ -95,6 +95,7 @@ public class Inventory : SerializedMonoBehaviour
         PlayFabClientAPI.ExecuteCloudScript(cloudScriptRequest,
             success =>
             {
+                (itemData.CustomData ??= new Dictionary<string, string>())[statName] = newLevel.ToString();
                 var data = new LevelUpData
                 {
                     oldLevel = oldLevel,
@@ -116,22 +117,22 @@ public class Inventory : SerializedMonoBehaviour
 
     public void PurchaseItem(PlayFabInventory.ItemId itemId, int cost, string currencyID)
     {
-        PurchaseRequest(itemId.ToString(), cost, currencyID, PurchaseItemSuccess);
+        PurchaseRequest(itemId.ToPlayFabId(), cost, currencyID, PurchaseItemSuccess);
     }
     public void PurchaseBundle(PlayFabInventory.BundleId bundleId, int cost, string currencyID)
     {
-        PurchaseRequest(bundleId.ToString(), cost, currencyID, PurchaseBundleSuccess);
+        PurchaseRequest(bundleId.ToPlayFabId(), cost, currencyID, PurchaseBundleSuccess);
     }
     public void PurchaseContainer(PlayFabInventory.ContainerId containerId, int cost, string currencyID)
     {
-        PurchaseRequest(containerId.ToString(), cost, currencyID, PurchaseContainerSuccess);
+        PurchaseRequest(containerId.ToPlayFabId(), cost, currencyID, PurchaseContainerSuccess);
     }
 
     #region Success
     public void PurchaseItemSuccess(PurchaseItemResult success)
     {
         var purchasedItem = success.Items[0];
-        PlayFabInventory.ItemId enumId = (PlayFabInventory.ItemId)Enum.Parse(typeof(PlayFabInventory.ItemId), purchasedItem.ItemId);
+        PlayFabInventory.ItemId enumId = (PlayFabInventory.ItemId)Enum.Parse(typeof(PlayFabInventory.ItemId), purchasedItem.ItemId.ToEnumName());
 
         items.Add(enumId, purchasedItem);
         purchaseItemEvent?.OnNext(Unit.Default);
@@ -139,7 +140,7 @@ public class Inventory : SerializedMonoBehaviour
     public void PurchaseBundleSuccess(PurchaseItemResult success)
     {
         var purchasedItem = success.Items[0];
-        PlayFabInventory.BundleId enumId = (PlayFabInventory.BundleId)Enum.Parse(typeof(PlayFabInventory.BundleId), purchasedItem.ItemId);
+        PlayFabInventory.BundleId enumId = (PlayFabInventory.BundleId)Enum.Parse(typeof(PlayFabInventory.BundleId), purchasedItem.ItemId.ToEnumName());
 
         bundles.Add(enumId, purchasedItem);
         purchaseItemEvent?.OnNext(Unit.Default);
@@ -147,7 +148,7 @@ public class Inventory : SerializedMonoBehaviour
     public void PurchaseContainerSuccess(PurchaseItemResult success)
     {
         var purchasedItem = success.Items[0];
-        PlayFabInventory.ContainerId enumId = (PlayFabInventory.ContainerId)Enum.Parse(typeof(PlayFabInventory.ContainerId), purchasedItem.ItemId);
+        PlayFabInventory.ContainerId enumId = (PlayFabInventory.ContainerId)Enum.Parse(typeof(PlayFabInventory.ContainerId), purchasedItem.ItemId.ToEnumName());
 
         containers.Add(enumId, purchasedItem);
         purchaseItemEvent?.OnNext(Unit.Default);
@@ -191,17 +192,17 @@ public class Inventory : SerializedMonoBehaviour
                         {
                             if (catalogItem.type == Catalog.ItemType.Item)
                             {
-                                PlayFabInventory.ItemId enumId = (PlayFabInventory.ItemId)Enum.Parse(typeof(PlayFabInventory.ItemId), playFabItem.ItemId);
+                                PlayFabInventory.ItemId enumId = (PlayFabInventory.ItemId)Enum.Parse(typeof(PlayFabInventory.ItemId), playFabItem.ItemId.ToEnumName());
                                 items.Add(enumId, playFabItem);
                             }
                             if (catalogItem.type == Catalog.ItemType.Bundle)
                             {
-                                PlayFabInventory.BundleId enumId = (PlayFabInventory.BundleId)Enum.Parse(typeof(PlayFabInventory.BundleId), playFabItem.ItemId);
+                                PlayFabInventory.BundleId enumId = (PlayFabInventory.BundleId)Enum.Parse(typeof(PlayFabInventory.BundleId), playFabItem.ItemId.ToEnumName());
                                 bundles.Add(enumId, playFabItem);
                             }
                             if (catalogItem.type == Catalog.ItemType.Container)
                             {
-                                PlayFabInventory.ContainerId enumId = (PlayFabInventory.ContainerId)Enum.Parse(typeof(PlayFabInventory.ContainerId), playFabItem.ItemId);
+                                PlayFabInventory.ContainerId enumId = (PlayFabInventory.ContainerId)Enum.Parse(typeof(PlayFabInventory.ContainerId), playFabItem.ItemId.ToEnumName());
                                 containers.Add(enumId, playFabItem);
                             }
                         }

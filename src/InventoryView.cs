@@ -25,13 +25,15 @@ public class InventoryView : MonoBehaviour
 
     List<ItemInstance> itemGroup;
 
+    static readonly int idCount = Enum.GetValues(typeof(PlayFabInventory.ItemId)).Length;
+
     public void Initialize()
     {
         itemGroup = inventory.GetGroupFromItems(itemClass).ToList();
         
         currentItem = new ReactiveProperty<PlayFabInventory.ItemId>();
         // Starts on the first item in the group, so an empty group throws here.
-        currentItem.Value = (PlayFabInventory.ItemId)Enum.Parse(typeof(PlayFabInventory.ItemId), itemGroup[0].ItemId);
+        currentItem.Value = (PlayFabInventory.ItemId)Enum.Parse(typeof(PlayFabInventory.ItemId), itemGroup[0].ItemId.ToEnumName());
 
         Debug.Log("BEGIN!!!");
         components.ForEach(c => c.Init(currentItem));
@@ -42,15 +44,13 @@ public class InventoryView : MonoBehaviour
 	public void NextItem()
     {
         PlayFabInventory.ItemId tempValue = currentItem.Value;
-        // Steps the item id forward modulo the group size until it lands on an owned id. With 3
-        // owned items, id 2 wraps to 0.
+        // Steps the item id forward through the ItemId members, the last wrapping to the first,
+        // until it lands on an owned id.
         do
         {
-            // The modulo assumes owned ids fall in 0 through Count-1. If none of them does, this
-            // loop never ends.
-            tempValue = (PlayFabInventory.ItemId)((int)(tempValue + 1) % itemGroup.Count);
+            tempValue = (PlayFabInventory.ItemId)((int)(tempValue + 1) % idCount);
         }
-        while(itemGroup.Any(i => i.ItemId == tempValue.ToString()) == false);
+        while(itemGroup.Any(i => i.ItemId == tempValue.ToPlayFabId()) == false);
             
         currentItem.Value = tempValue;
     }
@@ -61,11 +61,11 @@ public class InventoryView : MonoBehaviour
         PlayFabInventory.ItemId tempValue = currentItem.Value;
         do
         {
-            // Adding Count-1 before the modulo steps back one without going negative, so 0 wraps
-            // to Count-1.
-            tempValue = (PlayFabInventory.ItemId)((int)(tempValue + itemGroup.Count -1) % itemGroup.Count);
+            // Adding idCount-1 before the modulo steps back one without going negative, so 0 wraps
+            // to idCount-1.
+            tempValue = (PlayFabInventory.ItemId)((int)(tempValue + idCount -1) % idCount);
         }
-        while(itemGroup.Any(i => i.ItemId == tempValue.ToString()) == false);
+        while(itemGroup.Any(i => i.ItemId == tempValue.ToPlayFabId()) == false);
             
         currentItem.Value = tempValue;
     }

@@ -98,6 +98,7 @@ public class Match : SerializedMonoBehaviour
             Service.Purchasing.InitializePurchasing();
         }
         
+        Account.TitleDataRecieved += OnTitleDataRecieved;
         if (!Account.isLoggedIn) {
             Account.LoginWithDeviceId (PlayFabLoginSuccess, PlayFabLoginError);
         }
@@ -272,6 +273,7 @@ public class Match : SerializedMonoBehaviour
 
     void OnDestroy()
     {
+        Account.TitleDataRecieved -= OnTitleDataRecieved;
         // overly safe stuff, should probably not be necessary
 
         foreach (BoltEntity entity in FindObjectsOfType<BoltEntity>())

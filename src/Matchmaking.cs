@@ -373,8 +373,8 @@ public class Matchmaking : GlobalEventListener
         // Server and single player share the authoritative path.
         if (BoltNetwork.isServer || isSinglePlayer)
         {
-            // An existing ServerCallbacks in the scene is reused. Only a newly added one gets Init
-            // here.
+            // An existing ServerCallbacks (in the scene or made by Bolt) is reused; either way it gets
+            // the config here.
             if (serverCallbacks == null)
             {
                 serverCallbacks = FindObjectOfType<ServerCallbacks>();
@@ -382,8 +382,8 @@ public class Matchmaking : GlobalEventListener
             if (serverCallbacks == null)
             {
                 serverCallbacks = gameObject.AddComponent<ServerCallbacks>();
-                serverCallbacks.Init(gameConfig);
             }
+            serverCallbacks.Init(gameConfig);
 
             yield return null;
             yield return null;

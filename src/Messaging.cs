@@ -74,7 +74,8 @@ public class Messaging : MonoBehaviour
         // The token must be stored before OnLoggedIn runs, because that method reads it to decide
         // whether to send.
         pushToken = token.Token;
-        OnLoggedIn();
+        // Sent now only if the login came first; otherwise the login sends it.
+        if (loggedIn) OnLoggedIn();
     }
     // OnMessageReceived is called when a message is received
     public void OnMessageReceived(object sender, MessageReceivedEventArgs e)

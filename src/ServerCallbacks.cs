@@ -51,19 +51,13 @@ public class ServerCallbacks : GlobalEventListener
 
     IEnumerator Start()
     {
-        // Waits for match to be assigned from outside; scenario and bot difficulty both read from
-        // it, so neither is set until then.
+        // Waits for match to be assigned from outside; the scenario reads from it, so it is not
+        // set until then.
         yield return new WaitUntil(() => match != null);
         if(match.firstFive <= 5 && !Matchmaking.IsPartyMode) 
             scenario = SharkScenario.Tutorial;
         else
             scenario = SharkScenario.Freeplay;
-
-        //Bot difficulty
-        int exp = PlayerPrefs.GetInt("Experience");
-        // config must be given through Init before match is assigned, or this line throws.
-        botDif = config.gameData.Match.botDifficulty.GetDifficultySettings(exp);
-        
     }
 
     public void Init(GameConfig gameConfig)
@@ -94,6 +88,10 @@ public class ServerCallbacks : GlobalEventListener
     {
         bool isOffline = (mode == GameMode.FreeForAll || 
             mode == GameMode.Local);
+
+        //Bot difficulty, read by SetupPlayer for the bots below
+        int exp = PlayerPrefs.GetInt("Experience");
+        botDif = config.gameData.Match.botDifficulty.GetDifficultySettings(exp);
 
         GameLogic.pickUpsInScene.Clear();
         GameLogic.sceneRefs.MusicJawsProx.volume = 0f;
@@ -520,6 +518,12 @@ public class ServerCallbacks : GlobalEventListener
             CreatePickUpEvent spawnEvent = CreatePickUpEvent.Create(ReliabilityModes.ReliableOrdered);
             
             spawnEvent.PickUpId = container.SelectPickUp(GameLogic.gameData.originalTime, GameLogic.gameData.state.GameTime);
+            // No pickup fits this moment of the match: none this round, the next one tries again.
+            if(spawnEvent.PickUpId == string.Empty)
+            {
+                yield return new WaitForSeconds(config.gameData.Match.pickUpSpawnRate);
+                continue;
+            }
 
             Vector3 pos = SelectRandomPosition(container.PickUps[spawnEvent.PickUpId].GetComponent<PickUpID>().locationWeights);
 

@@ -5,30 +5,14 @@ using UnityEngine;
 
 public class SharkTargetBehavior : Bolt.EntityEventListener<ISharkState>
 {
-	#if UNITY_EDITOR
-	[HideInInspector]
-	#else
-    [SerializeField]
-	#endif
+	[SerializeField]
 	private BoxCollider	sharkCollider;
-	#if UNITY_EDITOR
-	[HideInInspector]
-	#else
-    [SerializeField]
-	#endif
+	[SerializeField]
 	private CharacterController controller;
-	#if UNITY_EDITOR
-	[HideInInspector]
-	#else
-    [SerializeField]
-	#endif
+	[SerializeField]
 	private float sineFrequency, magnitude, turnAmount;
 
-	#if UNITY_EDITOR
-	[HideInInspector]
-	#else
 	[SerializeField]
-	#endif
 	private Animator sharkAnims;
 
 	public MovementControlSettings movControls;

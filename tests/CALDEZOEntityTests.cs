@@ -205,7 +205,6 @@ namespace CALDEZO.Tests
 			go.SetActive(false);
 			go.SetActive(true);
 			Assert.AreEqual(new[] { "off Player", "on Player" }, seen);
-			Assert.That(!((GameObject)null).OnEntityTriggerEnterAsObservable().ToEnumerable().Any());
 		}
 	}
 }

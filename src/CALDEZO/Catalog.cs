@@ -65,15 +65,3 @@ namespace CALDEZO
         }
     }
 }
-
-
-
-namespace CALDEZO{
-    public class PlayFabInventory
-    {
-        public enum BundleId { Empty }
-        public enum ContainerId { Empty }
-        public enum ItemClass { Empty }
-        public enum ItemId { Empty }  
-    }
-}

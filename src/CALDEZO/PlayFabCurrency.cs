@@ -6,26 +6,25 @@ namespace CALDEZO
     /// </summary>
     public class PlayFabCurrency
     {
-        /// <summary>
-        /// Enum names here must match the currency code keys returned by PlayFab, since the wallet
-        /// parses them by name.
-        /// </summary>
         public enum CurrencyCode
         {
-            Empty
+            Empty,
+            CO
         }
 
         public enum CurrencyName
         {
-            Empty
+            Empty,
+            Coins
         }
 
-        /// <summary>
-        /// Every code currently maps to the same name.
-        /// </summary>
         public static CurrencyName GetCurrencyName(CurrencyCode cc)
         {
-            return CurrencyName.Empty;
+            switch (cc)
+            {
+                case CurrencyCode.CO: return CurrencyName.Coins;
+                default: return CurrencyName.Empty;
+            }
         }
     }
 }

@@ -45,5 +45,21 @@ namespace CALDEZO {
 
       return builder.ToString();
     }
+
+    /// <summary>
+    /// The enum member name the generators give a PlayFab id: one that does not start like an
+    /// identifier takes a leading "_", e.g. "03454_boatskin01" becomes "_03454_boatskin01".
+    /// </summary>
+    public static string ToEnumName(this string playFabId) {
+      return char.IsLetter(playFabId[0]) || playFabId[0] == '_' ? playFabId : "_" + playFabId;
+    }
+
+    /// <summary>
+    /// The PlayFab id of a generated enum member: its name without the "_" that ToEnumName added.
+    /// </summary>
+    public static string ToPlayFabId(this System.Enum member) {
+      var name = member.ToString();
+      return name.Length > 1 && name[0] == '_' && !char.IsLetter(name[1]) && name[1] != '_' ? name.Substring(1) : name;
+    }
   }
 }

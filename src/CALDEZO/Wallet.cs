@@ -69,7 +69,7 @@ namespace CALDEZO
                 {
                     // Enum.Parse throws for any PlayFab code missing from CurrencyCode, which
                     // aborts the rest of the success callback and the notification.
-                    PlayFabCurrency.CurrencyCode code = (PlayFabCurrency.CurrencyCode)Enum.Parse(typeof(PlayFabCurrency.CurrencyCode), kvp.Key);
+                    PlayFabCurrency.CurrencyCode code = (PlayFabCurrency.CurrencyCode)Enum.Parse(typeof(PlayFabCurrency.CurrencyCode), kvp.Key.ToEnumName());
                     PlayFabCurrency.CurrencyName name = PlayFabCurrency.GetCurrencyName(code);
                     // Codes that map to the same name overwrite each other, so the last one in the
                     // dictionary order wins.

@@ -1,5 +1,5 @@
 // Stand-in for the PlayFab title's servers: one in-memory backend, shared by PlayFabClientAPI and PlayFabServerAPI,
-// holding accounts, user data, inventories, wallets, statistics, title data, the catalog, player events and cloud script.
+// holding accounts, user data, inventories, wallets, statistics, title data, the catalog and currencies, player events and cloud script.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,6 +7,7 @@ using System.Text.Json;
 using PlayFab.ClientModels;
 using UnityEngine;
 using Server = PlayFab.ServerModels;
+using Admin = PlayFab.AdminModels;
 
 namespace PlayFab
 {
@@ -27,6 +28,7 @@ namespace PlayFab
         public static Player Current;
         public static Dictionary<string, string> TitleData;
         public static Dictionary<string, Server.CatalogItem> Catalog;
+        public static Dictionary<string, Admin.VirtualCurrencyData> Currencies;
         public static List<PlayerEvent> Events;
         static Dictionary<string, string> logins;
         static HashSet<string> usedReceipts;
@@ -38,8 +40,9 @@ namespace PlayFab
             AllowReceiptValidation = false;
             Current = null;
             Players = new(); TitleData = new(); Events = new(); logins = new(); usedReceipts = new(); Catalog = new();
-            // The title's catalog: the store products the game sells, priced in real-money cents ("RM") by the
-            // App Store tier their id ends with (tier N: N dollars less a cent).
+            // The title's catalog: the store products the game sells, classed by the kind their id names (boatskin,
+            // sharkskin, adremoval) and priced in real-money cents ("RM") by the App Store tier their id ends with
+            // (tier N: N dollars less a cent).
             foreach (var id in ("03454_boatskin01_motor_tier01 03454_boatskin02_racing_tier01 03454_boatskin03_sailing_tier01 " +
                 "03454_boatskin04_polynesian_tier01 03454_boatskin05_submarine_tier01 03454_boatskin06_brody_tier01 " +
                 "03454_boatskin07_hooper_tier01 03454_boatskin08_police_tier01 03454_boatskin09_hunter_tier01 " +
@@ -48,7 +51,9 @@ namespace PlayFab
                 "03454_sharkskin05_bull_tier01 03454_sharkskin06_tiger_tier01 03454_sharkskin07_thresher_tier01 " +
                 "03454_sharkskin08_whale_tier01 03454_sharkskin09_baskin_tier01 03454_sharkskin10_device_tier01 " +
                 "03454_sharkskin11_holo_tier01").Split(' '))
-                Catalog[id] = new Server.CatalogItem { ItemId = id, VirtualCurrencyPrices = new() { ["RM"] = uint.Parse(id[^2..]) * 100 - 1 } };
+                Catalog[id] = new Server.CatalogItem { ItemId = id, ItemClass = id.Split('_')[1].TrimEnd("0123456789".ToCharArray()), VirtualCurrencyPrices = new() { ["RM"] = uint.Parse(id[^2..]) * 100 - 1 } };
+            // The title's virtual currency (the game names none; the template's wallet and shop need one). New players start at 0.
+            Currencies = new() { ["CO"] = new Admin.VirtualCurrencyData { CurrencyCode = "CO", DisplayName = "Coins" } };
         }
 
         internal class Refusal : Exception
@@ -82,7 +87,7 @@ namespace PlayFab
             if (created)
             {
                 if (create != true) throw Refuse(PlayFabErrorCode.AccountNotFound, "User not found");
-                Players[playFabId = NewId()] = new Player { PlayFabId = playFabId };
+                Players[playFabId = NewId()] = new Player { PlayFabId = playFabId, VirtualCurrency = Currencies.Keys.ToDictionary(c => c, c => 0) };
                 logins[kind + ":" + id] = playFabId;
             }
             var p = Current = Players[playFabId];

@@ -22,5 +22,6 @@ namespace PlayFab.ServerModels
 
 namespace PlayFab.AdminModels
 {
-    public class ListVirtualCurrencyTypesResult { }
+    public class ListVirtualCurrencyTypesResult { public List<VirtualCurrencyData> VirtualCurrencies; }
+    public class VirtualCurrencyData { public string CurrencyCode, DisplayName; }
 }

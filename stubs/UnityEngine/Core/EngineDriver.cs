@@ -68,6 +68,13 @@ namespace UnityEngine
 		public static void SetTouches(params Touch[] touches) => Input.touchesValue = touches;
 		public static void SetAxis(string axis, float value) => Input.axes[axis] = value;
 		public static void SetJoystickNames(params string[] names) => Input.joystickNames = names;
+		public static void SetDevice(RuntimePlatform platform, DeviceType type, string model, int systemMemorySize)
+		{
+			Application.platformValue = platform;
+			SystemInfo.deviceTypeValue = type;
+			SystemInfo.deviceModelValue = model;
+			SystemInfo.memoryValue = systemMemorySize;
+		}
 
 		public static void RunFrames(int count, float deltaTime = 1f / 60f)
 		{
@@ -227,6 +234,7 @@ namespace UnityEngine
 			QuitRequested = false;
 			Time.ResetTime();
 			Input.ResetInput();
+			SystemInfo.ResetDevice();
 			PlayerPrefs.ResetPrefs();
 			Physics.ResetPhysics();
 			SceneManager.ResetScenes();

@@ -132,10 +132,11 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public static bool isEditor => true;
+		internal static RuntimePlatform platformValue = RuntimePlatform.LinuxEditor;
+		public static bool isEditor => platform == RuntimePlatform.LinuxEditor || platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor;
 		public static bool isPlaying => true;
-		public static bool isMobilePlatform => false;
-		public static RuntimePlatform platform => RuntimePlatform.LinuxEditor;
+		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
+		public static RuntimePlatform platform => platformValue;
 		public static int targetFrameRate { get; set; } = -1;
 		public static string version => "1.0";
 		public static string productName => "Game";
@@ -159,12 +160,25 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		public static string deviceUniqueIdentifier { get; set; } = "editor-" + Environment.MachineName;
-		public static string deviceModel => "PC";
+		internal static string deviceModelValue = "PC";
+		internal static DeviceType deviceTypeValue = DeviceType.Desktop;
+		internal static int memoryValue = 16384;
+		public static string deviceModel => deviceModelValue;
 		public static string deviceName => Environment.MachineName;
-		public static DeviceType deviceType => DeviceType.Desktop;
+		public static DeviceType deviceType => deviceTypeValue;
 		public static string operatingSystem => "Linux";
 		public static OperatingSystemFamily operatingSystemFamily => OperatingSystemFamily.Linux;
-		public static int systemMemorySize => 16384;
+		public static int systemMemorySize => memoryValue;
+
+		// The editor on a Linux desktop with its default screen; a test may pose as another device through EngineDriver.
+		internal static void ResetDevice()
+		{
+			Application.platformValue = RuntimePlatform.LinuxEditor;
+			deviceModelValue = "PC";
+			deviceTypeValue = DeviceType.Desktop;
+			memoryValue = 16384;
+			Screen.SetResolution(1080, 1920, true);
+		}
 	}
 
 	public static class QualitySettings

@@ -217,9 +217,8 @@ namespace Rhino.InputHandling.Gesturing {
 		private void OnDragStarted(DragGestureArgs args) {
 			if (!activeStates[currentState]) { return; }
 
-			// With the flag set, a drag that starts inside one of the current state's rects is
-			// dropped.
-			if (onlyAllowWithinRectransform && IsInRectranform(args.startPosition)) {
+			// With the flag set, a drag that starts outside the current state's rects is dropped.
+			if (onlyAllowWithinRectransform && !IsInRectranform(args.startPosition)) {
 				return;
 			}
 			if (dragStartedActions.ContainsKey(currentState) && dragStartedActions[currentState] != null) {
@@ -237,8 +236,8 @@ namespace Rhino.InputHandling.Gesturing {
 		private void OnTapReceived(Vector2 pos, int fingerID) {
 			if (!activeStates[currentState]) { return; }
 
-			// With the flag set, a tap inside one of the current state's rects is dropped.
-			if (onlyAllowWithinRectransform && IsInRectranform(pos)) {
+			// With the flag set, a tap outside the current state's rects is dropped.
+			if (onlyAllowWithinRectransform && !IsInRectranform(pos)) {
 				return;
 			}
 			if (tapReceivedActions.ContainsKey(currentState) && tapReceivedActions[currentState] != null) {

@@ -47,7 +47,7 @@ namespace Rhino.InputHandling.Gesturing
 					startPos = touch.position;
 				}
 
-				if (touch.phase == TouchPhase.Moved)
+				if (touch.phase == TouchPhase.Moved || touch.phase == TouchPhase.Ended)
 				{
 					endPos = touch.position;
 				}

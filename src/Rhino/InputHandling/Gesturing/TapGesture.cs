@@ -225,13 +225,13 @@ namespace Rhino.InputHandling.Gesturing
 
 					nextFire = Time.time + minTimeBetweenTouches;
 				}
+			}
 
-				if (IsTouch && Input.GetMouseButtonUp(0))
+			if (IsTouch && Input.GetMouseButtonUp(0))
+			{
+				if (TapEnded != null)
 				{
-					if (TapEnded != null)
-					{
-						TapReceived(Input.mousePosition, -1);
-					}
+					TapEnded(Input.mousePosition, -1);
 				}
 			}
 		}

@@ -1,0 +1,339 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using CALDEZO.IO;
+using com.adjust.sdk;
+using Helpshift;
+using I2.Loc;
+using MoreMountains.NiceVibrations;
+using NUnit.Framework;
+using PlayFab;
+using PlayFab.ClientModels;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
+
+public class ServicesTests
+{
+	[SetUp]
+	public void SetUp()
+	{
+		SystemInfo.deviceUniqueIdentifier = "device-" + Guid.NewGuid().ToString("N");
+		Scenes.Start();
+		EngineDriver.RunFrames(2);
+	}
+
+	static LoginResult Login()
+	{
+		LoginResult result = null;
+		Account.LoginWithDeviceId(r => result = r, e => Assert.Fail(e.GenerateErrorReport()));
+		EngineDriver.Step();
+		Assert.IsNotNull(result, "the backend answers on the next frame");
+		return result;
+	}
+
+	// What the lobby does with the login's answer (Match.PlayFabLoginSuccess).
+	static void MergeProgress(LoginResult result)
+	{
+		var progress = Service.Progress;
+		progress.InitializeGameData();
+		if (!Prefs.GetBool("HasFirstPlayFabLogin"))
+		{
+			if (result.InfoResultPayload.UserData.Count > 0) progress.MergePrefsAndPlayFab(result.InfoResultPayload.UserData);
+			Prefs.SetBool("HasFirstPlayFabLogin", true);
+			progress.UpdatePlayfabUserData();
+		}
+		progress.MergePlayFabInventory(result.InfoResultPayload.UserInventory);
+	}
+
+	static List<string> EventNames => PlayFabBackend.Events.Select(e => e.EventName).ToList();
+
+	[Test]
+	public void BootFillsEveryServiceOnAKeptServicesObject()
+	{
+		foreach (var property in typeof(Service).GetProperties())
+		{
+			var service = property.GetValue(null) as Component;
+			Assert.IsTrue(service != null, property.Name);
+			Assert.AreEqual("Services", service.transform.parent.name, property.Name);
+		}
+		Assert.IsTrue(GameObject.Find("ServicesInitializer") == null, "the initializer removes itself");
+		var progress = Service.Progress;
+		EngineDriver.RunSeconds(0.3f);
+		Assert.AreEqual(Scenes.LegalNotice, SceneManager.GetActiveScene().name);
+		Assert.IsTrue(Service.Progress != null && Service.Progress == progress, "services outlive the boot scene");
+		Assert.IsTrue(HelpshiftSdk.getInstance().Installed);
+	}
+
+	[Test]
+	public void FirstLoginCreatesTheAccountAndAReinstallGetsItsProgressBack()
+	{
+		var order = new List<string>();
+		Account.LoggedIn += () => order.Add("LoggedIn");
+		Account.TitleDataRecieved += data => order.Add("TitleData " + data["GameData"]);
+		PlayFabBackend.TitleData["GameData"] = "{}";
+		Prefs.SetInt("Experience", 77);
+		Prefs.SetBool("CompletedFirstLogin", true);
+		Prefs.SetString("Nickname", "Tester");
+
+		LoginResult first = null;
+		Account.LoginWithDeviceId(r => { order.Add("success"); first = r; }, null);
+		Assert.IsFalse(Account.isLoggedIn);
+		EngineDriver.Step();
+		CollectionAssert.AreEqual(new[] { "LoggedIn", "success", "TitleData {}" }, order);
+		Assert.IsTrue(Account.isLoggedIn);
+		Assert.IsTrue(first.NewlyCreated);
+		Assert.AreEqual(first.PlayFabId, Account.playerID);
+		MergeProgress(first);
+		Service.Purchasing.GrantItem(Progress.NoAdsItemId, true);
+		EngineDriver.Step();
+		var account = PlayFabBackend.Players[first.PlayFabId];
+		Assert.AreEqual("77", account.Data["Experience"].Value, "the device's progress goes up");
+		Assert.AreEqual("Tester", account.Data["Nickname"].Value);
+		Assert.AreEqual(Progress.NoAdsItemId, account.Inventory.Single().ItemId);
+
+		PlayerPrefs.DeleteAll();
+		Assert.IsFalse(Progress.PurchasedNoAds);
+		var entries = new List<string>();
+		Progress.AddedNewEntry += entries.Add;
+		var again = Login();
+		Assert.IsFalse(again.NewlyCreated);
+		Assert.AreEqual(first.PlayFabId, again.PlayFabId);
+		MergeProgress(again);
+		Assert.AreEqual(77, Service.Progress.Experience.Value);
+		Assert.AreEqual(77, Prefs.GetInt("Experience"));
+		Assert.AreEqual("Tester", Prefs.GetString("Nickname"));
+		Assert.IsTrue(Progress.PurchasedNoAds, "the account's inventory is the authority");
+		CollectionAssert.AreEqual(new[] { Progress.NoAdsItemId }, entries);
+	}
+
+	[Test]
+	public void MergeKeepsTheHigherExperienceAndTheDevicesNickname()
+	{
+		Prefs.SetBool("CompletedFirstLogin", true);
+		Prefs.SetInt("Experience", 300);
+		Prefs.SetString("Nickname", "Local");
+		Service.Progress.InitializeGameData();
+		Service.Progress.MergePrefsAndPlayFab(new Dictionary<string, UserDataRecord>
+		{
+			{ "Experience", new UserDataRecord { Value = "120" } }, { "Nickname", new UserDataRecord { Value = "Remote" } }
+		});
+		Assert.AreEqual(300, Service.Progress.Experience.Value);
+		Assert.AreEqual("Local", Prefs.GetString("Nickname"));
+
+		Service.Progress.UpdateExperienceWithScore(40);
+		Assert.AreEqual(340, Prefs.GetInt("Experience"));
+		Assert.AreEqual(40, Prefs.GetInt("LastSPGained"));
+	}
+
+	[Test]
+	public void ABTestingAsksForTheKeyItIsGiven()
+	{
+		PlayFabBackend.TitleData["UsePlayerSkills"] = "true";
+		PlayFabBackend.TitleData["ShowBannerAds"] = "false";
+		Login();
+		ExecuteCloudScriptResult result = null;
+		Account.GetABTestingData("UsePlayerSkills", r => result = r, e => Assert.Fail(e.GenerateErrorReport()));
+		EngineDriver.Step();
+		Assert.IsNull(result.Error);
+		Assert.AreEqual("true", result.FunctionResult);
+	}
+
+	[Test]
+	public void EventsBeforeLoginAreDroppedAndLaterOnesWritten()
+	{
+		Prefs.SetString("InitialLoadTime", "2.5");
+		AdjustEventSuccess confirmed = null;
+		var config = new AdjustConfig("app", AdjustEnvironment.Sandbox);
+		config.setEventSuccessDelegate(s => confirmed = s);
+		Adjust.start(config);
+
+		Analytics.Lobby.EnteredStore();
+		Analytics.LogAdjustRoundOne();
+		EngineDriver.Step();
+		CollectionAssert.IsEmpty(PlayFabBackend.Events);
+		CollectionAssert.IsEmpty(Adjust.Tracked);
+
+		var login = Login();
+		Analytics.Lobby.EnteredStore();
+		Analytics.LogAdjustRoundOne();
+		EngineDriver.Step();
+		CollectionAssert.AreEqual(new[] { "LobbyLoadTime", "EnteredStore" }, EventNames);
+		Assert.AreEqual(2.5f, PlayFabBackend.Events[0].Body["LoadTime"]);
+		Assert.IsTrue(PlayFabBackend.Events.All(e => e.PlayFabId == login.PlayFabId));
+		CollectionAssert.AreEqual(new[] { "playfab_id", login.PlayFabId }, Adjust.Tracked.Single().partnerList);
+		Assert.AreEqual("RoundOneComplete", confirmed.CallbackId);
+	}
+
+	[Test]
+	public void RetentionFunnelStoresTheFirstLoginAndResumesAtTheNextPoint()
+	{
+		var login = Login();
+		Service.Analytics.CommenceInitialRetentionLogs();
+		EngineDriver.Step();
+		var stamp = PlayFabBackend.Players[login.PlayFabId].Data["FirstLoginTimeStamp"].Value;
+		Assert.That(DateTime.UtcNow - DateTime.Parse(stamp), Is.LessThan(TimeSpan.FromSeconds(5)));
+
+		// Resumed 119.8 s after the first login, the points at 30, 60 and 90 s are past: the next is number 3, at 120 s.
+		var earlier = DateTime.UtcNow.AddSeconds(-119.8).ToString("yyyy-MM-dd HH:mm:ss.fff");
+		Service.Analytics.InitialRetentionContinue(new Dictionary<string, UserDataRecord> { { "FirstLoginTimeStamp", new UserDataRecord { Value = earlier } } });
+		Thread.Sleep(400);
+		EngineDriver.RunSeconds(1.1f);
+		var logged = PlayFabBackend.Events.Where(e => e.EventName == "InitialRetentionLogEvent").ToList();
+		Assert.AreEqual(1, logged.Count);
+		Assert.AreEqual(3, logged[0].Body["FunnelCount"]);
+	}
+
+	[Test]
+	public void PushTokenIsRegisteredOnceTheAccountLogsIn()
+	{
+		// Messaging subscribes to the token from a task continuation; the token is handed over on a frame after that.
+		var pushToken = typeof(Messaging).GetField("pushToken", BindingFlags.Instance | BindingFlags.NonPublic);
+		string token = null;
+		for (int i = 0; i < 300 && token == null; i++)
+		{
+			Thread.Sleep(10);
+			EngineDriver.Step();
+			token = (string)pushToken.GetValue(Service.Messaging);
+		}
+		Assert.IsNotNull(token, "the token came before the login");
+		var login = Login();
+		EngineDriver.Step();
+		Assert.AreEqual(token, PlayFabBackend.Players[login.PlayFabId].PushToken);
+	}
+
+	[Test]
+	public void AWatchedRewardedAdReportsSuccessThenClose()
+	{
+		var seen = new List<string>();
+		Service.Ads.RewardedVideoAdWatchedSuccessfully += () => seen.Add("watched");
+		Service.Ads.RewardedVideoAdClosed += () => seen.Add("closed");
+		Service.Ads.RewardedVideoAdShowFailed += () => seen.Add("failed");
+		Service.Ads.ShowRewardedVideoAd();
+		EngineDriver.RunFrames(4);
+		CollectionAssert.AreEqual(new[] { "watched", "closed" }, seen);
+	}
+
+	[Test]
+	public void AnInterstitialEndsWithClosedWhetherItShowsOrNot()
+	{
+		int closed = 0;
+		Service.Ads.InterstitialAdClosed += () => closed++;
+		Service.Ads.ShowInterstitialAd();
+		EngineDriver.RunFrames(3);
+		Assert.AreEqual(1, closed, "loaded at start, shown and closed");
+		Service.Ads.ShowInterstitialAd();
+		Service.Ads.ShowInterstitialAd();
+		EngineDriver.RunFrames(3);
+		Assert.AreEqual(3, closed, "the next one reloads after the close; one shown, one not ready");
+	}
+
+	[Test]
+	public void AReachedAchievementGrantsItsRewardOnce()
+	{
+		var completed = new List<(AchievementId, float)>();
+		AchievementTracker.AchievementCompleted += (id, duration) => completed.Add((id, duration));
+		var login = Login();
+		var tracker = Service.AchievementTracker;
+
+		tracker.RegisterAchievement(AchievementId.FinishFirst);
+		CollectionAssert.IsEmpty(completed, "no win yet");
+
+		Service.Progress.FirstPlaceWins.Value++;
+		tracker.RegisterAchievement(AchievementId.FinishFirst);
+		tracker.RegisterAchievement(AchievementId.FinishFirst);
+		EngineDriver.Step();
+		CollectionAssert.AreEqual(new[] { (AchievementId.FinishFirst, 3f) }, completed);
+		Assert.IsTrue(Progress.InventoryIds.Contains("03454_sharkskin02_scarred_tier01"));
+		Assert.AreEqual("03454_sharkskin02_scarred_tier01", PlayFabBackend.Players[login.PlayFabId].Inventory.Single().ItemId);
+		Assert.AreEqual("FinishFirst", PlayFabBackend.Events.Single(e => e.EventName == "AchievementUnlocked").Body["achievementName"]);
+	}
+
+	[Test]
+	public void AdAchievementsCompleteEveryExperienceMilestoneReached()
+	{
+		var completed = new List<AchievementId>();
+		AchievementTracker.AchievementCompleted += (id, duration) => completed.Add(id);
+		var milestones = Service.AchievementTracker.AchieveConfig.GetExpAchievements();
+		CollectionAssert.IsOrdered(milestones.Select(a => a.Amount));
+		Service.Progress.Experience.Value = milestones[1].Amount;
+		Service.AchievementTracker.UpdateAdAchievements();
+		CollectionAssert.AreEqual(milestones.Take(2).Select(a => a.Id), completed);
+	}
+
+	[Test]
+	public void RewardsFollowTheirMode()
+	{
+		var manager = Service.RewardedAdManager;
+		var progression = manager.gameConfig.gameData.Progression;
+		PlayerPrefs.SetInt("LastSPGained", 100);
+		Assert.AreEqual(100 * progression.rewardedScoreMult - 100, manager.GetReward(RewardMode.MultiplyWinnings));
+		Assert.AreEqual(manager.jawsModePrize, manager.GetReward(RewardMode.JawsModePrize));
+		Assert.AreEqual(progression.rewardedAdSPReward, manager.GetReward(RewardMode.BoatModePrize));
+		var amounts = manager.weightedPrizes.Select(p => (float)p.amount).ToList();
+		for (int i = 0; i < 50; i++) CollectionAssert.Contains(amounts, manager.GetReward(RewardMode.RandomRange));
+		manager.weightedPrizes.Clear();
+		Assert.AreEqual(0, manager.GetReward(RewardMode.RandomRange));
+	}
+
+	[Test]
+	public void TheStoreStartsWithEveryProductAndRefusesUnpaidPurchases()
+	{
+		var purchasing = Service.Purchasing;
+		purchasing.InitializePurchasing();
+		EngineDriver.Step();
+		Assert.IsTrue(purchasing.IsInitialized());
+		Assert.AreEqual(22, purchasing.controller.products.all.Length);
+
+		var failures = new List<PurchaseFailureReason>();
+		int granted = 0;
+		purchasing.PurchaseFailed += (id, reason) => failures.Add(reason);
+		purchasing.PurchaseGranted += () => granted++;
+		purchasing.OnPurchaseClicked(Progress.NoAdsItemId);
+		EngineDriver.Step();
+		CollectionAssert.AreEqual(new[] { PurchaseFailureReason.PaymentDeclined }, failures);
+		Assert.IsFalse(Progress.PurchasedNoAds);
+
+		StoreStandIn.PaysPurchases = true;
+		purchasing.OnPurchaseClicked(Progress.NoAdsItemId);
+		EngineDriver.Step();
+		Assert.AreEqual(1, granted);
+		Assert.IsTrue(Progress.PurchasedNoAds);
+	}
+
+	[Test]
+	public void QuittingLogsOutOfSupport()
+	{
+		var helpshift = HelpshiftSdk.getInstance();
+		helpshift.login(new HelpshiftUser.Builder(SystemInfo.deviceUniqueIdentifier, "").build());
+		EngineDriver.SendApplicationMessage("OnApplicationQuit");
+		Assert.IsNull(helpshift.User);
+	}
+
+	[Test]
+	public void VibrationsPlayOnlyWhileAllowed()
+	{
+		Vibrations.LightVibration();
+		Vibrations.canVibrate = false;
+		Vibrations.FailureVibration();
+		Vibrations.canVibrate = true;
+		CollectionAssert.AreEqual(new[] { HapticTypes.LightImpact }, MMVibrationManager.Played);
+	}
+
+	[Test]
+	public void TermsComeFromTheShippedFile()
+	{
+		Assert.AreEqual("Yes", Services.GetTranslationByID(Services.LocalizationTab.Dialog, "Btn_Yes"));
+		Assert.AreEqual("Lobby full", ScriptLocalization.LocalMultiplayer.Txt_LobbyFull);
+		Assert.IsNull(LocalizationManager.GetTranslation("Dialog/Txt_NoSuchTerm"));
+		var named = Enum.GetNames(typeof(SharkSkinType)).Where(n => n != "DeviceJaws").Select(n => "Skins/Txt_SharkName" + n)
+			.Concat(Enum.GetNames(typeof(BoatSkinType)).Select(n => "Skins/Txt_BoatName" + n))
+			.Concat(Enum.GetNames(typeof(AchievementId)).Select(n => "Achievements/Txt_" + n));
+		foreach (var term in named) Assert.IsNotEmpty(LocalizationManager.GetTranslation(term), term);
+
+		Services.GenerateLocalization(Services.LocalizationTab.Settings, "Txt_Generated", "Generated");
+		Assert.AreEqual("Generated", Services.GetTranslationByID(Services.LocalizationTab.Settings, "Txt_Generated"));
+	}
+}
