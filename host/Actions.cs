@@ -1,9 +1,11 @@
 // The player's actions as the engine's input system would deliver them: clicks, toggles, typing, keys, and a
 // print of what the visible screen shows.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
@@ -43,6 +45,33 @@ public static class Actions
 		EngineDriver.SetKey(key, false);
 	}
 
+	/// Moves the visible slider NAME to VALUE, as dragging its handle does.
+	public static void Slide(string arg)
+	{
+		var parts = arg.Split(' ');
+		var slider = Find<Slider>(parts[0]);
+		if (slider.interactable) slider.value = float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	/// The scene's drag triggers (an EventTrigger's Drag and EndDrag entries), by the object dragged.
+	public static readonly Dictionary<GameObject, (UnityEvent drag, UnityEvent end)> DragTriggers = new Dictionary<GameObject, (UnityEvent, UnityEvent)>();
+
+	/// Drags the pointer across the visible object NAME by DX pixels over a few frames, then lets go.
+	public static void Drag(string arg)
+	{
+		var parts = arg.Split(' ');
+		var trigger = DragTriggers.FirstOrDefault(t => t.Key != null && t.Key.activeInHierarchy && t.Key.name == parts[0]).Value;
+		if (trigger.drag == null) throw new InvalidOperationException($"nothing visible to drag named '{parts[0]}'");
+		var dx = float.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture);
+		for (var i = 0; i <= 4; i++)
+		{
+			EngineDriver.SetMousePosition(new Vector3(500 + dx * i / 4, 500));
+			trigger.drag.Invoke();
+			EngineDriver.Step();
+		}
+		trigger.end.Invoke();
+	}
+
 	/// Holds a gamepad's stick at "X Y" (each -1 to 1); "0 0" lets it go.
 	public static void Stick(string arg)
 	{
@@ -75,7 +104,7 @@ public static class Actions
 		if (go.GetComponent<TMP_InputField>() is TMP_InputField tf) return $"[Field] {go.name}: \"{tf.text}\"";
 		if (go.GetComponent<Text>() is Text text && text.enabled && !string.IsNullOrEmpty(text.text) && go.GetComponentInParent<Button>() == null) return $"[Text] {go.name}: {text.text}";
 		if (go.GetComponent<TMP_Text>() is TMP_Text tmp && tmp.enabled && !string.IsNullOrEmpty(tmp.text) && go.GetComponentInParent<Button>() == null) return $"[Text] {go.name}: {tmp.text}";
-		if (go.GetComponent<Image>() != null) return $"[Image] {go.name}";
+		if (go.GetComponent<Image>() is Image image) return $"[Image] {go.name}{(string.IsNullOrEmpty(image.sprite?.name) ? "" : $" ({image.sprite.name})")}";
 		if (go.transform.parent == null) return $"[{go.name}]";
 		return null;
 	}

@@ -78,7 +78,7 @@ public static class MenuScene
 		var join = Button(playPanel.transform, "JoinButton", "Join");
 		var waiting = Ui.Child(lobby.transform, "WaitingPanel");
 		var mmUi = lobby.AddComponent<MatchmakingUI>().Set("playPanel", playPanel).Set("quickMatchButton", quick).Set("hostButton", host)
-			.Set("joinButton", join).Set("codeField", codeField).Set("waitingPanel", waiting).Set("statusText", Tmp(waiting.transform, "StatusText", ""))
+			.Set("joinButton", join).Set("codeField", codeField).Set("waitingPanel", waiting).Set("statusText", Tmp(lobby.transform, "StatusText", ""))
 			.Set("codeText", Tmp(waiting.transform, "CodeText", "")).Set("startMatchButton", Button(waiting.transform, "StartMatchButton", "Start"))
 			.Set("cancelButton", Button(waiting.transform, "CancelButton", "Cancel"));
 
@@ -194,6 +194,7 @@ public static class MenuScene
 			m.toggle.offEvents = Event(() => m.button.interactable = true);
 			m.button.onClick.AddListener(m.toggle.CallNextToggleableAction);
 		}
+		LobbyScreens.Build(lobby.transform);
 	}
 
 	static GameObject Obj(Transform parent, string name, params Type[] components)

@@ -42,6 +42,8 @@ public static class Program
 			case "type": Actions.Type(arg); break;
 			case "escape": Actions.Press(KeyCode.Escape); break;
 			case "stick": Actions.Stick(arg); break;
+			case "drag": Actions.Drag(arg); break;
+			case "slide": Actions.Slide(arg); break;
 			case "wait": EngineDriver.RunSeconds(float.Parse(arg, CultureInfo.InvariantCulture)); break;
 			case "show": Actions.Show(); break;
 			case "quit": Application.Quit(); break;

@@ -53,6 +53,7 @@ public static class Scenes
 		Match.nickname = string.Empty;
 		Clear(typeof(Match), "usePlayerSkills");
 		LobbyUIManager.inMainScreen = true;
+		Vibrations.canVibrate = true;
 		Clear(typeof(LobbyUIManager), "EscapeButtonPressed");
 	}
 

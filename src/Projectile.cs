@@ -33,8 +33,7 @@ public class Projectile : MonoBehaviour
 
     public void Update()
     {
-        // Moves along local forward scaled by the Bolt frame delta, so speed is in units per
-        // second.
-        transform.Translate(0, 0, speed * BoltNetwork.frameDeltaTime);
+        // Moves along local forward scaled by the frame's delta, so speed is in units per second.
+        transform.Translate(0, 0, speed * Time.deltaTime);
     }
 }

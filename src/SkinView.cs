@@ -420,14 +420,14 @@ public class SkinView : SerializedMonoBehaviour
         sharkPurchaseButton.gameObject.SetActive(
             sharkPurchaseButton.interactable = shouldActivate);
 
-        // With a store controller present, the price shown comes from one fixed product id,
-        // whatever skin is in view.
+        // With a store controller present, the price shown is the skin in view's; a free skin
+        // has no product.
         if (Service.Purchasing.controller != null)
         {
             sharkPriceTxt.text = Service.Purchasing.controller
                 .products
-                .WithID("03454_boatskin06_brody_tier01")
-                .metadata.localizedPriceString;
+                .WithID(catalogItem.itemId.ToString().Substring(1))
+                ?.metadata.localizedPriceString;
         }
 
 
@@ -457,8 +457,8 @@ public class SkinView : SerializedMonoBehaviour
         {
             boatPriceTxt.text = Service.Purchasing.controller
                 .products
-                .WithID("03454_boatskin06_brody_tier01")
-                .metadata.localizedPriceString;
+                .WithID(catalogItem.itemId.ToString().Substring(1))
+                ?.metadata.localizedPriceString;
         }
         else
         {

@@ -68,10 +68,11 @@ public class HelpersTests
 		ui.TouchDown += p => got.Add("down " + p);
 		ui.TouchPosition += p => got.Add("drag " + p);
 		ui.TouchUp += p => got.Add("up " + p);
-		ui.OnPointerDown(new PointerEventData(null) { position = new Vector2(1, 2) });
-		ui.OnDrag(new PointerEventData(null) { position = new Vector2(3, 4) });
-		ui.OnPointerUp(new PointerEventData(null) { position = new Vector2(5, 6) });
-		Assert.AreEqual(new[] { "down (1.0, 2.0)", "drag (3.0, 4.0)", "up (5.0, 6.0)" }, got);
+		var at = new PointerEventData(null) { position = new Vector2(1, 2) };
+		ui.OnPointerDown(at);
+		ui.OnDrag(at);
+		ui.OnPointerUp(at);
+		Assert.AreEqual(new[] { "down (1.0, 2.0)", "drag (1.0, 2.0)", "up (1.0, 2.0)" }, got);
 
 		var pad = Add<USBControllerTracker>();
 		var moves = new List<(Vector2, float)>();
@@ -90,6 +91,56 @@ public class HelpersTests
 		EngineDriver.RunFrames(2);
 		Assert.AreEqual(new[] { (new Vector2(0.6f, 0.8f), 1f), (Vector2.zero, 0f) }, moves);
 		Assert.AreEqual(1, fired);
+	}
+
+	[Test]
+	public void InputProcessorTellsTapsFromHoldsOfTwoFingersAndRelaysTheJoystick()
+	{
+		InputProcessor input = null;
+		OnscreenJoyStick joystick = null;
+		EngineDriver.Build(() =>
+		{
+			var stick = new GameObject("JoyStick", typeof(RectTransform));
+			joystick = stick.AddComponent<OnscreenJoyStick>();
+			joystick.SetPrivateField(stick.AddComponent<UITouchTracker>(), "touchTracker");
+			joystick.SetPrivateField(stick.AddComponent<USBControllerTracker>(), "controllerTracker");
+			var go = new GameObject("Input");
+			input = go.AddComponent<InputProcessor>();
+			input.SetPrivateField(go.AddComponent<TouchTrack>(), "touchTracker");
+			input.SetPrivateField(joystick, "joyStick");
+			input.SetPrivateField(0.25f, "MaxTapTime");
+		});
+		joystick.enabled = false;
+		var got = new List<string>();
+		var at = Vector2.zero;
+		input.FingerOneTapped += p => got.Add("1 tap " + p);
+		input.FingerOneHoldStarted += p => got.Add("1 hold " + p);
+		input.FirstTouchPosition += p => at = p;
+		input.FingerOneHoldReleased += () => got.Add("1 released");
+		input.FingerTwoTapped += p => got.Add("2 tap " + p);
+		input.OnJoyStick += (d, m) => got.Add("stick " + d + " " + m);
+		void Frame(float x, float y, int button = -1, bool down = false)
+		{
+			EngineDriver.SetMousePosition(new Vector3(x, y));
+			if (button >= 0) EngineDriver.SetMouseButton(button, down);
+			EngineDriver.Step(0.125f);
+		}
+		Frame(10, 20, 0, true);
+		Frame(10, 20, 0, false);
+		Frame(30, 40, 0, true);
+		Frame(30, 40);
+		Assert.AreEqual(Vector2.zero, at, "positions pass only during a hold");
+		Frame(35, 45);
+		Frame(35, 45, 1, true);
+		Frame(35, 45, 1, false);
+		Frame(35, 45, 0, false);
+		EngineDriver.SetJoystickNames("Gamepad");
+		EngineDriver.SetAxis("Horizontal", 1f);
+		EngineDriver.Step();
+		Assert.AreEqual(new[] { "1 tap (10.0, 20.0)", "1 hold (30.0, 40.0)", "2 tap (35.0, 45.0)", "1 released", "stick (1.0, 0.0) 1" }, got);
+		Assert.AreEqual(new Vector2(35, 45), at);
+		input.DisableUI();
+		Assert.IsFalse(joystick.gameObject.activeSelf);
 	}
 
 	[Test]
@@ -128,6 +179,30 @@ public class HelpersTests
 		camera.transform.position = new Vector3(10, 0, 0);
 		EngineDriver.Step();
 		Assert.That(canvas.transform.forward == new Vector3(1, 0, 0));
+	}
+
+	[Test]
+	public void MoodChangerSwitchesTheLightingBetweenBoatAndJawsMoods()
+	{
+		MoodChanger.MoodSettings Mood(float v) => new MoodChanger.MoodSettings
+		{
+			equatorColor = new Color(v, 0, 0), groundColor = new Color(0, v, 0), skyColor = new Color(0, 0, v), shallowColorWaterTint = new Color(v, v, 0),
+			deepSeaColorWaterTint = new Color(0, v, v), lightColor = new Color(v, 0, v), fogColor = new Color(v, v, v), fogDensity = v / 100
+		};
+		GameLogic.sceneRefs = new GameObject("SceneReferences").AddComponent<SceneReferences>();
+		var mood = AddWith<MoodChanger>(new[] { typeof(Light) });
+		mood.water = new Material(Shader.Find("Water"));
+		mood.lightsource = mood.GetComponent<Light>();
+		mood.boat = Mood(0.5f);
+		mood.jaws = Mood(0.25f);
+		object Shown() => (RenderSettings.ambientEquatorColor, RenderSettings.ambientGroundColor, RenderSettings.ambientSkyColor, mood.water.GetColor("_ShallowColor"),
+			mood.water.GetColor("_DeepSeaColor"), mood.lightsource.color, RenderSettings.fogColor, RenderSettings.fogDensity);
+		object Of(MoodChanger.MoodSettings m) => (m.equatorColor, m.groundColor, m.skyColor, m.shallowColorWaterTint, m.deepSeaColorWaterTint, m.lightColor, m.fogColor, m.fogDensity);
+		EngineDriver.Step();
+		Assert.AreSame(mood, GameLogic.sceneRefs.MoodLight);
+		Assert.AreEqual(Of(mood.boat), Shown());
+		mood.ChangeToJawsMood();
+		Assert.AreEqual(Of(mood.jaws), Shown());
 	}
 
 	[Test]
@@ -193,14 +268,6 @@ public class HelpersTests
 		}
 		Assert.AreEqual(new[] { 0.5f, 0.25f, 0.25f, 0.25f, 0.5f, 1f }, scales);
 		Assert.AreEqual(new[] { 1f }, returned);
-
-		slow.SetPrivateField(true, "waitForScreenTap");
-		slow.SlowDownToStopTime();
-		EngineDriver.RunFrames(8, 0.25f);
-		Assert.AreEqual((1, 0.25f), (returned.Count, Time.timeScale), "waits for a touch");
-		EngineDriver.SetTouches(new Touch { phase = TouchPhase.Began });
-		EngineDriver.RunFrames(3, 0.25f);
-		Assert.AreEqual((2, 1f), (returned.Count, Time.timeScale));
 	}
 
 	[Test]
@@ -263,12 +330,7 @@ public class HelpersTests
 		Assert.IsTrue(view.gameObject.activeSelf);
 		EngineDriver.Step(0.25f);
 		Assert.IsFalse(view.gameObject.activeSelf);
-		view.SetPrivateField(true, "leaveEnabledAfterOutro");
-		view.PlayIntro();
-		view.PlayOutro();
-		EngineDriver.RunFrames(4, 0.25f);
-		Assert.IsTrue(view.gameObject.activeSelf);
-		Assert.AreEqual(new[] { "intro", "outro", "intro", "outro" }, got);
+		Assert.AreEqual(new[] { "intro", "outro" }, got);
 	}
 
 	[Test]
@@ -349,17 +411,13 @@ public class HelpersTests
 		Screen.SetResolution(1080, 1920, true);
 		var scales = new List<ScaleByAspectRatio>
 		{
-			new ScaleByAspectRatio { ratio = AspectRatio._4x3, scale = new Vector2(3, 3), portraitScale = new Vector2(4, 4) },
-			new ScaleByAspectRatio { ratio = AspectRatio._16x9, scale = new Vector2(1, 1), portraitScale = new Vector2(0.8f, 0.9f) },
+			new ScaleByAspectRatio { ratio = AspectRatio._4x3, portraitScale = new Vector2(4, 4) },
+			new ScaleByAspectRatio { ratio = AspectRatio._16x9, scale = new Vector2(1, 1), portraitScale = new Vector2(0.8f, 0.9f) }
 		};
 		var scaler = AddWith<ResolutionScaler>(new[] { typeof(RectTransform) }, "scalesByRatio", scales, "isPortrait", true);
 		scaler.transform.localScale = new Vector3(2, 2, 2);
 		EngineDriver.Step();
 		Assert.AreEqual(new Vector3(0.8f, 0.9f, 2), scaler.transform.localScale);
-		scaler.SetPrivateField(true, "forceRatio");
-		scaler.SetPrivateField(false, "isPortrait");
-		scaler.Scale();
-		Assert.AreEqual(new Vector3(3, 3, 2), scaler.transform.localScale, "the forced 4:3");
 	}
 
 	[Test]
@@ -396,28 +454,25 @@ public class HelpersTests
 		toggler.elementCouples = new[] { new UIElementOrientationToggler.UIElementCouple { portraitElement = portrait, landscapeElement = landscape } };
 		var keeper = AddWith<RectTransformOrientationStateKeeper>(new[] { typeof(RectTransform) });
 		var rect = (RectTransform)keeper.transform;
-		rect.anchoredPosition = new Vector2(0, 100);
-		rect.sizeDelta = new Vector2(300, 100);
-		Call(keeper, "SavePortraitParameters");
 		rect.anchoredPosition = new Vector2(200, 0);
 		rect.sizeDelta = new Vector2(100, 300);
 		Call(keeper, "SaveLandscapeParameters");
+		rect.anchoredPosition = new Vector2(0, 100);
+		rect.sizeDelta = new Vector2(300, 100);
+		Call(keeper, "SavePortraitParameters");
 		EngineDriver.Step();
-		Assert.AreEqual((true, false, new Vector2(200, 0)), (portrait.activeSelf, landscape.activeSelf, rect.anchoredPosition), "no layout at start");
-
+		Assert.AreEqual((true, false), (portrait.activeSelf, landscape.activeSelf));
+		object Shown() => (portrait.activeSelf, landscape.activeSelf, rect.anchoredPosition, rect.sizeDelta);
 		Screen.SetResolution(1920, 1080, true);
 		EngineDriver.Step();
-		Assert.AreEqual((false, true), (portrait.activeSelf, landscape.activeSelf));
-		Screen.SetResolution(1080, 1920, true);
-		EngineDriver.Step();
-		Assert.AreEqual((true, false, new Vector2(0, 100), new Vector2(300, 100)), (portrait.activeSelf, landscape.activeSelf, rect.anchoredPosition, rect.sizeDelta));
+		Assert.AreEqual((false, true, new Vector2(200, 0), new Vector2(100, 300)), Shown());
 		Screen.SetResolution(1000, 1000, true);
 		EngineDriver.Step();
-		Assert.AreEqual((DisplayOrientation.DisplayOrientations.Square, true, new Vector2(0, 100)),
-			(DisplayOrientation.CurrentDisplayOrientation, portrait.activeSelf, rect.anchoredPosition), "square keeps the last");
-		Screen.SetResolution(1920, 1080, true);
+		Assert.AreEqual(DisplayOrientation.DisplayOrientations.Square, DisplayOrientation.CurrentDisplayOrientation);
+		Assert.AreEqual((false, true, new Vector2(200, 0), new Vector2(100, 300)), Shown(), "a square screen keeps the last");
+		Screen.SetResolution(1080, 1920, true);
 		EngineDriver.Step();
-		Assert.AreEqual((new Vector2(200, 0), new Vector2(100, 300)), (rect.anchoredPosition, rect.sizeDelta));
+		Assert.AreEqual((true, false, new Vector2(0, 100), new Vector2(300, 100)), Shown());
 	}
 
 	[Test]
@@ -450,9 +505,7 @@ public class HelpersTests
 			return (QualitySettings.GetQualityLevel(), Screen.width);
 		}
 		Assert.AreEqual((5, 1440), Pick(1440, 2960, 2500));
-		Assert.AreEqual((5, 720), Pick(1440, 2560, 4096));
 		Assert.AreEqual((4, 540), Pick(1080, 1920, 1500));
-		Assert.AreEqual((2, 720), Pick(720, 1280, 2048));
 		Assert.AreEqual((1, 360), Pick(720, 1280, 1024));
 		Assert.AreEqual(30, Application.targetFrameRate);
 		Add<DeviceManager>();

@@ -1,6 +1,7 @@
 // Stand-in for Firebase (app and cloud messaging): dependencies are always available; once they are checked,
-// messaging issues a registration token and hands it to the TokenReceived listeners on the first frame that has one.
+// messaging issues a registration token and hands it to each live TokenReceived listener once, on a frame.
 using System;
+using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -30,7 +31,7 @@ namespace Firebase.Messaging
         public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
         public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
         static bool started;
-        static FirebaseMessaging() => EngineDriver.OnReset += () => { started = false; TokenReceived = null; MessageReceived = null; };
+        static FirebaseMessaging() => EngineDriver.OnReset += () => { started = false; served.Clear(); TokenReceived = null; MessageReceived = null; };
 
         internal static void Start()
         {
@@ -39,12 +40,16 @@ namespace Firebase.Messaging
             Deliver(Guid.NewGuid().ToString("N"));
         }
 
-        // Listeners may subscribe from a worker thread (a task continuation), so the frame loop looks for them.
+        // Listeners may subscribe from a worker thread (a task continuation), so the frame loop looks for them, and
+        // each live listener gets the token once.
+        static readonly HashSet<Delegate> served = new HashSet<Delegate>();
         static void Deliver(string token) => EngineDriver.Later(() =>
         {
-            var listeners = Volatile.Read(ref TokenReceived);
-            if (listeners != null) listeners(null, new TokenReceivedEventArgs(token));
-            else if (started) Deliver(token);
+            if (!started) return;
+            foreach (var h in Volatile.Read(ref TokenReceived)?.GetInvocationList() ?? Array.Empty<Delegate>())
+                if (!(h.Target is UnityEngine.Object o && o == null) && served.Add(h))
+                    ((EventHandler<TokenReceivedEventArgs>)h)(null, new TokenReceivedEventArgs(token));
+            Deliver(token);
         });
     }
 }

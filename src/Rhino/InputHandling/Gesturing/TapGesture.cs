@@ -171,7 +171,7 @@ namespace Rhino.InputHandling.Gesturing
 					// distance check off.
 					bool isWithinTapDistance = maxTapDistance == 0f || deltaY < maxTapDistance && deltaX < maxTapDistance;
 
-					if (isWithinTapDistance && timeLeft <= maxTapTime)
+					if (isWithinTapDistance && (maxTapTime == 0f || timeLeft > 0f))
 					{
 						// The tap is reported at the start position, not at the release point.
 						if (minTimeBetweenTouches == 0f)
