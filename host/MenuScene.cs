@@ -58,7 +58,7 @@ public static class MenuScene
 
 		// The lobby
 		var lobby = Ui.Canvas("LobbyCanvas");
-		var lobbyUi = lobby.AddComponent<LobbyUIManager>();
+		lobby.AddComponent<LobbyUIManager>();
 		var nickname = Ui.Child(lobby.transform, "NicknameField").AddComponent<TMP_InputField>();
 		var modeText = Tmp(lobby.transform, "ModeText", "");
 		var modes = new[] { ("Jaws", "jaws", GameMode.SharkOnly), ("Hunter", "hunter", GameMode.BoatOnly), ("KingOfTheSea", "king", GameMode.Classic), ("Local", "local", GameMode.Local) }
@@ -219,7 +219,7 @@ public static class MenuScene
 		[UiEvents.FingerDrag] = "Drag to move", [UiEvents.StartToast] = "Collect swimmers!", [UiEvents.JawsToast] = "Eat the boats!",
 		[UiEvents.MinuteLeft] = "1 minute left", [UiEvents.HalfMinuteLeft] = "30 seconds left", [UiEvents.TenLeft] = "10 seconds left",
 		[UiEvents.LastSeconds] = "Last seconds!", [UiEvents.TimesUp] = "Time's up!", [UiEvents.Disabled] = "Sunk!", [UiEvents.DisabledTroll] = "Eaten!",
-		[UiEvents.WinBoat] = "You win!", [UiEvents.WinShark] = "The shark wins!", [UiEvents.MatchPlacement] = "", [UiEvents.FinishLeaderBoard] = ""
+		[UiEvents.WinBoat] = "You win!", [UiEvents.WinShark] = "You win as Jaws!"
 	};
 
 	public static TextMeshProUGUI Tmp(Transform parent, string name, string text)
@@ -245,8 +245,12 @@ public static class MenuScene
 		return slider;
 	}
 
-	static T Event<T>(UnityAction action) where T : UnityEvent, new() { var e = new T(); e.AddListener(action); return e; }
-	static UnityEvent Event(UnityAction action) => Event<UnityEvent>(action);
+	static UnityEvent Event(UnityAction action)
+	{
+		var e = new UnityEvent();
+		e.AddListener(action);
+		return e;
+	}
 
 	public static T With<T>(this T obj, Action<T> action) { action(obj); return obj; }
 }

@@ -188,7 +188,9 @@ public class LobbyTests
 		ReloadLobby();
 		Assert.AreEqual(vibrate, Vibrations.canVibrate);
 		var mixer = UnityEngine.Object.FindObjectOfType<AudioManager>().masterMixer;
-		Assert.IsTrue(mixer.GetFloat("musicVol", out var music) && mixer.GetFloat("matchMusicVol", out var matchMusic) && mixer.GetFloat("gameEffectsVol", out var effects));
+		mixer.GetFloat("musicVol", out var music);
+		mixer.GetFloat("matchMusicVol", out var matchMusic);
+		mixer.GetFloat("gameEffectsVol", out var effects);
 		Assert.AreEqual((-20f, -20f, -35f), (music, matchMusic, effects));
 		Click("SettingsButton");
 		Assert.AreEqual(-20f, Get<Slider>("MusicVolume").value);
@@ -219,7 +221,7 @@ public class LobbyTests
 	}
 
 	[Test]
-	public void EscapeOverAMessageOnASubScreenKeepsTheScreenFlagTrue()
+	public void EscapeOverAMessageOnASubScreenKeepsTheScreenFlagInStep()
 	{
 		StartLobby();
 		OpenShopAt("SharkCarousel", 1);

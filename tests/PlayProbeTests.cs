@@ -17,7 +17,8 @@ public class PlayProbeTests
 		EngineDriver.RunSeconds(0.5f);
 		if (Environment.GetEnvironmentVariable("TUNE") != null)
 		{
-			var scores = new[] { 0, 3, 6, 10, 15, 21, 28, 36, 45, 55 };
+			var scores = new[] { 0, 2, 4, 6, 8, 12, 16, 21, 27, 34 };
+			for (var i = 0; i < 6; i++) typeof(SharkGrowInfo).GetField("health", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(Assets.Growing.SharkGrowth[i], 30 + 10 * i);
 			for (var i = 0; i < 10; i++) typeof(GrowInfo).GetField("score", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(Assets.Growing.BoatGrowth[i], scores[i]);
 			foreach (var n in Enum.GetNames(typeof(SharkSkinType)).Concat(new[] { "DroidShark", "MacShark" }))
 			{

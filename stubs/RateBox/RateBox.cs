@@ -1,7 +1,6 @@
 // Stand-in for the PaperPlaneTools rate-this-app box: counts sessions and custom events in PlayerPrefs, checks the
 // conditions given to Init, and shows its dialog (counted, never answered: there is no one to tap it) when they are met.
 using System;
-using System.Net.NetworkInformation;
 using UnityEngine;
 
 namespace PaperPlaneTools
@@ -49,7 +48,7 @@ namespace PaperPlaneTools
                 && PlayerPrefs.GetInt(CustomEvents) >= c.MinCustomEventsCount
                 && (DateTime.UtcNow - installed).TotalSeconds >= c.DelayAfterInstallInSeconds
                 && Time.realtimeSinceStartup - launched >= c.DelayAfterLaunchInSeconds
-                && (!c.RequireInternetConnection || NetworkInterface.GetIsNetworkAvailable());
+                && (!c.RequireInternetConnection || Application.internetReachability != NetworkReachability.NotReachable);
             if (DebugMode) Debug.Log("RateBox: conditions " + (met ? "met" : "not met") + " for " + rateUrl);
             return met;
         }
