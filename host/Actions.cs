@@ -81,19 +81,25 @@ public static class Actions
 		EngineDriver.SetAxis("Vertical", xy[1]);
 	}
 
-	/// Prints the names and texts of the active UI objects, in hierarchy order.
+	/// Prints the names and texts of the active UI objects, in hierarchy order, under the root objects that hold them.
 	public static void Show()
 	{
 		foreach (var root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
-			Show(root.transform, 0);
+		{
+			var lines = new List<string>();
+			foreach (Transform child in root.transform) Show(child, 1, lines);
+			var line = Describe(root);
+			if (line != null && (lines.Count > 0 || !line.StartsWith($"[{root.name}]"))) Console.WriteLine(line);
+			lines.ForEach(Console.WriteLine);
+		}
 	}
 
-	static void Show(Transform t, int depth)
+	static void Show(Transform t, int depth, List<string> lines)
 	{
 		if (!t.gameObject.activeInHierarchy) return;
 		var line = Describe(t.gameObject);
-		if (line != null) Console.WriteLine(new string(' ', depth * 2) + line);
-		foreach (Transform child in t) Show(child, line != null ? depth + 1 : depth);
+		if (line != null) lines.Add(new string(' ', depth * 2) + line);
+		foreach (Transform child in t) Show(child, line != null ? depth + 1 : depth, lines);
 	}
 
 	static string Describe(GameObject go)

@@ -124,6 +124,9 @@ public static class MenuScene
 		// The end-of-match lists show by animation, not by activation.
 		holders[UiEvents.FinishLeaderBoard].SetActive(true);
 		holders[UiEvents.MatchPlacement].SetActive(true);
+		// The score and kill-shot toasts show as clones of these blank holders.
+		holders[UiEvents.scoreUp].SetActive(true);
+		holders[UiEvents.KillShot].SetActive(true);
 		var match = Obj(world, "Match").AddComponent<Match>();
 		Button(holders[UiEvents.Continue].transform, "Continue", "Continue").onClick.AddListener(match.ContinueButtonClicked);
 		var ad = holders[UiEvents.RewardedAdToast].transform;

@@ -88,8 +88,9 @@ public static class Prefabs
 		skin.SetActive(false);
 		var refs = skin.AddComponent<SharkSkinReferences>();
 		refs.animator = skin.AddComponent<Animator>();
-		refs.sharkBody = Body(skin, "Body", 6f);
-		refs.sharkMouth = Body(skin, "Mouth", 3f);
+		// Scaled by the shark's size (10 to 20) with the skin.
+		refs.sharkBody = Body(skin, "Body", 1f);
+		refs.sharkMouth = Body(skin, "Mouth", 0.6f);
 		refs.sharkArrowBase = Part(skin, "ArrowBase");
 		refs.foamTrail = Part(skin, "Trail").AddComponent<TrailRenderer>();
 		refs.sharkBiteVFX = Part(skin, "BiteVFX").AddComponent<ParticleSystem>();

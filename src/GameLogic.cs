@@ -39,7 +39,7 @@ public static class GameLogic
             return null;
         }
 
-        GameObject.Instantiate(behavior.transformvfx, mono.transform.position, mono.transform.rotation);
+        GameObject.Instantiate(behavior.transformvfx, behavior.transform.position, behavior.transform.rotation);
 
         // The local player becoming the shark gets shark music and mood; everyone else gets the
         // human soundtrack and a pointer to the new shark.
@@ -233,7 +233,7 @@ public static class GameLogic
 
         currentPlayers.TryGetValue(evnt.EntityToGrow.gameObject, out var shark);
         shark.shark.transform.localScale = new Vector3(evnt.Size, evnt.Size, evnt.Size);
-        GameObject.Instantiate(shark.transformvfx, mono.transform.position, mono.transform.rotation);
+        GameObject.Instantiate(shark.transformvfx, shark.transform.position, shark.transform.rotation);
         if (shark.entity.hasControl)
         {
             // Each growth moves the local player's follow camera 20 units further back.

@@ -214,7 +214,7 @@ public class PlayerBehavior : EntityEventListener<IPlayerState>
             return;
         }
 
-        var bonus = other.GetComponentInParent<BonusBoatBehavior>();
+        var bonus = other.GetComponent<BonusBoatBehavior>();
         if (bonus != null)
         {
             other.enabled = false;
@@ -404,9 +404,20 @@ public class PlayerBehavior : EntityEventListener<IPlayerState>
             movControls.currSpeed = movControls.baseSpeed = Config.boat.baseSpeed + Config.boat.speedIncreasePerLevel * level;
     }
 
+    /// <summary>
+    /// When the match starts: the shark-only player becomes the shark, and with player skills the
+    /// local player's charge bar comes up under it.
+    /// </summary>
     private void CanMoveChanged()
     {
         if (state.CanMove && sharkOnly && !state.PlayerInfo.IsShark)
             SetFirstShark();
+
+        if (state.CanMove && entity.hasControl && Match.usePlayerSkills && !actionSlider.gameObject.activeSelf)
+        {
+            actionSlider.gameObject.SetActive(true);
+            actionSlider.SetTarget(transform);
+            actionSlider.ResetFill(state.PlayerInfo.IsShark, 0);
+        }
     }
 }

@@ -211,7 +211,8 @@ public class ServerCallbacks : GlobalEventListener
             token = new SkinToken()
             {
                 sharkSkin = match.SharkSkin,
-                boatSkin = match.BoatSkin
+                boatSkin = match.BoatSkin,
+                pName = Match.nickname
             };
         }
         else if(isBot)
@@ -267,6 +268,7 @@ public class ServerCallbacks : GlobalEventListener
         // a bot.
         playerBehavior.isBot = false;
         playerBehavior.state.PlayerInfo.PlayerNickname = token.pName;
+        GameLogic.gameData.state.PlayerScores[playerCount].PlayerNickname = token.pName;
 
         //If isBot set them to that
         if(isBot)
@@ -444,8 +446,8 @@ public class ServerCallbacks : GlobalEventListener
             waypoints.Add(wayGo.GetChild(i).gameObject);
         }
         
-        bonus.GetComponent<BonusBoatBehavior>().GetClosestWaypoint(waypoints);
         bonus.transform.position = new Vector3(UnityEngine.Random.Range(-500, 500), 0, UnityEngine.Random.Range(-500, 500));
+        bonus.GetComponent<BonusBoatBehavior>().GetClosestWaypoint(waypoints);
     }
 
     public override void OnEvent(ServerGrowSharkEvent evnt)

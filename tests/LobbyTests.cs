@@ -284,7 +284,7 @@ public class LobbyTests
 		Click("FreeXPButton");
 		Assert.IsTrue(Visible("RewardedAdWindow"));
 		Click("WatchVideoButton", 0.2f);
-		Assert.AreEqual(80, Service.Progress.Experience.Value, "the ad adds twice the last gain, tripling it");
+		Assert.AreEqual(40, Service.Progress.Experience.Value, "the ad adds the last gain once more, doubling it");
 		EngineDriver.RunSeconds(0.6f);
 		Assert.IsFalse(Visible("RewardedAdWindow"), "the outro hides the window");
 		Click("FreeXPButton");
