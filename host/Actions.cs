@@ -84,6 +84,7 @@ public static class Actions
 	/// Prints the names and texts of the active UI objects, in hierarchy order, under the root objects that hold them.
 	public static void Show()
 	{
+		if (Camera.main != null) Console.WriteLine($"[Camera] {Camera.main.name} at {Camera.main.transform.position}");
 		foreach (var root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
 		{
 			var lines = new List<string>();

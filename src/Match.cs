@@ -110,6 +110,7 @@ public class Match : SerializedMonoBehaviour
         if (Prefs.HasKey("Nickname"))
         {
             nickname = Prefs.GetString("Nickname");
+            inputField.text = nickname;
         }
 
         if (Prefs.HasKey("First5")){

@@ -64,6 +64,7 @@ public class GameTests
 		Assert.IsTrue(Prefs.GetBool("HasFirstPlayFabLogin"), "the first login merges the saved progress");
 		Assert.AreEqual(99f, match.gameConfig.gameData.Match.matchTime, "the title data's GameData replaces the config's");
 		Assert.AreEqual("Captain", Match.nickname);
+		Assert.AreEqual("Captain", Get<TMPro.TMP_InputField>("NicknameField").text, "the saved nickname shows in its field");
 		Assert.AreEqual(GameMode.BoatOnly, match.mode);
 		Assert.AreEqual("Hunter", Text("ModeText"));
 		Assert.IsFalse(Get<Button>("HunterButton").interactable, "the selected mode can't be clicked again");
