@@ -3,7 +3,6 @@ using Bolt;
 using Bolt.Matchmaking;
 using UdpKit;
 using CALDEZO;
-using CALDEZO.Extensions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;

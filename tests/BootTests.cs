@@ -5,6 +5,9 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
+// The host runs the game in the invariant culture (Program.Main), and so do the tests, whatever the machine's culture.
+[assembly: SetCulture("")]
+
 public class BootTests
 {
 	string prefsFile;

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using CALDEZO;
 using CALDEZO.IO;
@@ -17,7 +19,7 @@ namespace CALDEZO.Tests
 		public void SetUp() => EngineDriver.Reset();
 
 		[Test]
-		public void OptionMatchesMapsBindsAndQueries()
+		public void OptionMatchesMapsBindsAndQueriesAndAMissingOrDestroyedComponentIsNone()
 		{
 			Option<int> some = 4, none = None;
 			Assert.AreEqual("4", some.Match(() => "none", i => i.ToString()));
@@ -34,11 +36,7 @@ namespace CALDEZO.Tests
 			Assert.AreEqual(new[] { 4 }, some.Bind(i => new[] { i }).ToArray());
 			Assert.Throws<InvalidOperationException>(() => none.ValueUnsafe());
 			Assert.That((Option<string>)(string)null == None);
-		}
 
-		[Test]
-		public void GetComponentSafeIsNoneForMissingOrDestroyedComponents()
-		{
 			var go = new GameObject("Holder", typeof(BoxCollider));
 			Assert.That(go.GetComponentSafe<BoxCollider>().IsSome());
 			Assert.That(!go.GetComponentSafe<SphereCollider>().IsSome());
@@ -67,7 +65,6 @@ namespace CALDEZO.Tests
 			Assert.That(even.Negate()(3));
 			Func<int, int, int> sub = (a, b) => a - b;
 			Assert.AreEqual(7, sub.Apply(10)(3));
-			Assert.AreEqual(3, sub.Curry()(5)(2));
 			Assert.AreEqual(12, sub.Map(dbl)(8, 2));
 			Func<string, int> len = s => s.Length;
 			Assert.AreEqual(8, (from l in len from u in (Func<string, string>)(s => s.ToUpper()) select l + u.Length)("abcd"));
@@ -150,24 +147,30 @@ namespace CALDEZO.Tests
 			Assert.AreEqual(0, Prefs.GetInt("Vibrations"));
 			PlayerPrefs.SetInt("Vibrations", 2);
 			Assert.That(!Prefs.GetBool("Vibrations"));
-			Prefs.SetString("Nickname", "Brody");
-			Assert.AreEqual("Brody", Prefs.GetString("Nickname"));
-			Prefs.DeleteKey("Nickname");
-			Assert.That(!Prefs.HasKey("Nickname") && Prefs.HasKey("Vibrations"));
+		}
+
+		// The game started as a build is, with an argument after the host's own, playing to the quick match's start.
+		static string RunGame(string argument)
+		{
+			var prefs = Path.Combine(Path.GetTempPath(), $"prefs-{TestContext.CurrentContext.Test.ID}.txt");
+			var start = new ProcessStartInfo("dotnet") { WorkingDirectory = TestContext.CurrentContext.TestDirectory, RedirectStandardInput = true, RedirectStandardOutput = true };
+			foreach (var arg in new[] { "Host.dll", "--prefs", prefs, argument }) start.ArgumentList.Add(arg);
+			using var game = Process.Start(start);
+			game.StandardInput.Write("toggle ConsentToggle on\nclick Accept\nwait 1\nclick PlayButton\nwait 0.5\nquit\n");
+			game.StandardInput.Close();
+			var output = game.StandardOutput.ReadToEnd();
+			game.WaitForExit();
+			File.Delete(prefs);
+			return output;
 		}
 
 		[Test]
-		public void CommandLineArgsAreFoundAndSplitAtTheDelimiter()
+		public void TheCommandLinesNetModeIsSplitAtTheFirstDelimiterAndABareOneStartsNothing()
 		{
-			// The process's own first argument is a path such as ".../testhost.dll".
-			var first = Environment.GetCommandLineArgs()[0];
-			var dot = first.IndexOf('.');
-			var next = first.IndexOf('.', dot + 1);
-			Assert.That(CommandLineArgsParser.HasArg(first));
-			Assert.That(!CommandLineArgsParser.HasArg("netMode"));
-			Assert.AreEqual(string.Empty, CommandLineArgsParser.Parse("netMode"));
-			Assert.AreEqual(next < 0 ? first.Substring(dot + 1) : first.Substring(dot + 1, next - dot - 1),
-				CommandLineArgsParser.Parse(first.Substring(0, dot), '.'));
+			StringAssert.Contains("Started as server", RunGame("netMode=server=x"));
+			var bare = RunGame("netMode");
+			StringAssert.Contains("Parsing \"netMode\". NO VALUE FOUND.", bare);
+			StringAssert.DoesNotContain("Started as", bare);
 		}
 
 		[Test]

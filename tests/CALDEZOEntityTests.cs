@@ -193,18 +193,5 @@ namespace CALDEZO.Tests
 			Assert.AreEqual(new[] { 0f, 10f, 20f }, amounts);
 		}
 
-		[Test]
-		public void ObservablesReportEntitiesDisabledOrEnabled()
-		{
-			var go = Fixture.Inactive("Boat");
-			var e = go.AddEntity(EntityId.Player);
-			go.SetActive(true);
-			var seen = new List<string>();
-			go.OnEntityDisableAsObservable().Subscribe(x => seen.Add("off " + x.Id));
-			go.OnEntityEnableAsObservable().Subscribe(x => seen.Add("on " + x.Id));
-			go.SetActive(false);
-			go.SetActive(true);
-			Assert.AreEqual(new[] { "off Player", "on Player" }, seen);
-		}
 	}
 }

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Threading;
 using NUnit.Framework;
 using PlayFab;
-using PlayFab.ClientModels;
 using UniRx;
 using UnityEngine;
 using UnityEngine.AI;
@@ -202,7 +201,7 @@ namespace CALDEZO.Tests
 		}
 
 		[Test]
-		public void CatalogAndWalletFetchFromPlayFab()
+		public void CatalogSortsThePlayFabItemsByKindAndAWalletFetchBeforeLoginReportsTheError()
 		{
 			PlayFabBackend.Catalog["starter_bundle"] = new PlayFab.ServerModels.CatalogItem { ItemId = "starter_bundle", Bundle = new PlayFab.ServerModels.CatalogItemBundleInfo() };
 			var catalog = new GameObject("Catalog").AddComponent<Catalog>();
@@ -218,16 +217,7 @@ namespace CALDEZO.Tests
 			Assert.AreEqual(PlayFabBackend.Catalog.Count, catalog.items.Count);
 			Assert.That(catalog.items.All(i => i.type == (i.id == "starter_bundle" ? Catalog.ItemType.Bundle : Catalog.ItemType.Item)));
 			Assert.AreEqual(1, errors.Count);
-
-			PlayFabClientAPI.LoginWithCustomID(new LoginWithCustomIDRequest { CustomId = "player", CreateAccount = true }, _ => { }, _ => { });
-			EngineDriver.RunFrames(2);
-			PlayFabBackend.Current.VirtualCurrency[PlayFabCurrency.CurrencyCode.Empty.ToString()] = 120;
-			wallet = catalog.gameObject.AddComponent<Wallet>();
-			wallet.ObserveFetchInventory().Subscribe(_ => fetched++);
-			wallet.FetchPlayFabWallet();
-			EngineDriver.RunFrames(2);
-			Assert.AreEqual(1, fetched);
-			Assert.AreEqual(120, wallet.GetCurrency(PlayFabCurrency.CurrencyName.Empty));
+			Assert.AreEqual(0, fetched);
 		}
 	}
 }

@@ -154,8 +154,19 @@ public class GestureTests
 	}
 
 	[Test]
-	public void TouchSwipeIsMeasuredFromItsOwnStartToItsEnd()
+	public void SwipeNeedsMoreThanTheMinimumOnAnAxisAndATouchSwipeIsMeasuredFromItsOwnStartToItsEnd()
 	{
+		var mouseSwipe = Add<SwipeGesture>();
+		var ends = new List<Vector2>();
+		mouseSwipe.SwipeReceived += (s, e) => ends.Add(e.endPos);
+		Mouse(0, 0, true);
+		Mouse(10, 10);
+		Mouse(10, 10, false);
+		Mouse(0, 0, true);
+		Mouse(0, 11);
+		Mouse(0, 11, false);
+		Assert.AreEqual(new[] { new Vector2(0, 11) }, ends);
+
 		Handheld();
 		var swipe = Add<SwipeGesture>();
 		var got = new List<SwipeGestureArgs>();
@@ -167,21 +178,6 @@ public class GestureTests
 		Assert.AreEqual((new Vector2(0, 0), new Vector2(50, 0), 50f, new Vector2(-1, 0)), (got[0].startPos, got[0].endPos, got[0].distance, got[0].direction));
 		Tap(200, 200);
 		Assert.AreEqual(1, got.Count, "a touch that did not move");
-	}
-
-	[Test]
-	public void MouseSwipeNeedsMoreThanTheMinimumOnAnAxis()
-	{
-		var swipe = Add<SwipeGesture>();
-		var got = new List<Vector2>();
-		swipe.SwipeReceived += (s, e) => got.Add(e.endPos);
-		Mouse(0, 0, true);
-		Mouse(10, 10);
-		Mouse(10, 10, false);
-		Mouse(0, 0, true);
-		Mouse(0, 11);
-		Mouse(0, 11, false);
-		Assert.AreEqual(new[] { new Vector2(0, 11) }, got);
 	}
 
 	[Test]

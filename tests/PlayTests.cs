@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using CALDEZO.IO;
+using MoreMountains.NiceVibrations;
 using NUnit.Framework;
 using TMPro;
 using UnityEngine;
@@ -148,7 +149,7 @@ public class PlayTests
 	[Test]
 	public void TheSharkEatsABoatWhichDropsThreeSwimmersTheSharkGrowsAndTheBoatRespawns()
 	{
-		var me = StartMatch("HunterButton", lobby: () => Match.usePlayerSkills = true);
+		var me = StartMatch("HunterButton", lobby: () => Match.usePlayerSkills = Vibrations.canVibrate = true);
 		RunUntil(() => Shark != null, 1f, "a bot starts as the shark");
 		var shark = Shark;
 		Run(0.1f);
@@ -162,6 +163,7 @@ public class PlayTests
 		Run(0.1f);
 		var eatenAt = Time.time;
 		Assert.IsTrue(me.state.PlayerInfo.IsDisabled, "eaten");
+		CollectionAssert.Contains(MMVibrationManager.Played, HapticTypes.Failure, "the phone of the eaten player buzzes");
 		Assert.IsFalse(me.ships.activeSelf);
 		Assert.IsTrue(Active(UiEvents.DisabledTroll.ToString()) && Active(UiEvents.RespawnIn.ToString()));
 		Assert.AreEqual(Config.Match.respawnTimer.ToString(), Hud.RespawnTimer.text);

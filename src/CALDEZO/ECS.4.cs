@@ -17,9 +17,7 @@ namespace CALDEZO {
     public enum Tag {
       None = 0,
       Player = 1,
-      Enemy = 1 << 1,
-      Projectile = 1 << 2,
-      Pickup = 1 << 3
+      Pickup = 1 << 1
     }
 
     /// <summary>
@@ -31,13 +29,7 @@ namespace CALDEZO {
       Health = 1,
       HealthDecay = 1 << 1,
       HealthEvents = 1 << 2,
-      HealthModifier = 1 << 3,
-      StatCollection = 1 << 4,
-      Melee = 1 << 5,
-      Shooter = 1 << 6,
-      Projectile = 1 << 7,
-      ProximityCollector = 1 << 8,
-      ItemDrops = 1 << 9
+      Melee = 1 << 3
     }
   }
 }

@@ -6,6 +6,10 @@ namespace CALDEZO
     /// </summary>
     public class PlayFabCurrency
     {
+        /// <summary>
+        /// Enum names here must match the currency code keys returned by PlayFab, since the wallet
+        /// parses them by name.
+        /// </summary>
         public enum CurrencyCode
         {
             Empty,

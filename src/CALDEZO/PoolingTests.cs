@@ -149,8 +149,8 @@ namespace CALDEZO
                     go.gameObject.WithActiveFlag(false);
                     list.Add(go.gameObject);
                 }
-                // The inactive result is not asserted.
                 var inactives = Pooling.FromInactive(pool);
+                Assert.That(list.SequenceEqual(inactives.Select(e => e.gameObject)));
             }
 
             [Test]
@@ -165,9 +165,10 @@ namespace CALDEZO
                 {
                     var go = pool.Entities[i * 2];
                     go.gameObject.WithActiveFlag(false);
-                    // Leaves the 5 active instances in the list, but nothing is asserted.
+                    // Leaves the 5 active instances in the list.
                     list.Remove(go);
                 }
+                Assert.That(list.SequenceEqual(Pooling.FromActive(pool)));
             }
 
             [Test]

@@ -1,6 +1,6 @@
 // Stand-in for the Adjust SDK and its purchase verification add-on (com.adjust.sdk, com.adjust.sdk.purchase): once
 // started, tracked events are recorded and confirmed to the config's success delegate on a later frame; events tracked
-// before start are dropped; there is no verification server, so purchases come back not verified.
+// before start are dropped; there is no verification server, so a purchase verification answers with no details.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -20,18 +20,18 @@ namespace com.adjust.sdk
 
     public class AdjustEvent
     {
-        public readonly string eventToken;
-        public string callbackId, currency, transactionId;
-        public double? revenue;
+        internal readonly string eventToken;
+        internal string callbackId;
         public readonly List<string> partnerList = new();
         public AdjustEvent(string eventToken) => this.eventToken = eventToken;
         public void setCallbackId(string callbackId) => this.callbackId = callbackId;
         public void addPartnerParameter(string key, string value) { partnerList.Add(key); partnerList.Add(value); }
-        public void setRevenue(double amount, string currency) { revenue = amount; this.currency = currency; }
-        public void setTransactionId(string transactionId) => this.transactionId = transactionId;
+        // Revenue and transaction go to Adjust's servers only; nothing here reads them back.
+        public void setRevenue(double amount, string currency) { }
+        public void setTransactionId(string transactionId) { }
     }
 
-    public class AdjustEventSuccess { public string EventToken, CallbackId; }
+    public class AdjustEventSuccess { public string CallbackId; }
 
     public class Adjust : MonoBehaviour
     {
@@ -46,24 +46,21 @@ namespace com.adjust.sdk
             if (config == null) { Debug.Log("Adjust: not started, event " + adjustEvent.eventToken + " dropped"); return; }
             Tracked.Add(adjustEvent);
             var c = config;
-            EngineDriver.Later(() => c.eventSuccess?.Invoke(new AdjustEventSuccess { EventToken = adjustEvent.eventToken, CallbackId = adjustEvent.callbackId }));
+            EngineDriver.Later(() => c.eventSuccess?.Invoke(new AdjustEventSuccess { CallbackId = adjustEvent.callbackId }));
         }
     }
 }
 
 namespace com.adjust.sdk.purchase
 {
-    public enum ADJPVerificationState { ADJPVerificationStateNotVerified }
-    public class ADJPVerificationInfo { public ADJPVerificationState? VerificationState; public string Message; }
+    // The code's delegate reads nothing from it.
+    public class ADJPVerificationInfo { }
 
     public class AdjustPurchase : MonoBehaviour
     {
         public static void VerifyPurchaseAndroid(string itemSku, string itemToken, string developerPayload, Action<ADJPVerificationInfo> callback, string sceneName = "AdjustPurchase") => NotVerified(callback);
         public static void VerifyPurchaseiOS(string receipt, string transactionId, string productId, Action<ADJPVerificationInfo> callback, string sceneName = "AdjustPurchase") => NotVerified(callback);
 
-        static void NotVerified(Action<ADJPVerificationInfo> callback) => EngineDriver.Later(() => callback?.Invoke(new ADJPVerificationInfo
-        {
-            VerificationState = ADJPVerificationState.ADJPVerificationStateNotVerified, Message = "No verification server"
-        }));
+        static void NotVerified(Action<ADJPVerificationInfo> callback) => EngineDriver.Later(() => callback?.Invoke(new ADJPVerificationInfo()));
     }
 }

@@ -148,11 +148,8 @@ namespace Bolt
 	public delegate void PropertyCallback(IState state, string propertyPath, ArrayIndices arrayIndices);
 	public delegate void PropertyCallbackSimple();
 
-	public struct ArrayIndices
-	{
-		readonly int[] indices;
-		internal ArrayIndices(int index) { indices = index < 0 ? new int[0] : new[] { index }; }
-	}
+	// The code's callbacks take the indices but read none.
+	public struct ArrayIndices { }
 
 	public interface IState
 	{
@@ -216,7 +213,7 @@ namespace Bolt
 				foreach (var (on, callback) in callbacks.ToList().Where(c => path == c.path || path.StartsWith(c.path + ".")))
 					BoltCore.Guard(() =>
 					{
-						if (callback is PropertyCallback full) full(this, path, new ArrayIndices(index));
+						if (callback is PropertyCallback full) full(this, path, new ArrayIndices());
 						else ((PropertyCallbackSimple)callback)();
 					});
 		}

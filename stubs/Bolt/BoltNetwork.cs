@@ -50,16 +50,12 @@ public static class BoltLog
 	public interface IWriter : IDisposable
 	{
 		void Info(string message);
-		void Debug(string message);
-		void Warn(string message);
 		void Error(string message);
 	}
 
 	internal class ConsoleWriter : IWriter
 	{
 		public void Info(string message) => UnityEngine.Debug.Log(message);
-		public void Debug(string message) => UnityEngine.Debug.Log(message);
-		public void Warn(string message) => UnityEngine.Debug.LogWarning(message);
 		public void Error(string message) => UnityEngine.Debug.LogError(message);
 		public void Dispose() { }
 	}
@@ -166,7 +162,7 @@ namespace Bolt
 {
 	public delegate void AddCallback(Action callback);
 
-	public enum ReliabilityModes { Unreliable, ReliableOrdered }
+	public enum ReliabilityModes { ReliableOrdered = 1 }
 
 	public interface IProtocolToken
 	{
@@ -182,7 +178,6 @@ namespace Bolt
 
 	public interface IPrefabPool
 	{
-		GameObject LoadPrefab(PrefabId prefabId);
 		GameObject Instantiate(PrefabId prefabId, Vector3 position, Quaternion rotation);
 		void Destroy(GameObject gameObject);
 	}
@@ -199,8 +194,7 @@ namespace Bolt
 
 	class DefaultPrefabPool : IPrefabPool
 	{
-		public GameObject LoadPrefab(PrefabId prefabId) => PrefabDatabase.Find(prefabId);
-		public GameObject Instantiate(PrefabId prefabId, Vector3 position, Quaternion rotation) => UnityEngine.Object.Instantiate(LoadPrefab(prefabId), position, rotation);
+		public GameObject Instantiate(PrefabId prefabId, Vector3 position, Quaternion rotation) => UnityEngine.Object.Instantiate(PrefabDatabase.Find(prefabId), position, rotation);
 		public void Destroy(GameObject gameObject) => UnityEngine.Object.Destroy(gameObject);
 	}
 

@@ -9,21 +9,12 @@ using Bolt;
 
 namespace UdpKit
 {
-	public struct UdpIPv4Address
-	{
-		public readonly uint Packed;
-		public UdpIPv4Address(uint packed) { Packed = packed; }
-		public static readonly UdpIPv4Address Localhost = new UdpIPv4Address(0x7F000001);
-	}
+	// Nothing is reached and the code reads no address back, so an end point holds none.
+	public struct UdpIPv4Address { public static readonly UdpIPv4Address Localhost; }
 
-	public struct UdpEndPoint
-	{
-		public readonly UdpIPv4Address Address;
-		public readonly ushort Port;
-		public UdpEndPoint(UdpIPv4Address address, ushort port) { Address = address; Port = port; }
-	}
+	public struct UdpEndPoint { public UdpEndPoint(UdpIPv4Address address, ushort port) { } }
 
-	public enum UdpSessionSource { Lan, Photon }
+	public enum UdpSessionSource { Photon }
 
 	public abstract class UdpSession
 	{

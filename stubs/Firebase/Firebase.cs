@@ -23,8 +23,9 @@ namespace Firebase
 namespace Firebase.Messaging
 {
     public class TokenReceivedEventArgs : EventArgs { public string Token { get; } public TokenReceivedEventArgs(string token) => Token = token; }
-    public class FirebaseMessage { public string From { get; set; } }
-    public class MessageReceivedEventArgs : EventArgs { public FirebaseMessage Message { get; } public MessageReceivedEventArgs(FirebaseMessage message) => Message = message; }
+    // No message is ever received here.
+    public class FirebaseMessage { public string From { get; } }
+    public class MessageReceivedEventArgs : EventArgs { public FirebaseMessage Message { get; } }
 
     public static class FirebaseMessaging
     {

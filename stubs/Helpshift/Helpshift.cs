@@ -1,19 +1,16 @@
-// Stand-in for the Helpshift support SDK: records the install, the logged-in user and FAQ views; calls made
-// before install are ignored.
+// Stand-in for the Helpshift support SDK: records the install and the logged-in user; the FAQs show nothing here;
+// calls made before install are ignored.
 using UnityEngine;
 
 namespace Helpshift
 {
+    // The code reads nothing back from a user.
     public class HelpshiftUser
     {
-        public readonly string identifier, email;
-        HelpshiftUser(string identifier, string email) { this.identifier = identifier; this.email = email; }
-
         public class Builder
         {
-            readonly string identifier, email;
-            public Builder(string identifier, string email) { this.identifier = identifier; this.email = email; }
-            public HelpshiftUser build() => new HelpshiftUser(identifier, email);
+            public Builder(string identifier, string email) { }
+            public HelpshiftUser build() => new HelpshiftUser();
         }
     }
 
@@ -25,12 +22,11 @@ namespace Helpshift
 
         public bool Installed { get; private set; }
         public HelpshiftUser User { get; private set; }
-        public int FaqsShown { get; private set; }
 
         public void install() => Installed = true;
         public void login(HelpshiftUser user) { if (Ready()) User = user; }
         public void logout() { if (Ready()) User = null; }
-        public void showFAQs() { if (Ready()) FaqsShown++; }
+        public void showFAQs() => Ready();
 
         bool Ready()
         {

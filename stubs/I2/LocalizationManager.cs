@@ -41,14 +41,13 @@ namespace I2.Loc
 
 		public TermData AddTerm(string term)
 		{
-			if (!terms.TryGetValue(term, out var data)) terms[term] = data = new TermData { Term = term, Languages = new string[1] };
+			if (!terms.TryGetValue(term, out var data)) terms[term] = data = new TermData { Languages = new string[1] };
 			return data;
 		}
 	}
 
 	public class TermData
 	{
-		public string Term;
 		public string[] Languages;
 	}
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace MoreMountains.NiceVibrations
 {
-    public enum HapticTypes { Selection, Success, Warning, Failure, LightImpact, MediumImpact, HeavyImpact }
+    public enum HapticTypes { Failure = 3, LightImpact = 4 }
 
     public static class MMVibrationManager
     {

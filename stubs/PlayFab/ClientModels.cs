@@ -32,8 +32,8 @@ namespace PlayFab.ClientModels
         public CloudScriptRevisionOption? RevisionSelection;
         public int? SpecificRevision;
     }
-    public class ExecuteCloudScriptResult { public string FunctionName; public object FunctionResult; public ScriptExecutionError Error; }
-    public class ScriptExecutionError { public string Error, Message; }
+    public class ExecuteCloudScriptResult { public object FunctionResult; public ScriptExecutionError Error; }
+    public class ScriptExecutionError { public string Message; }
 
     public class WriteClientPlayerEventRequest { public string EventName; public Dictionary<string, object> Body; }
     public class WriteEventResponse { public string EventId; }
@@ -52,7 +52,7 @@ namespace PlayFab.ClientModels
     public class StatisticUpdate { public string StatisticName; public int Value; }
     public class GetLeaderboardRequest { public string StatisticName; public int StartPosition; public int? MaxResultsCount; }
     public class GetLeaderboardResult { public List<PlayerLeaderboardEntry> Leaderboard; }
-    public class PlayerLeaderboardEntry { public string PlayFabId, DisplayName; public int Position, StatValue; }
+    public class PlayerLeaderboardEntry { public string DisplayName; public int Position, StatValue; }
 
     public class AndroidDevicePushNotificationRegistrationRequest { public string DeviceToken, ConfirmationMessage; public bool? SendPushNotificationConfirmation; }
     public class AndroidDevicePushNotificationRegistrationResult { }

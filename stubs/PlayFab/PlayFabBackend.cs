@@ -1,5 +1,5 @@
 // Stand-in for the PlayFab title's servers: one in-memory backend, shared by PlayFabClientAPI and PlayFabServerAPI,
-// holding accounts, user data, inventories, wallets, statistics, title data, the catalog and currencies, player events and cloud script.
+// holding accounts, user data, inventories, wallets, statistics, title data, the catalog, player events and cloud script.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,7 +7,6 @@ using System.Text.Json;
 using PlayFab.ClientModels;
 using UnityEngine;
 using Server = PlayFab.ServerModels;
-using Admin = PlayFab.AdminModels;
 
 namespace PlayFab
 {
@@ -28,14 +27,13 @@ namespace PlayFab
         public static Player Current;
         public static Dictionary<string, string> TitleData;
         public static Dictionary<string, Server.CatalogItem> Catalog;
-        public static Dictionary<string, Admin.VirtualCurrencyData> Currencies;
         public static List<PlayerEvent> Events;
         static Dictionary<string, string> logins;
         static HashSet<string> usedReceipts;
 
         static PlayFabBackend() { Reset(); EngineDriver.OnReset += Reset; }
 
-        public static void Reset()
+        static void Reset()
         {
             AllowReceiptValidation = false;
             Current = null;
@@ -52,8 +50,6 @@ namespace PlayFab
                 "03454_sharkskin08_whale_tier01 03454_sharkskin09_baskin_tier01 03454_sharkskin10_device_tier01 " +
                 "03454_sharkskin11_holo_tier01").Split(' '))
                 Catalog[id] = new Server.CatalogItem { ItemId = id, ItemClass = id.Split('_')[1].TrimEnd("0123456789".ToCharArray()), VirtualCurrencyPrices = new() { ["RM"] = uint.Parse(id[^2..]) * 100 - 1 } };
-            // The title's virtual currency (the game names none; the template's wallet and shop need one). New players start at 0.
-            Currencies = new() { ["CO"] = new Admin.VirtualCurrencyData { CurrencyCode = "CO", DisplayName = "Coins" } };
         }
 
         internal class Refusal : Exception
@@ -87,7 +83,8 @@ namespace PlayFab
             if (created)
             {
                 if (create != true) throw Refuse(PlayFabErrorCode.AccountNotFound, "User not found");
-                Players[playFabId = NewId()] = new Player { PlayFabId = playFabId, VirtualCurrency = Currencies.Keys.ToDictionary(c => c, c => 0) };
+                // New players start with 0 of the title's one virtual currency, coins (CO).
+                Players[playFabId = NewId()] = new Player { PlayFabId = playFabId, VirtualCurrency = new() { ["CO"] = 0 } };
                 logins[kind + ":" + id] = playFabId;
             }
             var p = Current = Players[playFabId];
@@ -110,19 +107,11 @@ namespace PlayFab
                 if (kv.Value == null) data.Remove(kv.Key); else data[kv.Key] = new UserDataRecord { Value = kv.Value };
         }
 
-        // Adds catalog items to a player's inventory (a bundle also adds its items and currencies); all or nothing.
+        // Adds catalog items to a player's inventory; all or nothing.
         internal static List<ItemInstance> Grant(Player p, IEnumerable<string> ids)
         {
-            var items = ids.Select(id => id != null && Catalog.TryGetValue(id, out var c) ? c : throw Refuse(PlayFabErrorCode.ItemNotFound, "Item not found: " + id)).ToList();
-            var granted = new List<ItemInstance>();
-            foreach (var c in items)
-            {
-                granted.Add(new ItemInstance { ItemId = c.ItemId, ItemClass = c.ItemClass, ItemInstanceId = NewId() });
-                foreach (var b in c.Bundle?.BundledItems ?? new())
-                    granted.Add(new ItemInstance { ItemId = b, ItemClass = Catalog[b].ItemClass, ItemInstanceId = NewId() });
-                foreach (var vc in c.Bundle?.BundledVirtualCurrencies ?? new())
-                    p.VirtualCurrency[vc.Key] = p.VirtualCurrency.GetValueOrDefault(vc.Key) + (int)vc.Value;
-            }
+            var granted = ids.Select(id => id != null && Catalog.TryGetValue(id, out var c) ? c : throw Refuse(PlayFabErrorCode.ItemNotFound, "Item not found: " + id))
+                .Select(c => new ItemInstance { ItemId = c.ItemId, ItemClass = c.ItemClass, ItemInstanceId = NewId() }).ToList();
             p.Inventory.AddRange(granted);
             return granted;
         }
@@ -162,7 +151,7 @@ namespace PlayFab
             return new GetLeaderboardResult
             {
                 Leaderboard = Players.Values.Where(p => p.Statistics.ContainsKey(stat)).OrderByDescending(p => p.Statistics[stat])
-                    .Select((p, i) => new PlayerLeaderboardEntry { PlayFabId = p.PlayFabId, DisplayName = p.DisplayName, StatValue = p.Statistics[stat], Position = i })
+                    .Select((p, i) => new PlayerLeaderboardEntry { DisplayName = p.DisplayName, StatValue = p.Statistics[stat], Position = i })
                     .Skip(r.StartPosition).Take(r.MaxResultsCount ?? 10).ToList()
             };
         }
@@ -171,9 +160,9 @@ namespace PlayFab
         internal static ExecuteCloudScriptResult CloudScript(ExecuteCloudScriptRequest r)
         {
             var p = Me;
-            var result = new ExecuteCloudScriptResult { FunctionName = r.FunctionName };
+            var result = new ExecuteCloudScriptResult();
             try { result.FunctionResult = Run(p, r.FunctionName, JsonSerializer.SerializeToElement(r.FunctionParameter, json)); }
-            catch (Exception e) { result.Error = new ScriptExecutionError { Error = e is MissingMethodException ? "CloudScriptNotFound" : "JavascriptException", Message = e.Message }; }
+            catch (Exception e) { result.Error = new ScriptExecutionError { Message = e.Message }; }
             return result;
         }
 

@@ -16,7 +16,7 @@ namespace PlayFab.ServerModels
         public CatalogItemBundleInfo Bundle;
         public CatalogItemContainerInfo Container;
     }
-    public class CatalogItemBundleInfo { public List<string> BundledItems; public Dictionary<string, uint> BundledVirtualCurrencies; }
+    public class CatalogItemBundleInfo { }
     public class CatalogItemContainerInfo { }
 }
 

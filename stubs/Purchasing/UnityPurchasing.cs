@@ -12,8 +12,8 @@ using System.Text.Json;
 
 namespace UnityEngine.Purchasing
 {
-    public enum ProductType { Consumable, NonConsumable, Subscription }
-    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum ProductType { NonConsumable = 1 }
+    public enum PurchaseProcessingResult { Complete }
     public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
     public enum InitializationFailureReason { NoProductsAvailable }
 
@@ -54,12 +54,12 @@ namespace UnityEngine.Purchasing
     }
 
     public class ProductDefinition { public string id, storeSpecificId; public ProductType type; }
-    public class ProductMetadata { public string localizedPriceString, isoCurrencyCode; public decimal localizedPrice; }
+    public class ProductMetadata { public string localizedPriceString, isoCurrencyCode; }
     public class Product
     {
         public ProductDefinition definition;
         public ProductMetadata metadata;
-        public string receipt, transactionID;
+        public string receipt;
         public bool hasReceipt => !string.IsNullOrEmpty(receipt);
     }
     public class ProductCollection
@@ -101,7 +101,7 @@ namespace UnityEngine.Purchasing
         {
             int at = id.LastIndexOf("_tier");
             decimal usd = (at >= 0 && int.TryParse(id[(at + 5)..], out var tier) ? tier : 1) - 0.01m;
-            return new ProductMetadata { localizedPrice = usd, isoCurrencyCode = "USD", localizedPriceString = "$" + usd.ToString("0.00", CultureInfo.InvariantCulture) };
+            return new ProductMetadata { isoCurrencyCode = "USD", localizedPriceString = "$" + usd.ToString("0.00", CultureInfo.InvariantCulture) };
         }
 
         public void InitiatePurchase(string productId)
@@ -117,8 +117,7 @@ namespace UnityEngine.Purchasing
             EngineDriver.Later(() =>
             {
                 pending = null;
-                product.transactionID = Guid.NewGuid().ToString("N");
-                product.receipt = Receipt(product.definition.storeSpecificId, product.transactionID);
+                product.receipt = Receipt(product.definition.storeSpecificId, Guid.NewGuid().ToString("N"));
                 listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
             });
         }

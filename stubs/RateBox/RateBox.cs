@@ -1,5 +1,5 @@
 // Stand-in for the PaperPlaneTools rate-this-app box: counts sessions and custom events in PlayerPrefs, checks the
-// conditions given to Init, and shows its dialog (counted, never answered: there is no one to tap it) when they are met.
+// conditions given to Init when asked to show its dialog (never answered: there is no one to tap it).
 using System;
 using UnityEngine;
 
@@ -22,7 +22,6 @@ namespace PaperPlaneTools
 
         public RateBoxSettings Settings { get; private set; } = new();
         public bool DebugMode;
-        public int ShownCount { get; private set; }
         RateBoxConditions conditions = new();
         string rateUrl;
         float? launched;
@@ -53,10 +52,7 @@ namespace PaperPlaneTools
             return met;
         }
 
-        public void Show(string title, string message, string rateButtonTitle, string postponeButtonTitle, string rejectButtonTitle)
-        {
-            if (CheckConditionsAreMet()) ShownCount++;
-        }
+        public void Show(string title, string message, string rateButtonTitle, string postponeButtonTitle, string rejectButtonTitle) => CheckConditionsAreMet();
 
         public void IncrementCustomCounter(int increment = 1) => PlayerPrefs.SetInt(CustomEvents, PlayerPrefs.GetInt(CustomEvents) + increment);
 

@@ -10,7 +10,6 @@ namespace UniRx
     public sealed class Subject<T> : IObserver<T>, IObservable<T>, IDisposable
     {
         readonly RxSubject.Subject<T> inner = new RxSubject.Subject<T>();
-        public bool HasObservers => inner.HasObservers;
         public void OnNext(T value) => inner.OnNext(value);
         public void OnError(Exception error) => inner.OnError(error);
         public void OnCompleted() => inner.OnCompleted();
@@ -24,9 +23,6 @@ namespace UniRx
     {
         [SerializeField] T value;
         [NonSerialized] RxSubject.Subject<T> changed;
-
-        public ReactiveProperty() { }
-        public ReactiveProperty(T initialValue) { value = initialValue; }
 
         public T Value
         {
@@ -50,9 +46,8 @@ namespace UniRx
 
     public readonly struct CollectionAddEvent<T>
     {
-        public int Index { get; }
         public T Value { get; }
-        public CollectionAddEvent(int index, T value) { Index = index; Value = value; }
+        public CollectionAddEvent(T value) { Value = value; }
     }
 
     [Serializable]
@@ -63,7 +58,7 @@ namespace UniRx
         protected override void InsertItem(int index, T item)
         {
             base.InsertItem(index, item);
-            added?.OnNext(new CollectionAddEvent<T>(index, item));
+            added?.OnNext(new CollectionAddEvent<T>(item));
         }
 
         public IObservable<CollectionAddEvent<T>> ObserveAdd() => added ??= new RxSubject.Subject<CollectionAddEvent<T>>();

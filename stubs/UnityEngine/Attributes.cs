@@ -18,7 +18,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute { public Type m_Type0; public RequireComponent(Type requiredComponent) => m_Type0 = requiredComponent; }
+    public sealed class RequireComponent : Attribute { public RequireComponent(Type requiredComponent) { } }
 }
 
 namespace UnityEngine.Serialization

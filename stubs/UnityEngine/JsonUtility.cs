@@ -1,26 +1,15 @@
-// Stand-in for Unity's UnityEngine.JsonUtility: JSON of serialized fields only (public or [SerializeField], not [NonSerialized]),
+// Stand-in for Unity's UnityEngine.JsonUtility (FromJson): JSON of serialized fields only (public or [SerializeField], not [NonSerialized]),
 // nested [Serializable] types, arrays and List<T>, enums as numbers; no properties, dictionaries or object references.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
-using System.Text;
 using System.Text.Json;
 
 namespace UnityEngine
 {
     public static class JsonUtility
     {
-        public static string ToJson(object obj) => ToJson(obj, false);
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            if (obj == null) return "";
-            var ms = new MemoryStream();
-            using (var w = new Utf8JsonWriter(ms, new JsonWriterOptions { Indented = prettyPrint })) Write(w, obj, obj.GetType());
-            return Encoding.UTF8.GetString(ms.ToArray());
-        }
-
         public static T FromJson<T>(string json)
         {
             if (string.IsNullOrEmpty(json)) return default;
@@ -53,34 +42,6 @@ namespace UnityEngine
                 list.InsertRange(0, Array.FindAll(t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly),
                     f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && Serializable(f.FieldType)));
             return list;
-        }
-
-        // Like Unity, a null string, list or nested object is written as "", [] or an object of defaults; nesting stops at depth 10.
-        static void Write(Utf8JsonWriter w, object v, Type t, int depth = 0)
-        {
-            Type e = Element(t);
-            if (t == typeof(string)) w.WriteStringValue((string)v ?? "");
-            else if (t == typeof(bool)) w.WriteBooleanValue((bool)v);
-            else if (t.IsEnum) w.WriteNumberValue(Convert.ToInt64(v));
-            else if (t == typeof(float)) w.WriteNumberValue((float)v);
-            else if (t == typeof(double)) w.WriteNumberValue((double)v);
-            else if (t.IsPrimitive) w.WriteNumberValue(Convert.ToDecimal(v));
-            else if (e != null)
-            {
-                w.WriteStartArray();
-                if (v != null) foreach (object x in (IEnumerable)v) Write(w, x, e, depth + 1);
-                w.WriteEndArray();
-            }
-            else
-            {
-                w.WriteStartObject();
-                if (v != null || depth < 10)
-                {
-                    v ??= Activator.CreateInstance(t, true);
-                    foreach (FieldInfo f in Fields(t)) { w.WritePropertyName(f.Name); Write(w, f.GetValue(v), f.FieldType, depth + 1); }
-                }
-                w.WriteEndObject();
-            }
         }
 
         // Fields absent from the JSON keep their value; null strings, lists and nested objects become "", empty or defaults, as Unity never leaves them null.

@@ -12,22 +12,12 @@ namespace UnityEngine
 		public GameObject gameObject => gameObjectRef;
 		public Transform transform => gameObjectRef?.transform;
 		public override string name { get => gameObjectRef != null ? gameObjectRef.name : base.name; set { if (gameObjectRef != null) gameObjectRef.name = value; else base.name = value; } }
-		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 		public bool CompareTag(string t) => gameObject.CompareTag(t);
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
-		public Component GetComponent(Type type) => gameObject.GetComponent(type);
-		public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
-		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-		public T GetComponentInChildren<T>(bool includeInactive) => gameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => gameObject.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObject.GetComponentsInParent<T>(includeInactive);
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-			=> gameObject.SendMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-			=> gameObject.BroadcastMessage(methodName, value, options);
 	}
 
 	public class Behaviour : Component
@@ -60,23 +50,13 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName)
 			=> StartCoroutine((IEnumerator)Lifecycle.Find(GetType(), methodName, 0).Invoke(this, null));
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (var c in EngineDriver.coroutines.Where(c => c.owner == (object)this && c.Root == routine)) c.done = true;
-		}
 		public void StopAllCoroutines()
 		{
 			foreach (var c in EngineDriver.coroutines.Where(c => c.owner == (object)this)) c.done = true;
 		}
 
-		public void Invoke(string methodName, float time) => StartInvoke(methodName, time, -1f);
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => StartInvoke(methodName, time, repeatRate);
-		void StartInvoke(string methodName, float time, float repeat)
-			=> EngineDriver.invokes.Add(new EngineDriver.PendingInvoke { owner = this, method = methodName, at = Time.time + time, repeat = repeat });
-		public void CancelInvoke() => EngineDriver.invokes.RemoveAll(i => i.owner == this);
-		public void CancelInvoke(string methodName) => EngineDriver.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-		public bool IsInvoking(string methodName) => EngineDriver.invokes.Any(i => i.owner == this && i.method == methodName);
-		public static void print(object message) => Debug.Log(message);
+		public void Invoke(string methodName, float time)
+			=> EngineDriver.invokes.Add(new EngineDriver.PendingInvoke { owner = this, method = methodName, at = Time.time + time });
 	}
 
 	public class ScriptableObject : Object
@@ -120,12 +100,6 @@ namespace UnityEngine
 			}
 			catch (System.Reflection.TargetInvocationException e) { Debug.LogException(e.InnerException); }
 			return null;
-		}
-
-		internal static void Send(MonoBehaviour mb, string name, object value)
-		{
-			if (Find(mb.GetType(), name, 1) != null) Call(mb, name, value);
-			else Call(mb, name);
 		}
 
 		internal static void Added(Component c)

@@ -5,28 +5,24 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class YieldInstruction { }
-
-	public sealed class WaitForSeconds : YieldInstruction
+	public sealed class WaitForSeconds
 	{
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
 		public abstract bool keepWaiting { get; }
 		public object Current => null;
 		public bool MoveNext() => keepWaiting;
-		public virtual void Reset() { }
+		public void Reset() { }
 	}
 
 	public class WaitForSecondsRealtime : CustomYieldInstruction
 	{
 		float until = -1f;
-		public float waitTime { get; set; }
+		readonly float waitTime;
 		public WaitForSecondsRealtime(float time) { waitTime = time; }
 		public override bool keepWaiting
 		{
@@ -38,7 +34,6 @@ namespace UnityEngine
 				return false;
 			}
 		}
-		public override void Reset() { until = -1f; }
 	}
 
 	public sealed class WaitUntil : CustomYieldInstruction
@@ -55,22 +50,11 @@ namespace UnityEngine
 		public override bool keepWaiting => predicate();
 	}
 
-	public class AsyncOperation : YieldInstruction
+	public sealed class Coroutine
 	{
-		public bool isDone { get; internal set; }
-		public float progress => isDone ? 1f : 0.9f;
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
-		public event Action<AsyncOperation> completed;
-		internal void Complete() { isDone = true; completed?.Invoke(this); }
-	}
-
-	public sealed class Coroutine : YieldInstruction
-	{
-		internal enum Phase { Start, Update, EndOfFrame }
+		internal enum Phase { Start, Update }
 		internal readonly MonoBehaviour owner;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-		internal readonly IEnumerator Root;
 		internal bool done;
 		object wait;
 		int readyFrame;
@@ -79,7 +63,6 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			this.owner = owner;
-			Root = routine;
 			stack.Push(routine);
 		}
 
@@ -89,9 +72,7 @@ namespace UnityEngine
 			{
 				case null: return phase == Phase.Update && Time.frameCount >= readyFrame;
 				case WaitForSeconds _: return phase == Phase.Update && Time.time >= readyTime;
-				case WaitForEndOfFrame _: return phase == Phase.EndOfFrame;
 				case Coroutine c: return c.done;
-				case AsyncOperation op: return op.isDone && phase == Phase.Update;
 				default: return phase == Phase.Update && Time.frameCount >= readyFrame;
 			}
 		}

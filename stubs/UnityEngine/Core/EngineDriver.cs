@@ -9,7 +9,7 @@ namespace UnityEngine
 {
 	public static class EngineDriver
 	{
-		internal class PendingInvoke { public MonoBehaviour owner; public string method; public float at, repeat; }
+		internal class PendingInvoke { public MonoBehaviour owner; public string method; public float at; }
 
 		static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -21,7 +21,7 @@ namespace UnityEngine
 		static List<Action> later = new List<Action>();
 		internal static readonly Dictionary<string, (int index, Action build)> scenes = new Dictionary<string, (int, Action)>();
 		internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
-		internal static (string name, AsyncOperation op)? pendingScene;
+		internal static string pendingScene;
 		static int deferDepth;
 		static float fixedTime;
 
@@ -112,10 +112,8 @@ namespace UnityEngine
 			RunCoroutines(Coroutine.Phase.Update);
 			foreach (var i in invokes.Where(i => Time.time >= i.at).ToList())
 			{
-				if (i.repeat >= 0f) i.at += Mathf.Max(i.repeat, 0.0001f);
-				else invokes.Remove(i);
+				invokes.Remove(i);
 				if (i.owner != null) Lifecycle.Call(i.owner, i.method);
-				else invokes.Remove(i);
 			}
 			foreach (var t in timedDestroys.Where(t => Time.time >= t.at).ToList())
 			{
@@ -123,7 +121,6 @@ namespace UnityEngine
 				QueueDestroy(t.obj);
 			}
 			Broadcast(live, "LateUpdate");
-			RunCoroutines(Coroutine.Phase.EndOfFrame);
 			FlushDestroys();
 			if (pendingScene != null) LoadPendingScene();
 		}
@@ -204,7 +201,7 @@ namespace UnityEngine
 
 		internal static void LoadPendingScene()
 		{
-			var (name, op) = pendingScene.Value;
+			var name = pendingScene;
 			pendingScene = null;
 			if (!scenes.TryGetValue(name, out var entry))
 			{
@@ -214,10 +211,8 @@ namespace UnityEngine
 			foreach (var g in objects.Where(g => !g.destroyed && !g.isAsset && g.transform.parent == null
 				&& g.scene.handle != Scene.DontDestroy.handle).ToList())
 				DestroyNow(g);
-			SceneManager.activeScene = new Scene(name, entry.index);
+			SceneManager.activeScene = new Scene(name);
 			Build(entry.build);
-			SceneManager.RaiseLoaded();
-			op?.Complete();
 		}
 
 		/// Destroys every object and clears the engine's state (scenes and resources stay registered unless cleared).

@@ -5,8 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52, HideAndDontSave = 61 }
-
 	public class Object
 	{
 		static int nextId;
@@ -15,7 +13,6 @@ namespace UnityEngine
 		internal bool destroyed;
 
 		public virtual string name { get => objectName; set => objectName = value; }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() => id;
 		public override string ToString() => $"{name} ({GetType().Name})";
 		public override int GetHashCode() => id;
@@ -37,11 +34,6 @@ namespace UnityEngine
 			=> (T)Cloner.Clone(original, parent, null, null, worldPositionStays);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 			=> (T)Cloner.Clone(original, null, position, rotation, false);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-			=> (T)Cloner.Clone(original, parent, position, rotation, false);
-		public static Object Instantiate(Object original) => Cloner.Clone(original, null, null, null, false);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-			=> Cloner.Clone(original, null, position, rotation, false);
 
 		public static void Destroy(Object obj) => Destroy(obj, 0f);
 		public static void Destroy(Object obj, float t)
@@ -59,7 +51,6 @@ namespace UnityEngine
 
 		public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
 		public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
-		public static Object FindObjectOfType(Type type) => FindObjectsOfType(type).FirstOrDefault();
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			IEnumerable<Object> all = typeof(Component).IsAssignableFrom(type)

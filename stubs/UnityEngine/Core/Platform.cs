@@ -7,12 +7,11 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-	public enum DeviceType { Unknown, Handheld, Console, Desktop }
-	public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
-	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum SystemLanguage { English = 10, Unknown = 42 }
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
+	public enum RuntimePlatform { OSXEditor = 0, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxEditor = 16 }
+	public enum DeviceType { Handheld = 1, Desktop = 3 }
+	public enum OperatingSystemFamily { Linux = 3 }
+	public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
+	public static class SleepTimeout { public const int NeverSleep = -1; }
 
 	public static class Time
 	{
@@ -23,9 +22,7 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float realtimeSinceStartup => unscaledTime;
-		public static float timeSinceLevelLoad => time - levelLoadTime;
 		public static int frameCount { get; private set; }
-		internal static float levelLoadTime;
 
 		internal static void Advance(float dt)
 		{
@@ -38,7 +35,7 @@ namespace UnityEngine
 
 		internal static void ResetTime()
 		{
-			time = deltaTime = unscaledTime = unscaledDeltaTime = levelLoadTime = 0f;
+			time = deltaTime = unscaledTime = unscaledDeltaTime = 0f;
 			timeScale = 1f;
 			frameCount = 0;
 		}
@@ -50,9 +47,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -105,7 +99,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 		public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out var v) ? v : 0f;
-		public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 		public static bool GetButtonDown(string buttonName) => GetAxis(buttonName) != 0f && !(axesLastFrame.TryGetValue(buttonName, out var v) && v != 0f);
 		public static string[] GetJoystickNames() => joystickNames.ToArray();
 	}
@@ -122,30 +115,19 @@ namespace UnityEngine
 	{
 		public static int width { get; private set; } = 1080;
 		public static int height { get; private set; } = 1920;
-		public static float dpi => 440f;
-		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static bool fullScreen { get; set; } = true;
+		public static int sleepTimeout { get; set; }
 		public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; fullScreen = fullscreen; }
-		public static Rect safeArea => new Rect(0, 0, width, height);
+		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 	}
 
 	public static class Application
 	{
 		internal static RuntimePlatform platformValue = RuntimePlatform.LinuxEditor;
 		public static bool isEditor => platform == RuntimePlatform.LinuxEditor || platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor;
-		public static bool isPlaying => true;
-		public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
 		public static RuntimePlatform platform => platformValue;
 		public static int targetFrameRate { get; set; } = -1;
-		public static string version => "1.0";
-		public static string productName => "Game";
-		public static string identifier => "com.game.app";
-		public static string persistentDataPath => Path.Combine(Path.GetTempPath(), "game-data");
 		public static string dataPath => AppContext.BaseDirectory;
-		public static SystemLanguage systemLanguage => SystemLanguage.English;
 		public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
-		public static bool runInBackground { get; set; }
 		public static void OpenURL(string url) => Debug.Log("OpenURL: " + url);
 		public static void Quit()
 		{
@@ -185,7 +167,6 @@ namespace UnityEngine
 	{
 		static int level = 5;
 		public static void SetQualityLevel(int index) => level = index;
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) => level = index;
 		public static int GetQualityLevel() => level;
 	}
 

@@ -15,11 +15,9 @@ namespace UnityEngine.EventSystems
 		public virtual bool IsActive() => isActiveAndEnabled;
 	}
 
-	public interface IEventSystemHandler { }
-	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+	public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
+	public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
+	public interface IDragHandler { void OnDrag(PointerEventData eventData); }
 
 	public class PointerEventData
 	{
@@ -27,11 +25,8 @@ namespace UnityEngine.EventSystems
 		public Vector2 position { get; set; }
 	}
 
-	public struct RaycastResult
-	{
-		public GameObject gameObject { get; set; }
-		public Vector2 screenPosition { get; set; }
-	}
+	// The code only counts the results.
+	public struct RaycastResult { }
 
 	public class EventSystem : UIBehaviour
 	{
@@ -45,16 +40,15 @@ namespace UnityEngine.EventSystems
 		protected override void OnEnable() => systems.Add(this);
 		protected override void OnDisable() => systems.Remove(this);
 
-		// Graphics under the point, front-most (drawn last) first: active and enabled, not under a CanvasGroup that
-		// blocks no raycasts, their rect containing the point; the UI is taken as a screen-space overlay canvas.
+		// Graphics under the point, front-most (drawn last) first: active and enabled, their rect containing the point;
+		// the UI is taken as a screen-space overlay canvas.
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
 		{
 			raycastResults.Clear();
 			var drawn = EngineDriver.SceneObjects().Where(g => g.transform.parent == null).SelectMany(g => g.Hierarchy());
 			foreach (var graphic in drawn.SelectMany(g => g.GetComponents<UI.Graphic>()).Reverse())
-				if (graphic.isActiveAndEnabled && graphic.GetComponentsInParent<CanvasGroup>().All(c => !c.enabled || c.blocksRaycasts)
-					&& RectTransformUtility.RectangleContainsScreenPoint(graphic.rectTransform, eventData.position, null))
-					raycastResults.Add(new RaycastResult { gameObject = graphic.gameObject, screenPosition = eventData.position });
+				if (graphic.isActiveAndEnabled && RectTransformUtility.RectangleContainsScreenPoint(graphic.rectTransform, eventData.position, null))
+					raycastResults.Add(new RaycastResult());
 		}
 
 		public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);

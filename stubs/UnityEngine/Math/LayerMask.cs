@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.LayerMask: a bit mask of layers, convertible to and from int.
+// Stand-in for Unity's UnityEngine.LayerMask: a bit mask of layers, made from an int.
 using System;
 
 namespace UnityEngine
@@ -7,8 +7,7 @@ namespace UnityEngine
     public struct LayerMask
     {
         [SerializeField] int m_Mask;
-        public int value { get => m_Mask; set => m_Mask = value; }
-        public static implicit operator int(LayerMask m) => m.m_Mask;
+        public int value => m_Mask;
         public static implicit operator LayerMask(int i) => new LayerMask { m_Mask = i };
     }
 }

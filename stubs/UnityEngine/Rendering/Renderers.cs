@@ -57,15 +57,13 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 		readonly Dictionary<string, Vector2> offsets = new Dictionary<string, Vector2>();
-		public Material(Shader shader) { this.shader = shader; name = ""; }
+		public Material(Shader shader) { name = ""; }
 		public Material(Material source)
 		{
-			shader = source.shader;
 			name = source.name;
 			colors = new Dictionary<string, Color>(source.colors);
 			offsets = new Dictionary<string, Vector2>(source.offsets);
 		}
-		public Shader shader { get; set; }
 		public void SetColor(string name, Color value) => colors[name] = value;
 		public Color GetColor(string name) => colors.TryGetValue(name, out var c) ? c : default;
 		public void SetTextureOffset(string name, Vector2 value) => offsets[name] = value;

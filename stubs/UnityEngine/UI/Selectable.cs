@@ -1,5 +1,5 @@
-// Stand-in for Unity's UI controls: Selectable (interactable, CanvasGroup gating), Button (onClick on a click),
-// Toggle (isOn with onValueChanged, flipped on a click) and Slider (value clamped to its range, onValueChanged).
+// Stand-in for Unity's UI controls: Selectable (interactable), Button (onClick on a click),
+// Toggle (isOn with onValueChanged) and Slider (value clamped to its range, onValueChanged).
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -16,30 +16,22 @@ namespace UnityEngine.UI
 			if (image == null) image = GetComponent<Image>();
 		}
 
-		// Interactable itself and under every CanvasGroup above it that allows interaction.
-		public virtual bool IsInteractable()
-		{
-			if (!interactable) return false;
-			foreach (var group in GetComponentsInParent<CanvasGroup>())
-				if (group.enabled && !group.interactable) return false;
-			return true;
-		}
 	}
 
-	public class Button : Selectable, IPointerClickHandler
+	public class Button : Selectable
 	{
 		[Serializable] public class ButtonClickedEvent : UnityEvent { }
 
 		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 
-		public virtual void OnPointerClick(PointerEventData eventData)
+		public void OnPointerClick(PointerEventData eventData)
 		{
-			if (!IsActive() || !IsInteractable()) return;
+			if (!IsActive() || !interactable) return;
 			onClick.Invoke();
 		}
 	}
 
-	public class Toggle : Selectable, IPointerClickHandler
+	public class Toggle : Selectable
 	{
 		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
 
@@ -54,12 +46,6 @@ namespace UnityEngine.UI
 				on = value;
 				onValueChanged.Invoke(value);
 			}
-		}
-
-		public virtual void OnPointerClick(PointerEventData eventData)
-		{
-			if (!IsActive() || !IsInteractable()) return;
-			isOn = !isOn;
 		}
 	}
 
