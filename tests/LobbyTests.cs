@@ -291,4 +291,27 @@ public class LobbyTests
 		Click("CloseRewardWindowButton", 0.7f);
 		Assert.IsFalse(Visible("RewardedAdWindow"));
 	}
+
+	[Test]
+	public void RatePromptIsDueOnceTheLobbysConditionsAndTwoWinsAreMet()
+	{
+		StartLobby();
+		EngineDriver.RunSeconds(0.5f);
+		GameLogic.WinHandler(true, false, 10, GameMode.Classic);
+		GameLogic.WinHandler(false, true, 5, GameMode.Classic);
+		Assert.IsFalse(PaperPlaneTools.RateBox.Instance.CheckConditionsAreMet(), "one win, and a loss doesn't count");
+		GameLogic.WinHandler(true, true, 10, GameMode.Classic);
+		Assert.IsTrue(PaperPlaneTools.RateBox.Instance.CheckConditionsAreMet());
+	}
+
+	[Test]
+	public void TheResetButtonWipesThePrefsAndTheTermsButtonOpensTheLegalNotice()
+	{
+		StartLobby();
+		Click("SettingsButton");
+		Click("ResetButton");
+		Assert.IsFalse(PlayerPrefs.HasKey("Consented"));
+		Click("TermsButton");
+		Assert.AreEqual(Scenes.LegalNotice, SceneManager.GetActiveScene().name);
+	}
 }
