@@ -53,7 +53,6 @@ public static class Scenes
 		Match.nickname = string.Empty;
 		Clear(typeof(Match), "usePlayerSkills");
 		LobbyUIManager.inMainScreen = true;
-		Vibrations.canVibrate = true;
 		Clear(typeof(LobbyUIManager), "EscapeButtonPressed");
 	}
 
