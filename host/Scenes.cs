@@ -13,12 +13,16 @@ public static class Scenes
 {
 	public const string Boot = "Boot", LegalNotice = "LegalNotice", Menu = "Menu";
 
-	/// Registers the scenes and loads the boot scene; the prefs persist in the given file.
+	/// Registers the scenes and loads the boot scene; the prefs persist in the given file, the backend's accounts beside it.
 	public static void Start(string prefsFile = null)
 	{
 		EngineDriver.Reset();
 		NewSession();
-		if (prefsFile != null) PlayerPrefs.UseFile(prefsFile);
+		if (prefsFile != null)
+		{
+			PlayerPrefs.UseFile(prefsFile);
+			PlayFab.PlayFabBackend.UseFile(prefsFile + ".playfab.json");
+		}
 		EngineDriver.RegisterScene(Boot, 0, BuildBoot);
 		EngineDriver.RegisterScene(LegalNotice, 1, BuildLegalNotice);
 		EngineDriver.RegisterScene(Menu, 2, BuildMenu);

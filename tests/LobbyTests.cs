@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using CALDEZO.IO;
 using NUnit.Framework;
@@ -18,9 +19,9 @@ public class LobbyTests
 	public void SetUp() => SystemInfo.deviceUniqueIdentifier = "device-" + Guid.NewGuid().ToString("N");
 
 	// A returning player's start (consent stored) up to the lobby, logged in.
-	static void StartLobby(Action before = null)
+	static void StartLobby(Action before = null, string prefsFile = null)
 	{
-		Scenes.Start();
+		Scenes.Start(prefsFile);
 		Prefs.SetBool("Consented", true);
 		before?.Invoke();
 		EngineDriver.RunSeconds(1f);
@@ -148,6 +149,31 @@ public class LobbyTests
 		Assert.AreEqual("The store is not available right now.", Message);
 		Assert.IsFalse(Progress.InventoryIds.Contains(Motor));
 		Assert.IsTrue(Visible("BuyBoatButton"));
+	}
+
+	[Test]
+	public void AnEarnedSkinIsStillOwnedAndSelectedAfterARestartWithTheSamePrefsFile()
+	{
+		var prefs = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".txt");
+		try
+		{
+			StartLobby(prefsFile: prefs);
+			Service.Purchasing.GrantItem(Motor, true, achievementName: "Experience1");
+			OpenShopAt("BoatCarousel", 1);
+			Click("SelectButton");
+			Application.Quit();
+
+			StartLobby(prefsFile: prefs);
+			Click("SkinsButton");
+			Assert.AreEqual("Motor Boat", Text("BoatName"));
+			Assert.IsTrue(Visible("BoatOwned"));
+			Assert.AreEqual("Selected", Sprite("BoatSelected"));
+		}
+		finally
+		{
+			File.Delete(prefs);
+			File.Delete(prefs + ".playfab.json");
+		}
 	}
 
 	[Test]
@@ -313,5 +339,18 @@ public class LobbyTests
 		Assert.IsFalse(PlayerPrefs.HasKey("Consented"));
 		Click("TermsButton");
 		Assert.AreEqual(Scenes.LegalNotice, SceneManager.GetActiveScene().name);
+	}
+
+	[Test]
+	public void TheFaqButtonOpensTheSupportFaqs()
+	{
+		StartLobby();
+		Click("SettingsButton");
+		var console = Console.Out;
+		var output = new StringWriter();
+		Console.SetOut(output);
+		try { Click("FaqButton"); }
+		finally { Console.SetOut(console); }
+		StringAssert.Contains("Helpshift: FAQs opened", output.ToString());
 	}
 }

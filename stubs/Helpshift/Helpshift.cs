@@ -1,5 +1,5 @@
-// Stand-in for the Helpshift support SDK: records the install and the logged-in user; the FAQs show nothing here;
-// calls made before install are ignored.
+// Stand-in for the Helpshift support SDK: records the install and the logged-in user; opening the FAQs
+// writes a log line (there is no support screen to show); calls made before install are ignored.
 using UnityEngine;
 
 namespace Helpshift
@@ -26,7 +26,7 @@ namespace Helpshift
         public void install() => Installed = true;
         public void login(HelpshiftUser user) { if (Ready()) User = user; }
         public void logout() { if (Ready()) User = null; }
-        public void showFAQs() => Ready();
+        public void showFAQs() { if (Ready()) Debug.Log("Helpshift: FAQs opened"); }
 
         bool Ready()
         {

@@ -1,7 +1,9 @@
 // Stand-in for the PlayFab title's servers: one in-memory backend, shared by PlayFabClientAPI and PlayFabServerAPI,
 // holding accounts, user data, inventories, wallets, statistics, title data, the catalog, player events and cloud script.
+// The host keeps the accounts in a file between its starts (UseFile); tests keep them in memory.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 using PlayFab.ClientModels;
@@ -30,6 +32,8 @@ namespace PlayFab
         public static List<PlayerEvent> Events;
         static Dictionary<string, string> logins;
         static HashSet<string> usedReceipts;
+        static string file;
+        class Saved { public Dictionary<string, Player> Players; public Dictionary<string, string> Logins; public HashSet<string> Receipts; }
 
         static PlayFabBackend() { Reset(); EngineDriver.OnReset += Reset; }
 
@@ -37,6 +41,7 @@ namespace PlayFab
         {
             AllowReceiptValidation = false;
             Current = null;
+            file = null;
             Players = new(); TitleData = new(); Events = new(); logins = new(); usedReceipts = new(); Catalog = new();
             // The title's catalog: the store products the game sells, classed by the kind their id names (boatskin,
             // sharkskin, adremoval) and priced in real-money cents ("RM") by the App Store tier their id ends with
@@ -52,6 +57,15 @@ namespace PlayFab
                 Catalog[id] = new Server.CatalogItem { ItemId = id, ItemClass = id.Split('_')[1].TrimEnd("0123456789".ToCharArray()), VirtualCurrencyPrices = new() { ["RM"] = uint.Parse(id[^2..]) * 100 - 1 } };
         }
 
+        // Loads the accounts kept in the file, and writes them there after each request from now on.
+        public static void UseFile(string path)
+        {
+            file = path;
+            if (!File.Exists(path)) return;
+            var saved = JsonSerializer.Deserialize<Saved>(File.ReadAllText(path), json);
+            (Players, logins, usedReceipts) = (saved.Players, saved.Logins, saved.Receipts);
+        }
+
         internal class Refusal : Exception
         {
             public readonly PlayFabError Error;
@@ -65,6 +79,7 @@ namespace PlayFab
             T result = default;
             PlayFabError error = null;
             try { result = work(); } catch (Refusal r) { error = r.Error; }
+            if (file != null) File.WriteAllText(file, JsonSerializer.Serialize(new Saved { Players = Players, Logins = logins, Receipts = usedReceipts }, json));
             EngineDriver.Later(() => { if (error == null) ok?.Invoke(result); else fail?.Invoke(error); });
         }
 
