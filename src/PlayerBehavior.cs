@@ -105,6 +105,7 @@ public class PlayerBehavior : EntityEventListener<IPlayerState>
         state.AddCallback("PlayerInfo", ShowInfo);
         state.AddCallback("PlayerInfo.PlayerScore", ScoreChanged);
         state.AddCallback("PlayerInfo.BoatLevel", BoatLevelChanged);
+        state.AddCallback("PlayerInfo.IsShark", SharkChanged);
         state.AddCallback("CanMove", CanMoveChanged);
     }
 
@@ -402,6 +403,15 @@ public class PlayerBehavior : EntityEventListener<IPlayerState>
 
         if (entity.isOwner && !state.PlayerInfo.IsDisabled)
             movControls.currSpeed = movControls.baseSpeed = Config.boat.baseSpeed + Config.boat.speedIncreasePerLevel * level;
+    }
+
+    /// <summary>
+    /// The leaderboard slot carries the shark flag for the rows' Jaws marker.
+    /// </summary>
+    private void SharkChanged()
+    {
+        var slot = GameLogic.gameData.state.PlayerScores.FirstOrDefault(p => p.PlayerName == state.PlayerInfo.PlayerName);
+        if (entity.isOwner && slot != null) slot.IsShark = state.PlayerInfo.IsShark;
     }
 
     /// <summary>

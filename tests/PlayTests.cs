@@ -350,6 +350,20 @@ public class PlayTests
 	}
 
 	[Test]
+	public void TheSharksLeaderboardRowShowsTheJawsMarkerWhichMovesToTheNextShark()
+	{
+		var me = StartMatch("KingOfTheSeaButton");
+		while (!me.state.PlayerInfo.IsShark) Feed(me);
+		Run(0.1f);
+		var rows = Hud.LeaderboardPanel.Entries.Take(3).ToList();
+		Assert.IsTrue(rows[0].PlayerName.text == "Captain" && rows[0].JawsIndicator.gameObject.activeSelf);
+		var bot = Bots[0];
+		Shoot(bot, me, true, GameLogic.gameData.state.SharkData.CurrentHealth);
+		Run(0.1f);
+		CollectionAssert.AreEqual(new[] { bot.state.PlayerInfo.PlayerNickname }, rows.Where(r => r.JawsIndicator.gameObject.activeSelf).Select(r => r.PlayerName.text));
+	}
+
+	[Test]
 	public void SelectPickUpDrawsByWeightAmongThePickUpsWhoseWindowHoldsTheElapsedTime()
 	{
 		StartMatch("KingOfTheSeaButton");
