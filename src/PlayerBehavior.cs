@@ -106,6 +106,7 @@ public class PlayerBehavior : EntityEventListener<IPlayerState>
         state.AddCallback("PlayerInfo.PlayerScore", ScoreChanged);
         state.AddCallback("PlayerInfo.BoatLevel", BoatLevelChanged);
         state.AddCallback("PlayerInfo.IsShark", SharkChanged);
+        state.AddCallback("PlayerInfo.IsDisabled", DisabledChanged);
         state.AddCallback("CanMove", CanMoveChanged);
     }
 
@@ -247,7 +248,8 @@ public class PlayerBehavior : EntityEventListener<IPlayerState>
 
     /// <summary>
     /// The shot that empties the shark's health makes the shooter the shark; the old shark is
-    /// knocked out and comes back as a boat.
+    /// knocked out and comes back as a boat. A shark-only player stays the match's one shark: it
+    /// sits out the respawn time and comes back as the shark (GameLogic.EnableEntity).
     /// </summary>
     private void TakeHit(PlayerBehavior shooter, int damage)
     {
@@ -262,7 +264,8 @@ public class PlayerBehavior : EntityEventListener<IPlayerState>
         shooter.AddScore(points);
         if (shooter.entity.hasControl)
             playerCanvas.StarKillShot(1.5f, points);
-        shooter.BecomeShark();
+        if (sharkOnly) state.PlayerInfo.IsShark = false;
+        else shooter.BecomeShark();
     }
 
     private void Eat(PlayerBehavior boat)
@@ -412,6 +415,15 @@ public class PlayerBehavior : EntityEventListener<IPlayerState>
     {
         var slot = GameLogic.gameData.state.PlayerScores.FirstOrDefault(p => p.PlayerName == state.PlayerInfo.PlayerName);
         if (entity.isOwner && slot != null) slot.IsShark = state.PlayerInfo.IsShark;
+    }
+
+    /// <summary>
+    /// A shark-only player back from a knockout is selected as the shark again.
+    /// </summary>
+    private void DisabledChanged()
+    {
+        if (entity.isOwner && sharkOnly && !state.PlayerInfo.IsDisabled)
+            BecomeShark();
     }
 
     /// <summary>

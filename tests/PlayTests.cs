@@ -306,8 +306,8 @@ public class PlayTests
 	[Test]
 	public void BulletsTakeTheSharksHealthByTheBoatsLevelAndTheKillShotMakesTheShooterTheShark()
 	{
-		var me = StartMatch("HunterButton");
-		RunUntil(() => Shark != null, 1f, "a bot starts as the shark");
+		var me = StartMatch("KingOfTheSeaButton");
+		while (Shark == null) Feed(Bots[0]);
 		var shark = Shark;
 		shark.transform.position = new Vector3(2000, 0, 2000);
 		var data = GameLogic.gameData.state.SharkData;
@@ -347,6 +347,24 @@ public class PlayTests
 		Run(0.1f);
 		Assert.AreEqual(0.2f, me.healthBar.value, 0.01f);
 		Assert.Greater(Hud.Blood.GetComponent<CanvasGroup>().alpha, 0.3f, "blood shows when the player's shark is low");
+	}
+
+	[Test]
+	public void ASunkJawsPlayerComesBackAsTheOneSharkAndEatsBoats()
+	{
+		var me = StartMatch("JawsButton");
+		Run(0.1f);
+		Shoot(Bots[0], me, true, GameLogic.gameData.state.SharkData.CurrentHealth);
+		Assert.IsTrue(me.state.PlayerInfo.IsDisabled, "sunk");
+		RunUntil(() => !me.state.PlayerInfo.IsDisabled, Config.Match.respawnTimer + 1f, "back after the respawn time");
+		Run(0.1f);
+		CollectionAssert.AreEqual(new[] { me }, Players.Where(p => p.state.PlayerInfo.IsShark), "the boats see one shark");
+		CollectionAssert.AreEqual(new[] { me }, Players.Where(p => p.shark.activeSelf), "shown as the shark");
+		Assert.IsFalse(me.ships.activeSelf);
+		var boat = Bots.First(b => !b.state.PlayerInfo.IsDisabled);
+		me.transform.position = boat.transform.position;
+		Run(0.1f);
+		Assert.IsTrue(boat.state.PlayerInfo.IsDisabled, "it eats boats");
 	}
 
 	[Test]
