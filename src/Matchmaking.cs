@@ -51,6 +51,7 @@ public class Matchmaking : GlobalEventListener
     public static bool isDebug;
 
     private Cooldown countdown;
+    private IDisposable obs;
 
     public bool IsMatchmaking { get { return acceptsConnections; } }
 
@@ -137,6 +138,9 @@ public class Matchmaking : GlobalEventListener
         if (!BoltNetwork.isRunning)
             return;
 
+        // Stops the quick host's wait, the fallback timer and a pending StartMatch, so none goes single player.
+        StopAllCoroutines();
+        if (obs != null) obs.Dispose();
         BoltLauncher.Shutdown();
         isQuick = false;
         acceptsConnections = false;
@@ -291,7 +295,7 @@ public class Matchmaking : GlobalEventListener
     private IEnumerator QuickServerRoutine()
     {
         countdown = new Cooldown(gameConfig.gameData.MatchMaking.serverSearchTime, true);
-        var obs =
+        obs =
             Observable.Interval(TimeSpan.FromSeconds(1)).Subscribe(
                 _ =>
                 {
@@ -316,7 +320,7 @@ public class Matchmaking : GlobalEventListener
         {
             SinglePlayer();
         }
-        // Disposed only after the wait ends, so the once-a-second status updates run for the whole
+        // Disposed after the wait ends (or by StopMatchmaking), so the once-a-second status updates run for the whole
         // countdown.
         obs.Dispose();
     }

@@ -107,6 +107,26 @@ public class GameTests
 	}
 
 	[Test]
+	public void CancellingAQuickMatchKeepsTheLobbyOnBothRollsAndALaterMatchPlays()
+	{
+		StartLobby();
+		foreach (var chance in new[] { 1f, 0f }) // the roll that hosts, then the one that joins as a client
+		{
+			Config.MatchMaking.randomServerChance = chance;
+			Actions.Click("PlayButton");
+			EngineDriver.RunFrames(2);
+			Actions.Click("CancelButton");
+			EngineDriver.RunSeconds(10f, 0.1f);
+			Assert.IsTrue(GameLogic.sceneRefs.Lobby.activeSelf, "the lobby stays after cancel, chance " + chance);
+			Assert.IsFalse(BoltNetwork.isRunning, "no match starts");
+			Assert.IsNotNull(GameObject.Find("PlayButton"));
+			Assert.AreEqual("", Text("StatusText"), "the search's countdown stops too");
+		}
+		PlayMatch(5f, 1f);
+		Assert.AreEqual(8, GameLogic.currentPlayers.Count);
+	}
+
+	[Test]
 	public void AMatchCountsDownRunsItsClockAndEndsWithEightRankedPlayersAndTheirExperience()
 	{
 		StartLobby();
