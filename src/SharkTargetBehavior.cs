@@ -5,14 +5,30 @@ using UnityEngine;
 
 public class SharkTargetBehavior : Bolt.EntityEventListener<ISharkState>
 {
-	[SerializeField]
+	#if UNITY_EDITOR
+	[HideInInspector]
+	#else
+    [SerializeField]
+	#endif
 	private BoxCollider	sharkCollider;
-	[SerializeField]
+	#if UNITY_EDITOR
+	[HideInInspector]
+	#else
+    [SerializeField]
+	#endif
 	private CharacterController controller;
-	[SerializeField]
+	#if UNITY_EDITOR
+	[HideInInspector]
+	#else
+    [SerializeField]
+	#endif
 	private float sineFrequency, magnitude, turnAmount;
 
+	#if UNITY_EDITOR
+	[HideInInspector]
+	#else
 	[SerializeField]
+	#endif
 	private Animator sharkAnims;
 
 	public MovementControlSettings movControls;
