@@ -9,7 +9,7 @@ namespace CALDEZO
         Pooling.MasterPool masterPool;
         static Scene instance;
 
-        public static ECS.Container Entities => instance != null ? instance.entities : null;
+        public static ECS.Container Entities => instance.entities;
         public static Pooling.MasterPool MasterPool => instance.masterPool;
 
         void Awake()
