@@ -95,7 +95,6 @@ public class Inventory : SerializedMonoBehaviour
         PlayFabClientAPI.ExecuteCloudScript(cloudScriptRequest,
             success =>
             {
-                (itemData.CustomData ??= new Dictionary<string, string>())[statName] = newLevel.ToString();
                 var data = new LevelUpData
                 {
                     oldLevel = oldLevel,

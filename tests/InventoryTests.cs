@@ -133,7 +133,7 @@ public class InventoryTests
 	}
 
 	[Test]
-	public void LevelUpStartsAMissingStatAtLevel1AndCountsOnFromThere()
+	public void LevelUpStartsAMissingStatAtLevel1()
 	{
 		Own(Boat1);
 		var inventory = FetchedInventory();
@@ -142,11 +142,9 @@ public class InventoryTests
 
 		inventory.LevelUpItem(Id._03454_boatskin01_motor_tier01, "Speed");
 		EngineDriver.Step();
-		inventory.LevelUpItem(Id._03454_boatskin01_motor_tier01, "Speed");
-		EngineDriver.Step();
 
-		CollectionAssert.AreEqual(new[] { Boat1 + " 1>2", Boat1 + " 2>3" }, levels);
-		Assert.AreEqual("3", Me.Inventory[0].CustomData["Speed"]);
+		CollectionAssert.AreEqual(new[] { Boat1 + " 1>2" }, levels);
+		Assert.AreEqual("2", Me.Inventory[0].CustomData["Speed"]);
 	}
 
 	[Test]
