@@ -181,6 +181,7 @@ public class InventoryTests
 	{
 		Me.VirtualCurrency["CO"] = 120;
 		var wallet = Add<Wallet>();
+		wallet.SetPrivateField(new ReactiveDictionary<PlayFabCurrency.CurrencyName, int>(), "<Currencies>k__BackingField");
 		int fetched = 0;
 		wallet.ObserveFetchInventory().Subscribe(_ => fetched++);
 

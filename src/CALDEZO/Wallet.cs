@@ -36,7 +36,7 @@ namespace CALDEZO
         /// keyed by an enum is not serializable by Unity's Json Utility,
         /// which is why this class is a SerializedMonoBehaviour.
         /// </summary>
-        [OdinSerialize] public ReactiveDictionary<PlayFabCurrency.CurrencyName, int> Currencies { get; private set; } = new ReactiveDictionary<PlayFabCurrency.CurrencyName, int>();
+        [OdinSerialize] public ReactiveDictionary<PlayFabCurrency.CurrencyName, int> Currencies { get; private set; }
 
         /// <summary>
         /// The subject is created lazily on first subscription; fetches before anyone subscribes
@@ -49,7 +49,8 @@ namespace CALDEZO
 
         public int GetCurrency(PlayFabCurrency.CurrencyName currency)
         {
-            // Throws KeyNotFoundException for a currency not yet fetched.
+            // Throws KeyNotFoundException for a currency not yet fetched, and fails while
+            // Currencies is still null.
             return Currencies[currency];
         }
 
