@@ -65,9 +65,8 @@ public class DialogPanel : SerializedMonoBehaviour
 		}
 		else if (!LobbyUIManager.inMainScreen && showingDialog)
 		{
-			// Escape acts as the continue button: it answers No to the quit prompt, which restores the
-			// flag, and only dismisses a message shown over a sub-screen, which keeps the flag cleared.
-			continueButton.onClick.Invoke();
+			HideDialogPanel();
+			LobbyUIManager.inMainScreen = true;
 		}
 	}
 

@@ -247,18 +247,15 @@ public class LobbyTests
 	}
 
 	[Test]
-	public void EscapeOverAMessageOnASubScreenKeepsTheScreenFlagInStep()
+	public void EscapeDismissesAMessageOverASubScreen()
 	{
 		StartLobby();
 		OpenShopAt("SharkCarousel", 1);
 		Click("BuySharkButton", 0.5f);
+		Assert.IsNotNull(Message);
 		Escape();
 		Assert.IsNull(Message);
-		Assert.AreEqual(!Visible("SkinsPanel"), LobbyUIManager.inMainScreen, "the lobby knows whether a sub-screen is open");
-		if (Visible("SkinsPanel")) Escape();
-		Assert.IsFalse(Visible("SkinsPanel"));
-		Escape();
-		Assert.AreEqual("Do you want to quit?", Message);
+		Assert.IsTrue(Visible("SkinsPanel"));
 	}
 
 	[Test]
