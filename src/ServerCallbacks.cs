@@ -520,12 +520,6 @@ public class ServerCallbacks : GlobalEventListener
             CreatePickUpEvent spawnEvent = CreatePickUpEvent.Create(ReliabilityModes.ReliableOrdered);
             
             spawnEvent.PickUpId = container.SelectPickUp(GameLogic.gameData.originalTime, GameLogic.gameData.state.GameTime);
-            // No pickup fits this moment of the match: none this round, the next one tries again.
-            if(spawnEvent.PickUpId == string.Empty)
-            {
-                yield return new WaitForSeconds(config.gameData.Match.pickUpSpawnRate);
-                continue;
-            }
 
             Vector3 pos = SelectRandomPosition(container.PickUps[spawnEvent.PickUpId].GetComponent<PickUpID>().locationWeights);
 
