@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using CALDEZO.Tests;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,7 +16,6 @@ public static class Scenes
 	public static void Start(string prefsFile = null)
 	{
 		EngineDriver.Reset();
-		NewSession();
 		if (prefsFile != null)
 		{
 			PlayerPrefs.UseFile(prefsFile);
@@ -28,36 +26,6 @@ public static class Scenes
 		EngineDriver.RegisterScene(Menu, 2, BuildMenu);
 		UnityEngine.SceneManagement.SceneManager.LoadScene(Boot);
 		EngineDriver.Step();
-	}
-
-	/// A new play session starts with the service layer's static state cleared, as the engine's domain reload does.
-	static void NewSession()
-	{
-		void Clear(Type type, params string[] fields)
-		{
-			foreach (var name in fields)
-			{
-				var f = type.GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-				f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-			}
-		}
-		Clear(typeof(ServicesInitializer), "didInit");
-		Clear(typeof(Account), "isLoggedIn", "playerID", "LoggedIn", "TitleDataRecieved");
-		Clear(typeof(Analytics), "CanLog");
-		Clear(typeof(Messaging), "registered");
-		Clear(typeof(Purchasing), "isPurchasing", "isRestoringPurchases");
-		Clear(typeof(Progress), "AddedNewEntry");
-		Clear(typeof(AchievementTracker), "AchievementCompleted");
-		Vibrations.canVibrate = true;
-		Clear(typeof(GameLogic), "gameData", "sceneRefs", "showInterstitialAd");
-		GameLogic.currentPlayers.Clear();
-		GameLogic.pickUpsInScene.Clear();
-		GameLogic.infoDisplays.Clear();
-		PlayerObjectRegistry.players.Clear();
-		Match.nickname = string.Empty;
-		Clear(typeof(Match), "usePlayerSkills");
-		LobbyUIManager.inMainScreen = true;
-		Clear(typeof(LobbyUIManager), "EscapeButtonPressed");
 	}
 
 	static void BuildBoot()
