@@ -36,8 +36,6 @@ public static class Scenes
 		boot.AddComponent<LobbyLoading>();
 		boot.AddComponent<ResolutionManager>().SetPrivateField(camera.GetComponent<Camera>(), "targetCamera");
 		new GameObject("ServicesInitializer").AddComponent<ServicesInitializer>().SetPrivateField(ServicePrefabs(), "standaloneServices");
-		EngineDriver.Later(() => Debug.Log("Services: " + string.Join(", ", typeof(Service).GetProperties()
-			.Select(p => p.Name + "=" + (p.GetValue(null) is Component c && c != null ? c.name : "null")))));
 	}
 
 	/// The standalone service prefabs: one a service, with the inspector values the services read.
