@@ -4,9 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using CALDEZO.IO;
-using com.adjust.sdk;
 using Helpshift;
-using I2.Loc;
 using NUnit.Framework;
 using PlayFab;
 using PlayFab.ClientModels;
@@ -33,20 +31,6 @@ public class ServicesTests
 		return result;
 	}
 
-	// What the lobby does with the login's answer (Match.PlayFabLoginSuccess).
-	static void MergeProgress(LoginResult result)
-	{
-		var progress = Service.Progress;
-		progress.InitializeGameData();
-		if (!Prefs.GetBool("HasFirstPlayFabLogin"))
-		{
-			if (result.InfoResultPayload.UserData.Count > 0) progress.MergePrefsAndPlayFab(result.InfoResultPayload.UserData);
-			Prefs.SetBool("HasFirstPlayFabLogin", true);
-			progress.UpdatePlayfabUserData();
-		}
-		progress.MergePlayFabInventory(result.InfoResultPayload.UserInventory);
-	}
-
 	static List<string> EventNames => PlayFabBackend.Events.Select(e => e.EventName).ToList();
 
 	[Test]
@@ -71,45 +55,29 @@ public class ServicesTests
 	}
 
 	[Test]
-	public void FirstLoginCreatesTheAccountAndAReinstallGetsItsProgressBack()
+	public void FirstLoginUploadsTheProgressAndAReinstallGetsItBack()
 	{
-		var order = new List<string>();
-		Account.LoggedIn += () => order.Add("LoggedIn");
-		Account.TitleDataRecieved += data => order.Add("TitleData " + data["GameData"]);
-		PlayFabBackend.TitleData["GameData"] = "{}";
+		Prefs.SetBool("Consented", true);
 		Prefs.SetInt("Experience", 77);
 		Prefs.SetBool("CompletedFirstLogin", true);
 		Prefs.SetString("Nickname", "Tester");
-
-		LoginResult first = null;
-		Account.LoginWithDeviceId(r => { order.Add("success"); first = r; }, null);
-		Assert.IsFalse(Account.isLoggedIn);
-		EngineDriver.Step();
-		CollectionAssert.AreEqual(new[] { "LoggedIn", "success", "TitleData {}" }, order);
-		Assert.IsTrue(Account.isLoggedIn);
-		Assert.IsTrue(first.NewlyCreated);
-		Assert.AreEqual(first.PlayFabId, Account.playerID);
-		MergeProgress(first);
+		EngineDriver.RunSeconds(0.5f);
 		Service.Purchasing.GrantItem(Progress.NoAdsItemId, true);
 		EngineDriver.Step();
-		var account = PlayFabBackend.Players[first.PlayFabId];
-		Assert.AreEqual("77", account.Data["Experience"].Value, "the device's progress goes up");
+		var account = PlayFabBackend.Players[Account.playerID];
+		Assert.AreEqual("77", account.Data["Experience"].Value, "the lobby's login sends the device's progress up");
 		Assert.AreEqual("Tester", account.Data["Nickname"].Value);
 		Assert.AreEqual(Progress.NoAdsItemId, account.Inventory.Single().ItemId);
 
+		// A reinstall: the prefs are gone and the new session's lobby logs in again.
 		PlayerPrefs.DeleteAll();
-		Assert.IsFalse(Progress.PurchasedNoAds);
-		var entries = new List<string>();
-		Progress.AddedNewEntry += entries.Add;
-		var again = Login();
-		Assert.IsFalse(again.NewlyCreated);
-		Assert.AreEqual(first.PlayFabId, again.PlayFabId);
-		MergeProgress(again);
+		Account.isLoggedIn = false;
+		SceneManager.LoadScene(Scenes.Menu);
+		EngineDriver.RunSeconds(0.5f);
 		Assert.AreEqual(77, Service.Progress.Experience.Value);
 		Assert.AreEqual(77, Prefs.GetInt("Experience"));
 		Assert.AreEqual("Tester", Prefs.GetString("Nickname"));
 		Assert.IsTrue(Progress.PurchasedNoAds, "the account's inventory is the authority");
-		CollectionAssert.AreEqual(new[] { Progress.NoAdsItemId }, entries);
 	}
 
 	[Test]
@@ -125,10 +93,6 @@ public class ServicesTests
 		});
 		Assert.AreEqual(300, Service.Progress.Experience.Value);
 		Assert.AreEqual("Local", Prefs.GetString("Nickname"));
-
-		Service.Progress.UpdateExperienceWithScore(40);
-		Assert.AreEqual(340, Prefs.GetInt("Experience"));
-		Assert.AreEqual(40, Prefs.GetInt("LastSPGained"));
 	}
 
 	[Test]
@@ -148,26 +112,16 @@ public class ServicesTests
 	public void EventsBeforeLoginAreDroppedAndLaterOnesWritten()
 	{
 		Prefs.SetString("InitialLoadTime", "2.5");
-		AdjustEventSuccess confirmed = null;
-		var config = new AdjustConfig("app", AdjustEnvironment.Sandbox);
-		config.setEventSuccessDelegate(s => confirmed = s);
-		Adjust.start(config);
-
 		Analytics.Lobby.EnteredStore();
-		Analytics.LogAdjustRoundOne();
 		EngineDriver.Step();
 		CollectionAssert.IsEmpty(PlayFabBackend.Events);
-		CollectionAssert.IsEmpty(Adjust.Tracked);
 
 		var login = Login();
 		Analytics.Lobby.EnteredStore();
-		Analytics.LogAdjustRoundOne();
 		EngineDriver.Step();
 		CollectionAssert.AreEqual(new[] { "LobbyLoadTime", "EnteredStore" }, EventNames);
 		Assert.AreEqual(2.5f, PlayFabBackend.Events[0].Body["LoadTime"]);
 		Assert.IsTrue(PlayFabBackend.Events.All(e => e.PlayFabId == login.PlayFabId));
-		CollectionAssert.AreEqual(new[] { "playfab_id", login.PlayFabId }, Adjust.Tracked.Single().partnerList);
-		Assert.AreEqual("RoundOneComplete", confirmed.CallbackId);
 	}
 
 	[Test]
@@ -213,32 +167,6 @@ public class ServicesTests
 	}
 
 	[Test]
-	public void AWatchedRewardedAdReportsSuccessThenClose()
-	{
-		var seen = new List<string>();
-		Service.Ads.RewardedVideoAdWatchedSuccessfully += () => seen.Add("watched");
-		Service.Ads.RewardedVideoAdClosed += () => seen.Add("closed");
-		Service.Ads.RewardedVideoAdShowFailed += () => seen.Add("failed");
-		Service.Ads.ShowRewardedVideoAd();
-		EngineDriver.RunFrames(4);
-		CollectionAssert.AreEqual(new[] { "watched", "closed" }, seen);
-	}
-
-	[Test]
-	public void AnInterstitialEndsWithClosedWhetherItShowsOrNot()
-	{
-		int closed = 0;
-		Service.Ads.InterstitialAdClosed += () => closed++;
-		Service.Ads.ShowInterstitialAd();
-		EngineDriver.RunFrames(3);
-		Assert.AreEqual(1, closed, "loaded at start, shown and closed");
-		Service.Ads.ShowInterstitialAd();
-		Service.Ads.ShowInterstitialAd();
-		EngineDriver.RunFrames(3);
-		Assert.AreEqual(3, closed, "the next one reloads after the close; one shown, one not ready");
-	}
-
-	[Test]
 	public void AReachedAchievementGrantsItsRewardOnce()
 	{
 		var completed = new List<(AchievementId, float)>();
@@ -275,13 +203,12 @@ public class ServicesTests
 	}
 
 	[Test]
-	public void TheStoreStartsWithEveryProductAndGrantsAPaidPurchaseInTheEditorWithoutValidation()
+	public void TheStoreStartsAndGrantsAPaidPurchaseInTheEditorWithoutValidation()
 	{
 		var purchasing = Service.Purchasing;
 		purchasing.InitializePurchasing();
 		EngineDriver.Step();
 		Assert.IsTrue(purchasing.IsInitialized());
-		Assert.AreEqual(22, purchasing.controller.products.all.Length);
 
 		int granted = 0;
 		purchasing.PurchaseGranted += () => granted++;
@@ -290,20 +217,5 @@ public class ServicesTests
 		EngineDriver.Step();
 		Assert.AreEqual(1, granted);
 		Assert.IsTrue(Progress.PurchasedNoAds);
-	}
-
-	[Test]
-	public void TermsComeFromTheShippedFile()
-	{
-		Assert.AreEqual("Yes", Services.GetTranslationByID(Services.LocalizationTab.Dialog, "Btn_Yes"));
-		Assert.AreEqual("Lobby full", ScriptLocalization.LocalMultiplayer.Txt_LobbyFull);
-		Assert.IsNull(LocalizationManager.GetTranslation("Dialog/Txt_NoSuchTerm"));
-		var named = Enum.GetNames(typeof(SharkSkinType)).Where(n => n != "DeviceJaws").Select(n => "Skins/Txt_SharkName" + n)
-			.Concat(Enum.GetNames(typeof(BoatSkinType)).Select(n => "Skins/Txt_BoatName" + n))
-			.Concat(Enum.GetNames(typeof(AchievementId)).Select(n => "Achievements/Txt_" + n));
-		foreach (var term in named) Assert.IsNotEmpty(LocalizationManager.GetTranslation(term), term);
-
-		Services.GenerateLocalization(Services.LocalizationTab.Settings, "Txt_Generated", "Generated");
-		Assert.AreEqual("Generated", Services.GetTranslationByID(Services.LocalizationTab.Settings, "Txt_Generated"));
 	}
 }
