@@ -191,12 +191,12 @@ public class GameTests
 	[Test]
 	public void AClientMirrorsTheServersEntitiesStateAndEvents()
 	{
-		var match = StartLobby();
+		StartLobby();
 		BoltLauncher.StartClient();
 		EngineDriver.RunFrames(3);
-		var callbacks = Object.FindObjectOfType<ClientCallbacks>();
-		Assert.IsNotNull(callbacks, "the networking library adds the client's callbacks");
-		callbacks.Init(match.gameConfig);
+		// What the networking library reports once the client reaches a server: the matchmaking starts the match.
+		Object.FindObjectOfType<Matchmaking>().Connected(null);
+		EngineDriver.RunFrames(5);
 
 		var gameData = BoltNetwork.ReceiveEntity(BoltPrefabs.GameData, null, Vector3.zero, Quaternion.identity, false);
 		Assert.AreSame(gameData.GetComponent<GameDataEventListener>(), GameLogic.gameData);
