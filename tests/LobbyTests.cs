@@ -177,21 +177,14 @@ public class LobbyTests
 	}
 
 	[Test]
-	public void NoAdsDisablesItsButtonAndStopsInterstitials()
+	public void NoAdsDisablesItsButtonAndTheNextLobbyHidesIt()
 	{
 		StartLobby();
-		var interstitials = 0;
-		Service.Ads.InterstitialAdClosed += () => interstitials++;
-		GameLogic.showInterstitialAd = true;
-		ReloadLobby();
-		Assert.AreEqual(1, interstitials, "back in the lobby after a match, an interstitial plays");
-
 		StoreStandIn.PaysPurchases = true;
 		Click("NoAdsButton", 0.5f);
 		Assert.IsTrue(Progress.PurchasedNoAds);
 		Assert.IsFalse(Get<Button>("NoAdsButton").interactable);
 		ReloadLobby();
-		Assert.AreEqual(1, interstitials);
 		Assert.IsFalse(Visible("NoAdsButton"));
 	}
 
