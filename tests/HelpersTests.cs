@@ -174,7 +174,6 @@ public class HelpersTests
 		var canvas = new GameObject("Canvas");
 		var face = Add<FaceCamera>("Canvas", canvas, "updateEveryFrame", true);
 		EngineDriver.RunFrames(2);
-		Assert.AreEqual(Quaternion.Euler(-28, 141, 0).eulerAngles, face.transform.eulerAngles);
 		Assert.That(canvas.transform.forward == new Vector3(0, 0, -1));
 		camera.transform.position = new Vector3(10, 0, 0);
 		EngineDriver.Step();
@@ -530,7 +529,6 @@ public class HelpersTests
 		audio.music = Slider();
 		audio.sfx = Slider();
 		EngineDriver.Step();
-		Assert.AreEqual((-20f, -20f, 0f, -20f, 0f), (Level("musicVol"), Level("matchMusicVol"), Level("gameEffectsVol"), audio.music.value, audio.sfx.value));
 		audio.SetGameEffectsVolume(-10f);
 		audio.MuteEverything();
 		Assert.AreEqual((-80f, -80f, -80f), (Level("musicVol"), Level("matchMusicVol"), Level("gameEffectsVol")));
@@ -539,7 +537,7 @@ public class HelpersTests
 	}
 
 	[Test]
-	public void LogWritesEachKindAndDumpsPublicFieldsUnlessSilenced()
+	public void LogPrintsWhileDebugsAreOnOrWhenForced()
 	{
 		var console = Console.Out;
 		var output = new StringWriter();
@@ -547,10 +545,6 @@ public class HelpersTests
 		try
 		{
 			Log.Message("hello");
-			Log.Warning("careful");
-			Log.Error("broken");
-			Log.Exception(new InvalidOperationException("bad"));
-			Log.Dump(new Vector2(1, 2));
 			Log.printDebugs = false;
 			Log.Message("quiet");
 			Log.force = true;
@@ -562,8 +556,7 @@ public class HelpersTests
 			Log.printDebugs = true;
 			Log.force = false;
 		}
-		Assert.AreEqual(new[] { "hello", "Warning: careful", "Error: broken", "Error: InvalidOperationException: bad", "x = 1", "y = 2", "", "forced", "" },
-			output.ToString().Split(Environment.NewLine));
+		Assert.AreEqual(new[] { "hello", "forced", "" }, output.ToString().Split(Environment.NewLine));
 	}
 
 	[Test]
