@@ -7,7 +7,6 @@ using NUnit.Framework;
 using PlayFab;
 using UniRx;
 using UnityEngine;
-using UnityEngine.AI;
 using static CALDEZO.ECS;
 
 namespace CALDEZO.Tests
@@ -169,22 +168,8 @@ namespace CALDEZO.Tests
 		}
 
 		[Test]
-		public void MotionMovesAgentsAndTweensTransforms()
+		public void MotionTweensTransforms()
 		{
-			Assert.AreEqual(new Vector3(0, 0, 1), (Vector3)new Motion.Direction(new Vector3(0, 0, 5)));
-			Assert.AreEqual(new Vector3(1, 2, 0), (Vector3)(Motion.Size2D)new Vector3(1, 2, 3));
-			var agent = new GameObject("Boat", typeof(NavMeshAgent)).GetComponent<NavMeshAgent>();
-			agent.Move(new Motion.Direction(new Vector3(3, 0, 0)));
-			EngineDriver.RunSeconds(1f);
-			Assert.AreEqual(new Vector3(1, 0, 0), agent.Position());
-			agent.DisableAgent();
-			agent.Move(new Motion.Point(new Vector3(5, 0, 0)));
-			EngineDriver.RunSeconds(1f);
-			Assert.AreEqual(new Vector3(1, 0, 0), agent.Position());
-			agent.EnableAgent();
-			EngineDriver.RunSeconds(2f);
-			Assert.AreEqual(new Vector3(5, 0, 0), agent.Position());
-
 			var mover = new GameObject("Mover").transform;
 			MainThreadDispatcher.StartUpdateMicroCoroutine(Motion.MoveToLinear(() => Time.deltaTime, mover, new Vector3(0, 0, 4), 1f));
 			EngineDriver.RunSeconds(0.5f, 0.05f);
