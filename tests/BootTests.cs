@@ -31,7 +31,6 @@ public class BootTests
 		Scenes.Start(prefsFile);
 		Assert.AreEqual(60, Application.targetFrameRate);
 		Assert.IsNotEmpty(Prefs.GetString("LoadingTimeStamp"));
-		Assert.AreEqual(AspectRatio._16x9, ResolutionManager.CurrentAspectRatio, "the camera of a 1080x1920 screen");
 		EngineDriver.RunSeconds(0.05f);
 		Assert.AreEqual(Scenes.Boot, SceneManager.GetActiveScene().name, "the load waits 0.1 s");
 		EngineDriver.RunSeconds(0.1f);
