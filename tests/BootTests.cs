@@ -59,6 +59,7 @@ public class BootTests
 		Assert.AreEqual(Scenes.Menu, SceneManager.GetActiveScene().name);
 
 		Application.Quit();
+		NewSessionAttribute.Begin();
 		Scenes.Start(prefsFile);
 		EngineDriver.RunSeconds(0.2f);
 		Assert.AreEqual(Scenes.Menu, SceneManager.GetActiveScene().name);

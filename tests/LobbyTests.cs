@@ -163,6 +163,7 @@ public class LobbyTests
 			Click("SelectButton");
 			Application.Quit();
 
+			NewSessionAttribute.Begin();
 			StartLobby(prefsFile: prefs);
 			Click("SkinsButton");
 			Assert.AreEqual("Motor Boat", Text("BoatName"));

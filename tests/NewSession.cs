@@ -15,7 +15,10 @@ public class NewSessionAttribute : Attribute, ITestAction
 
 	public void AfterTest(ITest test) { }
 
-	public void BeforeTest(ITest test)
+	public void BeforeTest(ITest test) => Begin();
+
+	/// Also for a test that restarts the host within itself.
+	public static void Begin()
 	{
 		void Clear(Type type, params string[] fields)
 		{
