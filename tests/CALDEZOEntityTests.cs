@@ -101,6 +101,7 @@ namespace CALDEZO.Tests
 		[Test]
 		public void HealthReportsEachKindOfChange()
 		{
+			new GameObject("Scene", typeof(Scene));
 			var go = Fixture.Inactive("Boat");
 			var health = go.AddHealth(EntityId.Player, 100);
 			var e = go.AddEntity(EntityId.Player);
@@ -126,6 +127,7 @@ namespace CALDEZO.Tests
 		[Test]
 		public void HealthModiferAppliesConfiguredPowerAndReportsKills()
 		{
+			new GameObject("Scene", typeof(Scene));
 			var boat = Fixture.Inactive("Boat");
 			var health = boat.AddHealth(EntityId.Player, 100);
 			var events = boat.AddComponent<HealthEvents>();
@@ -170,6 +172,7 @@ namespace CALDEZO.Tests
 		[Test]
 		public void ProvideForHandlersFeedsEnabledEntitiesToAStatCollection()
 		{
+			new GameObject("Scene", typeof(Scene));
 			var pickup = Fixture.Inactive("Pickup", typeof(ObservableEntityOnEnable));
 			pickup.AddEntity(EntityId.Pickup);
 			var rock = Fixture.Inactive("Rock", typeof(ObservableEntityOnEnable));

@@ -51,6 +51,7 @@ namespace CALDEZO.Tests
 		[Test]
 		public void ProximityCollectorKeepsAllowedEntitiesAndFindsTheClosest()
 		{
+			new GameObject("Scene", typeof(Scene));
 			var shark = Fixture.Inactive("Shark", typeof(SphereCollider), typeof(ProximityCollector));
 			var sense = shark.GetComponent<SphereCollider>();
 			sense.isTrigger = true;
