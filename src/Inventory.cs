@@ -133,7 +133,7 @@ public class Inventory : SerializedMonoBehaviour
         var purchasedItem = success.Items[0];
         PlayFabInventory.ItemId enumId = (PlayFabInventory.ItemId)Enum.Parse(typeof(PlayFabInventory.ItemId), purchasedItem.ItemId.ToEnumName());
 
-        items.Add(enumId, purchasedItem);
+        items[enumId] = purchasedItem;
         purchaseItemEvent?.OnNext(Unit.Default);
     }
     public void PurchaseBundleSuccess(PurchaseItemResult success)
@@ -141,7 +141,7 @@ public class Inventory : SerializedMonoBehaviour
         var purchasedItem = success.Items[0];
         PlayFabInventory.BundleId enumId = (PlayFabInventory.BundleId)Enum.Parse(typeof(PlayFabInventory.BundleId), purchasedItem.ItemId.ToEnumName());
 
-        bundles.Add(enumId, purchasedItem);
+        bundles[enumId] = purchasedItem;
         purchaseItemEvent?.OnNext(Unit.Default);
     }
     public void PurchaseContainerSuccess(PurchaseItemResult success)
@@ -149,7 +149,7 @@ public class Inventory : SerializedMonoBehaviour
         var purchasedItem = success.Items[0];
         PlayFabInventory.ContainerId enumId = (PlayFabInventory.ContainerId)Enum.Parse(typeof(PlayFabInventory.ContainerId), purchasedItem.ItemId.ToEnumName());
 
-        containers.Add(enumId, purchasedItem);
+        containers[enumId] = purchasedItem;
         purchaseItemEvent?.OnNext(Unit.Default);
     }
     #endregion
@@ -192,17 +192,17 @@ public class Inventory : SerializedMonoBehaviour
                             if (catalogItem.type == Catalog.ItemType.Item)
                             {
                                 PlayFabInventory.ItemId enumId = (PlayFabInventory.ItemId)Enum.Parse(typeof(PlayFabInventory.ItemId), playFabItem.ItemId.ToEnumName());
-                                items.Add(enumId, playFabItem);
+                                items[enumId] = playFabItem;
                             }
                             if (catalogItem.type == Catalog.ItemType.Bundle)
                             {
                                 PlayFabInventory.BundleId enumId = (PlayFabInventory.BundleId)Enum.Parse(typeof(PlayFabInventory.BundleId), playFabItem.ItemId.ToEnumName());
-                                bundles.Add(enumId, playFabItem);
+                                bundles[enumId] = playFabItem;
                             }
                             if (catalogItem.type == Catalog.ItemType.Container)
                             {
                                 PlayFabInventory.ContainerId enumId = (PlayFabInventory.ContainerId)Enum.Parse(typeof(PlayFabInventory.ContainerId), playFabItem.ItemId.ToEnumName());
-                                containers.Add(enumId, playFabItem);
+                                containers[enumId] = playFabItem;
                             }
                         }
                     }

@@ -97,11 +97,12 @@ public class InventoryTests
 	{
 		Own(Boat1);
 		Own(Shark1);
+		Own(Boat1);
 		Me.Inventory.Add(new ItemInstance { ItemId = "retired_item", ItemInstanceId = "R" });
 		int fetched = 0;
 		var inventory = FetchedInventory(i => i.ObserveFetchInventory().Subscribe(_ => fetched++));
 
-		Assert.AreEqual(1, fetched);
+		Assert.AreEqual(1, fetched, "a second instance of an owned id doesn't stop the fetch");
 		CollectionAssert.AreEqual(new[] { Id._03454_boatskin01_motor_tier01, Id._03454_sharkskin01_mecha_tier01 }, inventory.items.Keys);
 		Assert.AreEqual(0, inventory.bundles.Count + inventory.containers.Count);
 		CollectionAssert.AreEqual(new[] { Boat1 }, inventory.GetGroupFromItems(PlayFabInventory.ItemClass.boatskin).Select(i => i.ItemId));
