@@ -95,6 +95,7 @@ public class Inventory : SerializedMonoBehaviour
         PlayFabClientAPI.ExecuteCloudScript(cloudScriptRequest,
             success =>
             {
+                (itemData.CustomData ??= new Dictionary<string, string>())[statName] = newLevel.ToString();
                 var data = new LevelUpData
                 {
                     oldLevel = oldLevel,

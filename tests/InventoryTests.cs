@@ -134,7 +134,7 @@ public class InventoryTests
 	}
 
 	[Test]
-	public void LevelUpStartsAMissingStatAtLevel1()
+	public void LevelUpStartsAMissingStatAtLevel1AndCountsOnFromThere()
 	{
 		Own(Boat1);
 		var inventory = FetchedInventory();
@@ -143,9 +143,11 @@ public class InventoryTests
 
 		inventory.LevelUpItem(Id._03454_boatskin01_motor_tier01, "Speed");
 		EngineDriver.Step();
+		inventory.LevelUpItem(Id._03454_boatskin01_motor_tier01, "Speed");
+		EngineDriver.Step();
 
-		CollectionAssert.AreEqual(new[] { Boat1 + " 1>2" }, levels);
-		Assert.AreEqual("2", Me.Inventory[0].CustomData["Speed"]);
+		CollectionAssert.AreEqual(new[] { Boat1 + " 1>2", Boat1 + " 2>3" }, levels);
+		Assert.AreEqual("3", Me.Inventory[0].CustomData["Speed"]);
 	}
 
 	[Test]
