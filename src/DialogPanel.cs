@@ -30,7 +30,7 @@ public class DialogPanel : SerializedMonoBehaviour
     void Start()
     {
         // Failed rewarded ads and failed purchases both report through this panel.
-        Service.Ads.RewardedVideoAdShowFailed += () => ShowMessage("Oops! Error trying to show rewarded ad.");
+        Service.Ads.RewardedVideoAdShowFailed += OnRewardedAdShowFailed;
         Service.Purchasing.PurchaseFailed += OnPurchaseFailed;
 
 		LobbyUIManager.EscapeButtonPressed += OnEscapeButtonPressed;
@@ -38,8 +38,12 @@ public class DialogPanel : SerializedMonoBehaviour
 
 	void OnDestroy()
 	{
+		Service.Ads.RewardedVideoAdShowFailed -= OnRewardedAdShowFailed;
+		Service.Purchasing.PurchaseFailed -= OnPurchaseFailed;
 		LobbyUIManager.EscapeButtonPressed -= OnEscapeButtonPressed;
 	}
+
+    void OnRewardedAdShowFailed() => ShowMessage("Oops! Error trying to show rewarded ad.");
 
 	void OnEscapeButtonPressed()
 	{

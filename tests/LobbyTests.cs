@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using CALDEZO.IO;
 using NUnit.Framework;
 using PlayFab;
@@ -110,6 +111,7 @@ public class LobbyTests
 	public void UnpaidPurchaseShowsTheFailureTextAndGrantsNothing()
 	{
 		StartLobby();
+		ReloadLobby();
 		OpenShopAt("SharkCarousel", 1);
 		Click("BuySharkButton", 0.5f);
 		Assert.AreEqual("The payment was declined.", Message);
@@ -118,6 +120,9 @@ public class LobbyTests
 		Click("DialogContinue");
 		Assert.IsNull(Message);
 		Assert.IsTrue(Visible("SkinsPanel"));
+		var adFailed = (Action)typeof(Ads).GetField("RewardedVideoAdShowFailed", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Service.Ads);
+		var handlers = adFailed.GetInvocationList().Concat(Service.Purchasing.PurchaseFailed.GetInvocationList());
+		Assert.IsFalse(handlers.Any(h => h.Target is DialogPanel panel && panel == null), "the first lobby's destroyed panel no longer listens");
 	}
 
 	[Test]
