@@ -40,9 +40,9 @@ public class RewardedAdWindow : MonoBehaviour
     public void SetUpWindow(float prizeAmount, string title, Action OnWindowClose)
     {
         Debug.Log("Susbcribing to window close");
-        // Callbacks are added, never replaced, so every SetUpWindow call adds one more callback to
-        // run on close.
-        WindowClosed += OnWindowClose;
+        // The callback replaces the one an earlier SetUpWindow gave, so each close runs only the
+        // latest set-up's callback.
+        WindowClosed = OnWindowClose;
         this.prizeAmount.text = "+ " + prizeAmount;
         this.title.text = title;
     }

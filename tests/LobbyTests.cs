@@ -303,15 +303,19 @@ public class LobbyTests
 	public void RewardedAdWindowPlaysTheAdAndClosesOnSuccess()
 	{
 		StartLobby(() => PlayerPrefs.SetInt("LastSPGained", 40));
+		var closed = new System.Collections.Generic.List<string>();
 		Click("FreeXPButton");
 		Assert.IsTrue(Visible("RewardedAdWindow"));
+		Get<RewardedAdWindow>("RewardedAdWindow").SetUpWindow(40, "Double XP", () => closed.Add("first"));
 		Click("WatchVideoButton", 0.2f);
 		Assert.AreEqual(40, Service.Progress.Experience.Value, "the ad adds the last gain once more, doubling it");
 		EngineDriver.RunSeconds(0.6f);
 		Assert.IsFalse(Visible("RewardedAdWindow"), "the outro hides the window");
 		Click("FreeXPButton");
+		Get<RewardedAdWindow>("RewardedAdWindow").SetUpWindow(40, "Double XP", () => closed.Add("second"));
 		Click("CloseRewardWindowButton", 0.7f);
 		Assert.IsFalse(Visible("RewardedAdWindow"));
+		CollectionAssert.AreEqual(new[] { "first", "second" }, closed, "each close runs only its own set-up's callback");
 	}
 
 	[Test]
