@@ -74,10 +74,11 @@ public class ServicesInitializer : MonoBehaviour
             foreach (var go in gos)
             {
                 if (go == null) continue;
-                // Unity objects override null equality, so ?? may not fall through to the child
-                // search for a missing component; GetComponentInChildren also checks the object
-                // itself.
-                service = go.GetComponent(type) ?? go.GetComponentInChildren(type);
+                // Unity objects override null equality, so a missing component is tested with ==
+                // (?? would not fall through on the editor's fake null) before the child search;
+                // GetComponentInChildren also checks the object itself.
+                service = go.GetComponent(type);
+                if (service == null) service = go.GetComponentInChildren(type);
                 if (service != null) break;
             }
             if (service == null) Debug.LogWarning("Service " + property.Name + " was not found");
