@@ -9,7 +9,7 @@ public static class Utilities
     /// </summary>
     public static IEnumerator CheckConnection(string url, Action Success, Action Failed)
     {
-        var www = new UnityEngine.WWW(url);
+        using var www = new UnityEngine.WWW(url);
         var elapsedTime = 0f;
 
         while (!www.isDone)

@@ -5,7 +5,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public class WWW
+	public class WWW : IDisposable
 	{
 		public WWW(string url)
 		{
@@ -16,5 +16,6 @@ namespace UnityEngine
 		public bool isDone => true;
 		public float progress => 1f;
 		public string error { get; }
+		public void Dispose() { }
 	}
 }
