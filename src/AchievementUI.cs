@@ -23,14 +23,14 @@ public class AchievementUI : MonoBehaviour
     [SerializeField]
     private AchievementsConfig achivementConfig;
 
-    private List<AchievementId> achievementsAlerts;
+    private List<(AchievementId id, float duration)> achievementsAlerts;
 
     /// <summary>
     /// Builds the event-to-holder lookup; a duplicate event in animHolders throws on Add.
     /// </summary>
     public void Awake()
     {
-        achievementsAlerts = new List<AchievementId>();
+        achievementsAlerts = new List<(AchievementId id, float duration)>();
         animationHolders   = new Dictionary<UiEvents, GameObject>();
         foreach (var holder in AnimHolders)
         {
@@ -55,7 +55,7 @@ public class AchievementUI : MonoBehaviour
     [Button("Show Achievement")]
     public void ShowAchievement(AchievementId id, float duration)
     {
-        achievementsAlerts.Add(id);
+        achievementsAlerts.Add((id, duration));
         if (achievementsAlerts.Count > 1) return;
 
         StartCoroutine(ActivateAchievement(id, duration));
@@ -97,9 +97,9 @@ public class AchievementUI : MonoBehaviour
         animationHolders[UiEvents.Achievement].SetActive(false);
         // Remove drops only the first matching entry, so a duplicate id stays queued and is shown
         // again.
-        achievementsAlerts.Remove(id);
+        achievementsAlerts.Remove((id, duration));
         Destroy(go);
         if (achievementsAlerts.Count > 0)
-            StartCoroutine(ActivateAchievement(achievementsAlerts[0], duration));
+            StartCoroutine(ActivateAchievement(achievementsAlerts[0].id, achievementsAlerts[0].duration));
     }
 }
