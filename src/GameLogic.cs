@@ -332,7 +332,8 @@ public static class GameLogic
 
     /// <summary>
     /// Counts down respawnTimer in whole seconds, stopping early if the player became the shark
-    /// meanwhile, then restores the boat.
+    /// meanwhile, then restores the boat; a player that became the shark keeps the shark's model
+    /// and speed.
     /// </summary>
     private static IEnumerator EnableEntity(BoltEntity ent, bool isServer, MatchConfig matchConfig)
     {
@@ -363,11 +364,12 @@ public static class GameLogic
             player.StartCoroutine(LerpCameraBack());
         }
 
-        player.ships.SetActive(!player.sharkOnly);
-        player.fisherman.SetActive(true);
+        player.ships.SetActive(!player.sharkOnly && !player.state.PlayerInfo.IsShark);
+        player.fisherman.SetActive(!player.state.PlayerInfo.IsShark);
 
         // Visuals are restored before the server applies level-based speed.
-        player.currentBoat = SetBoatEvolution(player, matchConfig);
+        if (!player.state.PlayerInfo.IsShark)
+            player.currentBoat = SetBoatEvolution(player, matchConfig);
 
 
         if (isServer)
@@ -376,7 +378,8 @@ public static class GameLogic
             float finalSpeed = matchConfig.boat.baseSpeed +
                                matchConfig.boat.speedIncreasePerLevel * player.state.PlayerInfo.BoatLevel;
 
-            player.movControls.currSpeed = finalSpeed;
+            if (!player.state.PlayerInfo.IsShark)
+                player.movControls.currSpeed = finalSpeed;
             player.movControls.baseSpeed = player.movControls.currSpeed;
             player.radar.enabled = true;
             player.state.PlayerInfo.IsDisabled = false;

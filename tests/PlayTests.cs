@@ -186,6 +186,11 @@ public class PlayTests
 		CollectionAssert.AreEqual(new[] { "3", "2", "1" }, countdown, "the HUD counts it down");
 		Assert.IsTrue(me.ships.activeSelf);
 		Assert.AreEqual(me.actionSlider.boatColor, me.actionSlider.mainFill.color);
+
+		victim.SetFirstShark();
+		RunUntil(() => !victim.state.PlayerInfo.IsDisabled, 1.5f, "a sunk boat made the shark comes back at once");
+		Assert.IsTrue(victim.shark.activeSelf && !victim.ships.activeSelf && !victim.fisherman.activeSelf, "as the shark");
+		Assert.AreEqual(Config.Match.shark.baseSpeed, victim.movControls.currSpeed);
 	}
 
 	[Test]
