@@ -193,8 +193,9 @@ public static class GameLogic
 
     /// <summary>
     /// Locations arrive as text of parenthesised vectors separated by commas; brackets are stripped
-    /// and the string split into floats. Exactly three positions are read, so fewer than nine
-    /// numbers throws.
+    /// and the string split into floats, read with the invariant culture's decimal point as
+    /// Vector3.ToString writes them. Exactly three positions are read, so fewer than nine numbers
+    /// throws.
     /// </summary>
     public static void SpawnPickup(SpawnPickupOnCollision evnt)
     {
@@ -210,7 +211,7 @@ public static class GameLogic
             {
                 // Skips empty pieces left by the split, e.g. from a trailing comma.
                 if (!value.Any()) continue;
-                transformPositions.Add(float.Parse(value));
+                transformPositions.Add(float.Parse(value, System.Globalization.CultureInfo.InvariantCulture));
             }
 
             transforms.Add(new Vector3(transformPositions[0], transformPositions[1], transformPositions[2]));

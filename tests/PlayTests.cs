@@ -142,7 +142,7 @@ public class PlayTests
 		Assert.Less((vfx.transform.position - me.transform.position).magnitude, 5f, "the transform effect plays at the new shark");
 	}
 
-	[Test]
+	[Test, SetCulture("de-DE")] // a phone whose numbers have a decimal comma
 	public void TheSharkEatsABoatWhichDropsThreeSwimmersTheSharkGrowsAndTheBoatRespawns()
 	{
 		var me = StartMatch("HunterButton", lobby: () => Match.usePlayerSkills = Vibrations.canVibrate = true);
