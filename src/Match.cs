@@ -275,6 +275,10 @@ public class Match : SerializedMonoBehaviour
     void OnDestroy()
     {
         Account.TitleDataRecieved -= OnTitleDataRecieved;
+        Service.Ads.RewardedVideoAdWatchedSuccessfully -= musicManager.UnmuteEverything;
+        Service.Ads.InterstitialAdClosed -= musicManager.UnmuteEverything;
+        Service.Ads.RewardedVideoAdClosed -= musicManager.UnmuteEverything;
+        Service.Ads.RewardedVideoAdShowFailed -= musicManager.UnmuteEverything;
         // overly safe stuff, should probably not be necessary
 
         foreach (BoltEntity entity in FindObjectsOfType<BoltEntity>())

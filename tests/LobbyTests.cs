@@ -316,6 +316,10 @@ public class LobbyTests
 		Click("CloseRewardWindowButton", 0.7f);
 		Assert.IsFalse(Visible("RewardedAdWindow"));
 		CollectionAssert.AreEqual(new[] { "first", "second" }, closed, "each close runs only its own set-up's callback");
+
+		ReloadLobby();
+		var watched = (Delegate)typeof(Ads).GetField("RewardedVideoAdWatchedSuccessfully", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Service.Ads);
+		Assert.AreEqual(1, watched.GetInvocationList().Count(d => d.Target is AudioManager), "the old lobby's unmute is let go");
 	}
 
 	[Test]
