@@ -87,12 +87,13 @@ public class ArcSpawner : MonoBehaviour
         {
             float deltaX = Mathf.Lerp(startPos.x, finalPos.x, (elapsedTime / duration));
             float deltaZ = Mathf.Lerp(startPos.z, finalPos.z, (elapsedTime / duration));
-            // The sine runs from pi/6 to pi, so height starts at half the peak and ends at zero.
+            // The sine runs from pi/6 to pi, so height above the target starts at half the peak
+            // and ends at zero.
             // Example: at t = 0 it is sin(pi/6) = 0.5 times the speed.
             float overShoot = Mathf.Sin(Mathf.Lerp(0f + Mathf.PI / 6f, Mathf.PI, elapsedTime / duration)) * finalVerticalSpeed;
             // Height scales with the start height plus 1, so the arc is taller when the spawner
             // sits higher.
-            float deltaY = (startPos.y + 1f) * overShoot;
+            float deltaY = finalPos.y + (startPos.y + 1f) * overShoot;
 
             newPos.Set(deltaX, deltaY, deltaZ);
 

@@ -191,6 +191,10 @@ public class PlayTests
 		RunUntil(() => !victim.state.PlayerInfo.IsDisabled, 1.5f, "a sunk boat made the shark comes back at once");
 		Assert.IsTrue(victim.shark.activeSelf && !victim.ships.activeSelf && !victim.fisherman.activeSelf, "as the shark");
 		Assert.AreEqual(Config.Match.shark.baseSpeed, victim.movControls.currSpeed);
+
+		me.pickupDropper.SpawnPickups(Enumerable.Repeat(new Vector3(0, 10, 0), 3).ToList(), new[] { "a", "b", "c" });
+		Run(2f);
+		Assert.IsTrue(new[] { "a", "b", "c" }.All(id => Mathf.Abs(GameLogic.pickUpsInScene[id].transform.position.y - 10f) < 2.5f), "swimmers land on a raised target");
 	}
 
 	[Test]
