@@ -573,9 +573,9 @@ public class Matchmaking : GlobalEventListener
     {
         if (BoltNetwork.isServer)
         {
-            // Only non-quick hosts restart the countdown. countdown is created only in
-            // QuickServerRoutine, so it is null unless that routine ran.
-            if (!isQuick)
+            // Only quick hosts restart the countdown, so each join extends the search. countdown is
+            // created only in QuickServerRoutine, so it is null unless that routine ran.
+            if (isQuick)
             {
                 if (countdown != null)
                 {
