@@ -166,7 +166,7 @@ public class SharkTargetBehavior : Bolt.EntityEventListener<ISharkState>
 		float forceDirection = dot < 0.0f ? -Mathf.Pow(Mathf.Abs(dot), movControls.turnBlendPower) : Mathf.Pow(dot, movControls.turnBlendPower);
 
 		var range = new UnityEngine.SocialPlatforms.Range(28, 35);
-		var speedReducer = 1.0f - Mathf.Clamp01((range.count - (range.from - 5)) / range.count);
+		var speedReducer = 1.0f - Mathf.Clamp01((float)(range.count - (range.from - 5)) / range.count);
 
 		movControls.finalSpeed *= speedReducer;
 		movControls.animSpeed *= speedReducer;
