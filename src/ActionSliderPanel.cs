@@ -44,6 +44,7 @@ public class ActionSliderPanel : MonoBehaviour
     private Transform target;
 
     private Coroutine mainFillRoutine;
+    private Coroutine pulseRoutine;
 
     private void Start()
     {
@@ -153,8 +154,12 @@ public class ActionSliderPanel : MonoBehaviour
         doubleTapImg.gameObject.SetActive(true);
 
         // The pulse ends by itself once the fill drops below the limit or HideSlider clears the
-        // background.
-        StartCoroutine(PingPongCompleteColors());
+        // background; a pulse still running is stopped first, so only one runs.
+        if (pulseRoutine != null)
+        {
+            StopCoroutine(pulseRoutine);
+        }
+        pulseRoutine = StartCoroutine(PingPongCompleteColors());
     }
 
     public void SetTarget(Transform target)
@@ -179,7 +184,7 @@ public class ActionSliderPanel : MonoBehaviour
     {
         backgroundFill.color = backgroundColor;
         progressFill.color = progressColor;
-        mainFill.color = boatColor;
+        mainFill.color = isShark ? sharkColor : boatColor;
 
         // Hiding ended the pulse, so a full bar restarts it here.
         if (mainFill.fillAmount >= fillLimit)
