@@ -18,6 +18,7 @@ public class BoatLineRenderer : MonoBehaviour
 
     [SerializeField] float lineWidth = 0.5f;
     float sphereRadius = 0;
+    Material lineMaterial;
 
     public int NumSegments { get => numSegments; }
     public float LineWidth { get => lineWidth; }
@@ -58,9 +59,11 @@ public class BoatLineRenderer : MonoBehaviour
     {
         if (CircleRenderer != null)
         {
-            // Each call creates a new Material; the shader must be included in the build or
-            // Shader.Find returns null.
-            CircleRenderer.material = new Material(Shader.Find("Particles/Alpha Blended"));
+            // The Material is created on the first call and reused after; the shader must be
+            // included in the build or Shader.Find returns null.
+            if (lineMaterial == null)
+                lineMaterial = new Material(Shader.Find("Particles/Alpha Blended"));
+            CircleRenderer.material = lineMaterial;
             CircleRenderer.startWidth = LineWidth;
             CircleRenderer.startColor = LineColor;
             CircleRenderer.endColor = LineColor;
