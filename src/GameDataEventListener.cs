@@ -451,10 +451,9 @@ public class GameDataEventListener : EntityEventListener<IGameState> {
                         totalScore += p.PlayerScore;
                     }
                 }
-                averageScore =  totalScore/state.PlayerScores.Length;
-                // Integer division over every slot of PlayerScores, so empty slots still count
-                // toward the divisor. For example, scores 30 and 50 in a four-slot array give 80 /
-                // 4 = 20, not 40.
+                averageScore =  totalScore/state.PlayerScores.Count(p => p.PlayerName != null);
+                // Integer division over the filled slots of PlayerScores only. For example, scores
+                // 30 and 50 in a four-slot array give 80 / 2 = 40.
                 playerScoresVsTime.Add(averageScore);
             }
         }
