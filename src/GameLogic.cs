@@ -275,8 +275,8 @@ public static class GameLogic
         shark.sharkFoamTrail.Clear();
         shark.sharkFoamTrail.enabled = false;
         shark.sharkMouth.gameObject.SetActive(false);
-        // The shark model is hidden a second later so its disappearance can still play; the mouth
-        // is turned back on at the same time.
+        // The shark model is hidden a second later so its disappearance can still play, unless the
+        // player has become the shark by then; the mouth is turned back on at the same time.
         mono.StartCoroutine(DisableDelayed(shark));
         shark.ships.SetActive(false);
         shark.fisherman.SetActive(false);
@@ -400,7 +400,8 @@ public static class GameLogic
     private static IEnumerator DisableDelayed(PlayerBehavior obj)
     {
         yield return new WaitForSeconds(1f);
-        obj.shark.SetActive(false);
+        if (!obj.state.PlayerInfo.IsShark)
+            obj.shark.SetActive(false);
         obj.sharkMouth.gameObject.SetActive(true);
     }
 

@@ -178,6 +178,8 @@ public class PlayTests
 		Assert.AreEqual(1, GameLogic.gameData.state.SharkData.SharkLevel, "two boats reach the next shark level");
 		Assert.AreEqual(Growth.SharkGrowth[1].Size, shark.shark.transform.localScale.x, "the shark grows");
 		Assert.AreEqual(Growth.SharkGrowth[1].Health, GameLogic.gameData.state.SharkData.CurrentHealth);
+		victim.SetFirstShark();
+		victim.transform.position = new Vector3(2000, 0, 2000);
 
 		var countdown = new List<string>();
 		RunUntil(() => !me.state.PlayerInfo.IsDisabled, Config.Match.respawnTimer, "the boat comes back after the respawn time",
@@ -187,10 +189,9 @@ public class PlayTests
 		Assert.IsTrue(me.ships.activeSelf);
 		Assert.AreEqual(me.actionSlider.boatColor, me.actionSlider.mainFill.color);
 
-		victim.SetFirstShark();
-		RunUntil(() => !victim.state.PlayerInfo.IsDisabled, 1.5f, "a sunk boat made the shark comes back at once");
+		Assert.IsFalse(victim.state.PlayerInfo.IsDisabled, "a sunk boat made the shark comes back at once");
 		Assert.IsTrue(victim.shark.activeSelf && !victim.ships.activeSelf && !victim.fisherman.activeSelf, "as the shark");
-		Assert.AreEqual(Config.Match.shark.baseSpeed, victim.movControls.currSpeed);
+		Assert.AreEqual(Config.Match.shark.baseSpeed, victim.movControls.currSpeed, "and speed");
 
 		me.pickupDropper.SpawnPickups(Enumerable.Repeat(new Vector3(0, 10, 0), 3).ToList(), new[] { "a", "b", "c" });
 		Run(2f);
