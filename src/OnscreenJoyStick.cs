@@ -106,7 +106,8 @@ public class OnscreenJoyStick : MonoBehaviour
 	{
 		if (Input.touchCount > 0 || Input.GetMouseButtonDown(0))
 		{
-			Touch currentTouch = Input.GetTouch(0);
+			// With no touches, the mouse press is read as a touch that begins at the pointer.
+			Touch currentTouch = Input.touchCount > 0 ? Input.GetTouch(0) : new Touch { position = Input.mousePosition, phase = TouchPhase.Began };
 
 			if (!IsPointerOverUIObject() && (currentTouch.phase == TouchPhase.Began))
 			{

@@ -93,6 +93,34 @@ public class HelpersTests
 		Assert.AreEqual(1, fired);
 	}
 
+	static OnscreenJoyStick JoyStick()
+	{
+		var stick = new GameObject("JoyStick", typeof(RectTransform));
+		var joystick = stick.AddComponent<OnscreenJoyStick>();
+		joystick.SetPrivateField(stick.AddComponent<UITouchTracker>(), "touchTracker");
+		joystick.SetPrivateField(stick.AddComponent<USBControllerTracker>(), "controllerTracker");
+		return joystick;
+	}
+
+	[Test]
+	public void JoystickTakesAMousePressWithoutTouchesAsATapAndMovesThere()
+	{
+		OnscreenJoyStick joystick = null;
+		EngineDriver.Build(() =>
+		{
+			joystick = JoyStick();
+			joystick.SetPrivateField((RectTransform)joystick.transform, "rectTrans");
+			joystick.SetPrivateField(new GameObject("Knob").AddComponent<Image>(), "Knob");
+		});
+		var taps = new List<Vector2>();
+		joystick.Tap += taps.Add;
+		EngineDriver.SetMousePosition(new Vector3(60, 70));
+		EngineDriver.SetMouseButton(0, true);
+		EngineDriver.Step();
+		Assert.AreEqual(new[] { new Vector2(60, 70) }, taps);
+		Assert.AreEqual(new Vector3(60, 70), joystick.transform.position);
+	}
+
 	[Test]
 	public void InputProcessorTellsTapsFromHoldsOfTwoFingersAndRelaysTheJoystick()
 	{
@@ -100,10 +128,7 @@ public class HelpersTests
 		OnscreenJoyStick joystick = null;
 		EngineDriver.Build(() =>
 		{
-			var stick = new GameObject("JoyStick", typeof(RectTransform));
-			joystick = stick.AddComponent<OnscreenJoyStick>();
-			joystick.SetPrivateField(stick.AddComponent<UITouchTracker>(), "touchTracker");
-			joystick.SetPrivateField(stick.AddComponent<USBControllerTracker>(), "controllerTracker");
+			joystick = JoyStick();
 			var go = new GameObject("Input");
 			input = go.AddComponent<InputProcessor>();
 			input.SetPrivateField(go.AddComponent<TouchTrack>(), "touchTracker");
