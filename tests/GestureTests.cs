@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 using CALDEZO.Tests;
 using NUnit.Framework;
@@ -231,6 +233,19 @@ public class GestureTests
 		tracker.EnableAll();
 		Tap(4, 4);
 		Assert.AreEqual(new[] { "menu tap", "play tap (2.0, 2.0)", "play drag (0.0, 20.0)", "play end (0.0, 20.0)", "play tap (4.0, 4.0)" }, got);
+	}
+
+	[Test]
+	public void GesturesInACurrentStateWithNothingRegisteredAreIgnored()
+	{
+		var tracker = Tracker(false);
+		tracker.AddTapReceived(Mode.Play, (p, id) => { });
+		var console = Console.Out;
+		var output = new StringWriter();
+		Console.SetOut(output);
+		try { Tap(1, 1); Drag(0, 0, 20); }
+		finally { Console.SetOut(console); }
+		Assert.AreEqual("", output.ToString(), "the default state Menu has no entry");
 	}
 
 	[Test]

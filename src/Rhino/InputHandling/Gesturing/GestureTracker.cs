@@ -186,7 +186,7 @@ namespace Rhino.InputHandling.Gesturing {
 
 		public void SetCurrentState(TEnum state) {
 			// This does not register the state. A gesture that arrives while the state has no
-			// activeStates entry throws KeyNotFoundException.
+			// activeStates entry is ignored, as for a disabled state.
 			this.currentState = state;
 		}
 
@@ -215,7 +215,7 @@ namespace Rhino.InputHandling.Gesturing {
 		#region Private
 
 		private void OnDragStarted(DragGestureArgs args) {
-			if (!activeStates[currentState]) { return; }
+			if (!activeStates.ContainsKey(currentState) || !activeStates[currentState]) { return; }
 
 			// With the flag set, a drag that starts outside the current state's rects is dropped.
 			if (onlyAllowWithinRectransform && !IsInRectranform(args.startPosition)) {
@@ -228,13 +228,13 @@ namespace Rhino.InputHandling.Gesturing {
 		private void OnDragEnded(Vector2 endPos) {
 			// There is no rect check here, so a drag end reaches handlers even when its start was
 			// filtered out.
-			if (!activeStates[currentState]) { return; }
+			if (!activeStates.ContainsKey(currentState) || !activeStates[currentState]) { return; }
 			if (dragEndedActions.ContainsKey(currentState) && dragEndedActions[currentState] != null) {
 				dragEndedActions[currentState].Invoke(endPos);
 			}
 		}
 		private void OnTapReceived(Vector2 pos, int fingerID) {
-			if (!activeStates[currentState]) { return; }
+			if (!activeStates.ContainsKey(currentState) || !activeStates[currentState]) { return; }
 
 			// With the flag set, a tap outside the current state's rects is dropped.
 			if (onlyAllowWithinRectransform && !IsInRectranform(pos)) {
