@@ -23,6 +23,8 @@ public class ViewTransitionEvents : MonoBehaviour
     [ContextMenu("PlayIntro")]
     public void PlayIntro()
     {
+        // A pending outro delay would otherwise hide the view that is coming back.
+        StopAllCoroutines();
         // Activation only happens when the object is inactive in the hierarchy.
         if (!gameObject.activeInHierarchy)
             gameObject.WithActiveFlag(true);

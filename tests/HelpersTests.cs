@@ -354,7 +354,13 @@ public class HelpersTests
 		Assert.IsTrue(view.gameObject.activeSelf);
 		EngineDriver.Step(0.25f);
 		Assert.IsFalse(view.gameObject.activeSelf);
-		Assert.AreEqual(new[] { "intro", "outro" }, got);
+		view.PlayIntro();
+		view.PlayOutro();
+		EngineDriver.Step(0.25f);
+		view.PlayIntro();
+		EngineDriver.RunFrames(3, 0.25f);
+		Assert.IsTrue(view.gameObject.activeSelf, "back before the outro's delay ran out");
+		Assert.AreEqual(new[] { "intro", "outro", "intro", "outro", "intro" }, got);
 	}
 
 	[Test]
