@@ -47,6 +47,8 @@ public class LoadingScreen : MonoBehaviour
         // The sprite is kept so FadeoutSequence can unload the same asset afterwards.
         currentScreen = CurrentSprite;
         screenHolder.sprite = currentScreen;
+
+        yield return StartCoroutine(FadeoutSequence());
     }
 
     private Sprite CurrentSprite => Resources.Load<Sprite>(ImageName);

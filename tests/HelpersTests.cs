@@ -364,6 +364,22 @@ public class HelpersTests
 	}
 
 	[Test]
+	public void LoadingScreenShowsATipAndItsPictureThenFadesOut()
+	{
+		var picture = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+		EngineDriver.RegisterResource("Loading", picture);
+		var holder = new GameObject("Holder").AddComponent<Image>();
+		var tip = new GameObject("Tip").AddComponent<Text>();
+		var loading = Add<LoadingScreen>("ImageName", "Loading", "screenHolder", holder, "LoadingGo", new GameObject("Overlay"), "tipMessages", new[] { "Eat boats" }, "currentText", tip);
+		var fadedOut = 0;
+		loading.ScreenFadedOut += () => fadedOut++;
+		loading.OpenLoadingScreen(0f);
+		Assert.AreEqual(("Eat boats", picture, true), (tip.text, holder.sprite, holder.gameObject.activeSelf));
+		EngineDriver.RunSeconds(1.5f);
+		Assert.AreEqual((1, (Sprite)null, false), (fadedOut, holder.sprite, holder.gameObject.activeSelf));
+	}
+
+	[Test]
 	public void ObjectsHideOrGoOnTimeAndFollowTheirParent()
 	{
 		var hide = Add<DisableTimed>("disableAfterSeconds", 0.5f);
