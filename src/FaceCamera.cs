@@ -23,10 +23,9 @@ public class FaceCamera : MonoBehaviour
 
 		transform.rotation = Quaternion.Euler(initialRotation);
 
-		// The EveryUpdate subscription is never disposed, so it keeps running after this object is
-		// destroyed.
+		// The EveryUpdate subscription ends when this object is destroyed.
 		if(updateEveryFrame)
-			Observable.EveryUpdate().Subscribe(_ =>
+			Observable.EveryUpdate().TakeUntilDestroy(gameObject).Subscribe(_ =>
 			{
 				Canvas.transform.LookAt(playerCamera.transform);
 			});

@@ -203,6 +203,11 @@ public class HelpersTests
 		camera.transform.position = new Vector3(10, 0, 0);
 		EngineDriver.Step();
 		Assert.That(canvas.transform.forward == new Vector3(1, 0, 0));
+		UnityEngine.Object.Destroy(face.gameObject);
+		EngineDriver.Step();
+		camera.transform.position = new Vector3(0, 0, -10);
+		EngineDriver.Step();
+		Assert.That(canvas.transform.forward == new Vector3(1, 0, 0), "no longer turned once destroyed");
 	}
 
 	[Test]
