@@ -344,6 +344,14 @@ public class HelpersTests
 		delayed.InvokeDelayed();
 		EngineDriver.RunFrames(8, 0.25f);
 		Assert.AreEqual(2, fired, "inactive: called after the delay without a countdown");
+
+		var parent = new GameObject("Parent");
+		parent.SetActive(false);
+		delayed.transform.SetParent(parent.transform);
+		delayed.gameObject.SetActive(true);
+		delayed.InvokeDelayed();
+		EngineDriver.RunFrames(8, 0.25f);
+		Assert.AreEqual(3, fired, "under an inactive parent");
 	}
 
 	[Test]

@@ -43,7 +43,7 @@ namespace BreachUI
 
             // Coroutines cannot start on an inactive object, so Invoke is used instead and no
             // progress is shown in that case.
-            if(!gameObject.activeSelf)
+            if(!gameObject.activeInHierarchy)
             {
                 Invoke("TriggerHandlers", delayInSeconds);
             }
