@@ -39,16 +39,18 @@ public class ResolutionManager : MonoBehaviour {
     
     public static void SetFullRes()
     {
-        var w = Screen.width;
-        var h = Screen.height;
+        // The display's own resolution, which SetResolution leaves as it is, so this restores it
+        // after SetHalfRes.
+        var w = Screen.currentResolution.width;
+        var h = Screen.currentResolution.height;
         Screen.SetResolution(w,h, true);
         Debug.Log($"Current Resolution is {Screen.currentResolution}");
     }
     
     public static void SetHalfRes()
     {
-        var w = Screen.width;
-        var h = Screen.height;
+        var w = Screen.currentResolution.width;
+        var h = Screen.currentResolution.height;
         w = w /2;
         h = h / 2;
         Screen.SetResolution(w,h, true);

@@ -558,13 +558,17 @@ public class HelpersTests
 		{
 			hasRun.SetValue(null, false);
 			EngineDriver.SetDevice(RuntimePlatform.Android, DeviceType.Handheld, "Phone", memory);
-			Screen.SetResolution(width, height, true);
+			EngineDriver.SetScreen(width, height);
 			QualitySettings.SetQualityLevel(0);
 			Add<DeviceManager>();
 			return (QualitySettings.GetQualityLevel(), Screen.width);
 		}
 		Assert.AreEqual((5, 1440), Pick(1440, 2960, 2500));
 		Assert.AreEqual((4, 540), Pick(1080, 1920, 1500));
+		ResolutionManager.SetHalfRes();
+		Assert.AreEqual(540, Screen.width, "half of the display, not of the half");
+		ResolutionManager.SetFullRes();
+		Assert.AreEqual(1080, Screen.width);
 		Assert.AreEqual((1, 360), Pick(720, 1280, 1024));
 		Assert.AreEqual(30, Application.targetFrameRate);
 		Add<DeviceManager>();

@@ -68,6 +68,13 @@ namespace UnityEngine
 		public static void SetTouches(params Touch[] touches) => Input.touchesValue = touches;
 		public static void SetAxis(string axis, float value) => Input.axes[axis] = value;
 		public static void SetJoystickNames(params string[] names) => Input.joystickNames = names;
+		/// Poses a display of this resolution, rendered at it until the game sets another.
+		public static void SetScreen(int width, int height)
+		{
+			Screen.displayWidth = width;
+			Screen.displayHeight = height;
+			Screen.SetResolution(width, height, true);
+		}
 		public static void SetDevice(RuntimePlatform platform, DeviceType type, string model, int systemMemorySize)
 		{
 			Application.platformValue = platform;

@@ -116,7 +116,9 @@ namespace UnityEngine
 		public static int width { get; private set; } = 1080;
 		public static int height { get; private set; } = 1920;
 		public static int sleepTimeout { get; set; }
-		public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
+		// The display's own resolution: the game's SetResolution changes only the rendering size above.
+		internal static int displayWidth = 1080, displayHeight = 1920;
+		public static Resolution currentResolution => new Resolution { width = displayWidth, height = displayHeight, refreshRate = 60 };
 		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 	}
 
@@ -159,7 +161,7 @@ namespace UnityEngine
 			deviceModelValue = "PC";
 			deviceTypeValue = DeviceType.Desktop;
 			memoryValue = 16384;
-			Screen.SetResolution(1080, 1920, true);
+			EngineDriver.SetScreen(1080, 1920);
 		}
 	}
 
