@@ -67,18 +67,19 @@ public struct RectTransformParameters
         {
             return;
         }
-        // Position and rotation are set first in world space; anchors, offsets, pivot and size
-        // then overwrite the local layout, and each one changes how the values after it are read.
+        // Position and rotation are set first in world space; pivot, anchors, offsets and size
+        // then overwrite the local layout. The pivot goes first because the offsets are read
+        // against it.
         rectTransform.position = position;
         rectTransform.rotation = rotation;
         rectTransform.localScale = localScale;
         
+        rectTransform.pivot = pivot;
         rectTransform.anchoredPosition = anchoredPosition;
         rectTransform.anchorMax = anchorMax;
         rectTransform.anchorMin = anchorMin;
         rectTransform.offsetMax = offsetMax;
         rectTransform.offsetMin = offsetMin;
-        rectTransform.pivot = pivot;
         rectTransform.sizeDelta = sizeDelta;
     }
 }

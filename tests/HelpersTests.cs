@@ -515,9 +515,11 @@ public class HelpersTests
 		var rect = (RectTransform)keeper.transform;
 		rect.anchoredPosition = new Vector2(200, 0);
 		rect.sizeDelta = new Vector2(100, 300);
+		rect.pivot = Vector2.zero;
 		Call(keeper, "SaveLandscapeParameters");
 		rect.anchoredPosition = new Vector2(0, 100);
 		rect.sizeDelta = new Vector2(300, 100);
+		rect.pivot = new Vector2(0.5f, 0.5f);
 		Call(keeper, "SavePortraitParameters");
 		EngineDriver.Step();
 		Assert.AreEqual((true, false), (portrait.activeSelf, landscape.activeSelf));
