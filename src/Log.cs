@@ -155,8 +155,8 @@ public class Log
         if (!CanPrint)
             return;
 
-        // Only public instance fields are listed. Properties are skipped, and anonymous types
-        // expose their members as properties, so an anonymous object produces an empty dump.
+        // Public instance fields are listed, then public properties, which is how anonymous types
+        // expose their members. Indexers are skipped, as they need an index.
         var fields = obj.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance);
 
         string output = string.Empty;
@@ -165,6 +165,12 @@ public class Log
         {
             // Each field becomes a line like "X = 3". A null obj throws on the GetType call above.
             output += field.Name + " = " + field.GetValue(obj) + "\n";
+        }
+
+        foreach (var property in obj.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+        {
+            if (property.GetIndexParameters().Length == 0)
+                output += property.Name + " = " + property.GetValue(obj, null) + "\n";
         }
 
         Debug.Log(output);

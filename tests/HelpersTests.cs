@@ -611,6 +611,7 @@ public class HelpersTests
 		try
 		{
 			Log.Message("hello");
+			Log.Dump(new { X = 3, Y = "up" });
 			Log.printDebugs = false;
 			Log.Message("quiet");
 			Log.force = true;
@@ -622,7 +623,7 @@ public class HelpersTests
 			Log.printDebugs = true;
 			Log.force = false;
 		}
-		Assert.AreEqual(new[] { "hello", "forced", "" }, output.ToString().Split(Environment.NewLine));
+		Assert.AreEqual(new[] { "hello", "X = 3", "Y = up", "", "forced", "" }, output.ToString().Split(Environment.NewLine));
 	}
 
 	[Test]
