@@ -68,7 +68,7 @@ public class TouchTrack : MonoBehaviour
 				SecondTouchPressed(touch.position);
 			}
 		}
-		else if (touch.phase == TouchPhase.Ended)
+		else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
 		{
 			if (SecondTouchReleased != null)
 			{
@@ -94,7 +94,7 @@ public class TouchTrack : MonoBehaviour
 				FirstTouchPressed(touch.position);
 			}
 		}
-		else if (touch.phase == TouchPhase.Ended)
+		else if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
 		{
 			if (FirstTouchReleased != null)
 			{
