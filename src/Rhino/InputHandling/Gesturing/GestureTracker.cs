@@ -81,6 +81,12 @@ namespace Rhino.InputHandling.Gesturing {
 			drag.DragEnded += OnDragEnded;
 		}
 
+		void OnDestroy() {
+			tap.TapReceived -= OnTapReceived;
+			drag.DragStarted -= OnDragStarted;
+			drag.DragEnded -= OnDragEnded;
+		}
+
 		public void EnableAll() {
 			// Keys are copied first because assigning through the indexer while enumerating the
 			// dictionary invalidates the enumerator. Only states that are already registered
