@@ -143,6 +143,12 @@ namespace CALDEZO.Tests
 			Assert.AreEqual(1, spawned.Count);
 			EngineDriver.RunSeconds(3f);
 			Assert.AreEqual(new float[] { 1, 2, 1, 1, 2, 1 }, spawned.Select(go => go.transform.position.x));
+			// Units disabled as they come out don't keep the wave spawning past its total.
+			spawned.Clear();
+			runner.EntitySpawned += go => go.SetActive(false);
+			runner.StartWave(wave);
+			EngineDriver.RunSeconds(5f);
+			Assert.AreEqual(6, spawned.Count);
 		}
 
 		[Test]

@@ -61,6 +61,7 @@ namespace CALDEZO
             // A one-element array so the disable callback and this coroutine change the same live
             // count.
             int[] spawnedEntityCount = new int[] { 0 };
+            int totalSpawned = 0;//all spawned in this wave, disabled or not
             int currentLocation = 0;//just points to whatever location
             bool isFinished = false;
 
@@ -100,11 +101,12 @@ namespace CALDEZO
                         currentLocation = (currentLocation < wave.Locations.Length - 1)//one by one
                             ? ++currentLocation
                             : 0;
-                        spawnedEntityCount[0]++;//increment the amount of total drones
+                        spawnedEntityCount[0]++;//increment the amount of live drones
 
-                        // Compares the live count, so disabled units reduce it and the wave can
-                        // take longer than TotalEntitiesToSpawn spawns to finish.
-                        if (spawnedEntityCount[0] >= wave.Spawn.TotalEntitiesToSpawn)
+                        // Compares the total spawned, not the live count, so disabled units
+                        // neither make the wave spawn past TotalEntitiesToSpawn nor keep it from
+                        // finishing.
+                        if (++totalSpawned >= wave.Spawn.TotalEntitiesToSpawn)
                         {
                             isFinished = true;//stop spawning new drones if reached the max limit
                         }
