@@ -64,6 +64,8 @@ namespace CALDEZO.Tests
 			var added = 0;
 			collector.ObserveEntity().Subscribe(_ => added++);
 			var a = Boat("A", new Vector3(0, 0, 3));
+			var aHealth = a.gameObject.AddHealth(EntityId.Player, 10);
+			a.AddComp(aHealth);
 			Boat("Other shark", new Vector3(1, 0, 0), EntityId.Enemy);
 			// B's collider sits on a child that points back to B.
 			var b = Fixture.Inactive("B").AddEntity(EntityId.Player, new Vector3(0, 0, -1.5f));
@@ -80,6 +82,8 @@ namespace CALDEZO.Tests
 			EngineDriver.RunFrames(3);
 			Assert.AreEqual(new[] { a }, collector.Entities);
 			Assert.That(collector.GetCurrentClosest() == a);
+			aHealth.Decrease(a, 10);
+			Assert.That(collector.GetCurrentClosest() == Functional.None);
 		}
 
 		[Test]

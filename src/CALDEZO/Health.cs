@@ -115,9 +115,8 @@ namespace CALDEZO
 
 			lastHealthChange = healthChange;
 
-			// Observers are iterated directly, so an observer that removes itself inside OnNext
-			// changes the list mid-loop.
-			if (observers != null) foreach (var o in observers)
+			// Observers are iterated from a copy, so an observer may remove itself inside OnNext.
+			if (observers != null) foreach (var o in observers.ToArray ())
 					o.OnNext (healthChange);
 
 			return healthChange;

@@ -45,11 +45,12 @@ namespace CALDEZO
 			if (!IsAllowedToTarget (entity)) return;
 
 			Entities.Add (entity);
+			entity.GetCompSafe<Health> ().ForEach (h => h.HealthChangeObservers.Add (deathObserver));
 		}
 
 		private void OnTargetExitedProximity (ECS.Entity entity) {
 			if (Entities.Remove (entity)) {
-
+				entity.GetCompSafe<Health> ().ForEach (h => h.HealthChangeObservers.Remove (deathObserver));
 			}
 		}
 
