@@ -112,6 +112,9 @@ namespace CALDEZO.Tests
 			EngineDriver.RunSeconds(1.1f);
 			shooter.Fire();
 			Assert.AreEqual(2, pool.Entities.Count);
+			// The first shot, which hit nothing, comes back after its 5 s countdown.
+			EngineDriver.RunSeconds(4f);
+			Assert.AreEqual(1, pool.Entities.Count);
 			var water = new GameObject("Water", typeof(BoxCollider));
 			water.GetComponent<BoxCollider>().isTrigger = true;
 			water.transform.position = muzzle.position;

@@ -41,6 +41,8 @@ namespace CALDEZO
 
         void OnEnable()
         {
+            // Each flight ends after the countdown if nothing returned the projectile earlier.
+            StartCoroutine(InitCountdown());
             if (delayFollowAmount > 0)
             {
                 // With a delay of zero or less no coroutine runs and isFollowing stays false.
