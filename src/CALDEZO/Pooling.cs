@@ -89,7 +89,7 @@ namespace CALDEZO
                 result = pool.CreatePoolObject(pos, rot);
             }
 
-            return result;
+            return result.WithPosition(pos).WithRotation(rot);
         }
 
         public static ECS.Entity GetAvailable(this Pool pool)

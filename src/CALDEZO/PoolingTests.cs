@@ -115,6 +115,10 @@ namespace CALDEZO
                 Pooling.GetAvailable(pool, p, r);
                 Assert.That(pod.transform.position == p);
                 Assert.That(pod.transform.rotation == r);
+                // The same goes for a reused instance handed out without activating it.
+                pod.gameObject.WithActiveFlag(false);
+                Assert.That(Pooling.GetAvailableNoActivate(pool, Vector3.zero, Quaternion.identity) == pod);
+                Assert.That(pod.transform.position == Vector3.zero && pod.transform.rotation == Quaternion.identity);
             }
 
             [Test]
