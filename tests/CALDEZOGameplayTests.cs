@@ -121,6 +121,7 @@ namespace CALDEZO.Tests
 			EngineDriver.RunFrames(3);
 			Assert.AreEqual(0, pool.Entities.Count);
 			Assert.That(pool.GetPool.Entities.All(e => !e.gameObject.activeSelf));
+			Assert.That(pool.GetPool.Entities.All(e => !((Subject<Entity>)e.gameObject.OnEntityDisableAsObservable()).HasObservers));
 			var reused = pool.GetAvaiable();
 			Assert.That(reused.gameObject.activeSelf && pool.GetPool.Entities.Contains(reused));
 			Assert.AreEqual(2, pool.GetPool.Entities.Count);

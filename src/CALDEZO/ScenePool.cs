@@ -32,9 +32,9 @@ namespace CALDEZO
         public Entity GetAvaiable()
         {
             Entity entity = Pooling.GetAvailable(pool);
-            // A new subscription is added on every fetch, so an entity reused from the pool
-            // collects several handlers.
-            entity.GameObject.OnEntityDisableAsObservable().Subscribe(Observer.Create<Entity>(OnEntityDisable));
+            // Each fetch subscribes for the next disable only, so an entity reused from the pool
+            // holds one handler at a time.
+            entity.GameObject.OnEntityDisableAsObservable().Take(1).Subscribe(Observer.Create<Entity>(OnEntityDisable));
             Entities.Add(entity);
             return entity;
         }
@@ -42,7 +42,7 @@ namespace CALDEZO
         public Entity GetAvaiable(Point pos, Quaternion rot)
         {
             Entity entity = Pooling.GetAvailable(pool, pos, rot);
-            entity.GameObject.OnEntityDisableAsObservable().Subscribe(Observer.Create<Entity>(OnEntityDisable));
+            entity.GameObject.OnEntityDisableAsObservable().Take(1).Subscribe(Observer.Create<Entity>(OnEntityDisable));
             Entities.Add(entity);
             return entity;
         }

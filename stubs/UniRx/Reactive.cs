@@ -15,6 +15,7 @@ namespace UniRx
         public void OnCompleted() => inner.OnCompleted();
         public IDisposable Subscribe(IObserver<T> observer) => inner.Subscribe(observer);
         public void Dispose() => inner.Dispose();
+        public bool HasObservers => inner.HasObservers;
     }
 
     // Pushes the current value to each new subscriber, then every change; setting an equal value notifies no one.
