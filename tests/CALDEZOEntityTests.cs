@@ -87,6 +87,7 @@ namespace CALDEZO.Tests
 			var events = go.AddComponent<HealthEvents>().WithId(ComponentId.HealthEvents);
 			e.AddComp(events);
 			Assert.That(events.Owner == e && e.HasComp(ComponentId.HealthEvents));
+			Assert.AreEqual(new[] { events }, go.GetInterfacesUnsafe<IEntityProvider>());
 
 			e.AddTag(Tag.Player | Tag.Pickup);
 			e.RemoveTag(Tag.Player);

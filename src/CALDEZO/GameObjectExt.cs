@@ -54,9 +54,9 @@ namespace CALDEZO {
     public static T GetInterfaceUnsafe<T>(this GameObject go) where T : class => go.GetComponent(typeof(T)) as T;
 
     /// <summary>
-    /// Casts the returned array to T[]; if that cast fails the result is null.
+    /// Every component on the object that implements T.
     /// </summary>
-    public static T[] GetInterfacesUnsafe<T>(this GameObject go) where T : class => go.GetComponents(typeof(T)) as T[];
+    public static T[] GetInterfacesUnsafe<T>(this GameObject go) where T : class => go.GetComponents<T>();
 
     /// <summary>
     /// GetComponentsInChildren already includes the object itself, so includeSelf true adds its
