@@ -88,6 +88,9 @@ namespace CALDEZO.Tests
 			e.AddComp(events);
 			Assert.That(events.Owner == e && e.HasComp(ComponentId.HealthEvents));
 			Assert.AreEqual(new[] { events }, go.GetInterfacesUnsafe<IEntityProvider>());
+			// WithLayer takes a mask that selects one layer.
+			Assert.AreEqual(8, e.WithLayer(1 << 8).GameObject.layer);
+			Assert.AreEqual(31, go.WithLayer(1 << 31).layer);
 
 			e.AddTag(Tag.Player | Tag.Pickup);
 			e.RemoveTag(Tag.Player);

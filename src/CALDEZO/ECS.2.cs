@@ -50,11 +50,10 @@ namespace CALDEZO {
     }
 
     /// <summary>
-    /// Assigns the mask's raw value as a layer index, so it only works when the value is already an
-    /// index, not a bit mask.
+    /// Puts the entity on the layer that the mask selects (a mask of one layer, e.g. 256 for layer 8).
     /// </summary>
     public static Entity WithLayer(this Entity e, LayerMask m) {
-      e.GameObject.layer = m.value;
+      e.GameObject.layer = Mathf.RoundToInt(Mathf.Log((uint) m.value, 2));
       return e;
     }
 

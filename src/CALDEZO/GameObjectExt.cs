@@ -97,7 +97,7 @@ namespace CALDEZO {
     }
 
     public static GameObject WithLayer(this GameObject go, LayerMask m) {
-      go.layer = m.value;
+      go.layer = Mathf.RoundToInt(Mathf.Log((uint) m.value, 2));
       return go;
     }
 
