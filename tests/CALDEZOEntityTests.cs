@@ -125,7 +125,7 @@ namespace CALDEZO.Tests
 			Assert.AreEqual(10f, health.Amount);
 			health.ModifyMaxHealth(e, 40, true);
 			Assert.AreEqual(40f, health.Amount);
-			Assert.AreEqual(0.4f, health.Percentage);
+			Assert.AreEqual(1f, health.Percentage);
 		}
 
 		[Test]

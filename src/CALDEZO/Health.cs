@@ -28,10 +28,9 @@ namespace CALDEZO
 	public class Health : ECS.RhinoComponent
 	{
 		/// <summary>
-		/// Divides by the configured base maximum, not the current Max, so after ModifyMaxHealth
-		/// the result can go above 1.
+		/// Divides by the current Max, so after ModifyMaxHealth a full health is still 1.
 		/// </summary>
-		public float Percentage { get { return Amount / config.Values[Owner.Id]; } }
+		public float Percentage { get { return Amount / Max; } }
 
 		[OdinSerialize] private HealthConfig config;
 
@@ -54,12 +53,12 @@ namespace CALDEZO
 		private List<IObserver<HealthChange>> observers;
 
 		/// <summary>
-		/// Disabling refills to the old Max and only then resets Max to the config value, so a
-		/// raised max leaves Amount above the reset Max until the next change clamps it.
+		/// Disabling resets Max to the config value and only then refills to it, so a raised max
+		/// leaves Amount no higher than the reset Max.
 		/// </summary>
 		private void OnDisable () {
-			Amount = Max;
 			ResetMaxHealth ();
+			Amount = Max;
 		}
 
 		private void OnDestroy () {
