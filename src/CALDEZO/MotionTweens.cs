@@ -32,7 +32,7 @@ namespace CALDEZO {
       Direction dir = CALDEZO.Vector.DirectionTo(trans.position, targetPoint.position);
       var prevDist = dist;
 
-      while(dist > 1) {
+      while(dist > 1 && !cancel.IsCancellationRequested) {
         // move towards
         trans.WithPosition( trans.position + dir.Value * speed * Time.deltaTime );
 
