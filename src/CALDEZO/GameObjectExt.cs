@@ -59,13 +59,13 @@ namespace CALDEZO {
     public static T[] GetInterfacesUnsafe<T>(this GameObject go) where T : class => go.GetComponents<T>();
 
     /// <summary>
-    /// GetComponentsInChildren already includes the object itself, so includeSelf true adds its
-    /// components twice.
+    /// GetComponentsInChildren includes the object it is called on, so it is called on each child
+    /// and the object's own components come only with includeSelf true.
     /// </summary>
     public static List<T> GetInterfacesInChildrenUnsafe<T>(this GameObject go, bool includeSelf = false) where T : class {
       var list = new List<T>();
       if(includeSelf) list.AddRange(go.GetComponents<T>());
-      list.AddRange(go.GetComponentsInChildren<T>());
+      foreach(Transform child in go.transform) list.AddRange(child.GetComponentsInChildren<T>());
       return list;
     }
 
