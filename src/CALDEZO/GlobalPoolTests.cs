@@ -14,6 +14,7 @@ namespace CALDEZO
 
             GameObject prefab1;
             GameObject prefab2;
+            GameObject scene;
 
             [SetUp]
             public void Setup()
@@ -29,14 +30,17 @@ namespace CALDEZO
                 config2.SetPrivateField(prefab1, "prefab");
                 config3.SetPrivateField(prefab2, "prefab");
                 // Scene.Awake makes the master pool that RegisterPool fills.
-                new GameObject("Scene", typeof(Scene));
+                scene = new GameObject("Scene", typeof(Scene));
             }
 
             [TearDown]
             public void TearDown()
             {
-                // Only the references are dropped; the test GameObjects created here stay in the
-                // scene.
+                // The test GameObjects created here are destroyed, then the references dropped.
+                Object.Destroy(prefab1);
+                Object.Destroy(prefab2);
+                Object.Destroy(Scene.MasterPool.MasterPoolHolder);
+                Object.Destroy(scene);
                 config1 = null;
                 config2 = null;
                 config3 = null;

@@ -44,6 +44,7 @@ namespace CALDEZO
                         Object.Destroy(entity.gameObject);
                     }
                 }
+                Object.Destroy(mp.MasterPoolHolder);
                 Object.Destroy(prefab);
                 mp = null;
                 pool = null;
