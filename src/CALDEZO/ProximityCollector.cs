@@ -21,6 +21,7 @@ namespace CALDEZO
 		}
 
 		private void OnDisable () {
+			foreach (var e in Entities) e.GetCompSafe<Health> ().ForEach (h => h.HealthChangeObservers.Remove (deathObserver));
 			Entities.Clear ();
 		}
 
