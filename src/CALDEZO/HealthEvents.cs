@@ -87,7 +87,7 @@ namespace CALDEZO
 
 		public IObservable<Entity> ObserveEntity () {
 			// Only change types whose flag is enabled produce the owner entity.
-			return healthChange.Where (hc => CanRaise (hc.healthChangeType)).Select (hc => hc.health.Owner as Entity);
+			return healthChange.Where (hc => CanRaise (hc.healthChangeType)).Select (hc => hc.health.Owner);
 		}
 
 		public void AddEventFlag (HealthEventType hct) {

@@ -63,7 +63,7 @@ namespace CALDEZO
 
 		public HealthModResult Modify (Health health) {
 			// Power is computed for this specific target, so target-dependent mods apply here.
-			var healthChangeType = healthModifierType == HealthModifierType.Attacker ? health.Decrease (Owner, Apply (health.Owner as ECS.Entity)) : health.Increase (Owner, Apply (health.Owner as ECS.Entity));
+			var healthChangeType = healthModifierType == HealthModifierType.Attacker ? health.Decrease (Owner, Apply (health.Owner)) : health.Increase (Owner, Apply (health.Owner));
 
 			var result = new HealthModResult { target = health, modifier = this, modifyResults = healthChangeType.healthChangeType };
 			Modified.Value = result;

@@ -15,12 +15,12 @@ namespace CALDEZO {
       var startPos = trans.GetPos();
 
       while(progress < time) {
-        trans.WithPosition((Vector3) Vector3.Lerp(startPos, targetPoint, progress/time));
+        trans.WithPosition(Vector3.Lerp(startPos, targetPoint, progress/time));
         progress += dt();
         yield return null;
       }
 
-      trans.WithPosition((Vector3) Vector3.Lerp(startPos, targetPoint, 1));
+      trans.WithPosition(Vector3.Lerp(startPos, targetPoint, 1));
     }
 
     /// <summary>

@@ -37,7 +37,7 @@ namespace CALDEZO
 
 		private void RemoveEntity (HealthChange hc) {
 			// The observer is detached only if the entity was still in the collection.
-			if (hc.healthChangeType == HealthChangeType.Death && Entities.Remove (hc.health.Owner as ECS.Entity)) {
+			if (hc.healthChangeType == HealthChangeType.Death && Entities.Remove (hc.health.Owner)) {
 				hc.health.HealthChangeObservers.Remove (deathObserver);
 			}
 		}
