@@ -63,9 +63,9 @@ namespace CALDEZO
 
 		public HealthModResult Modify (Health health) {
 			// Power is computed for this specific target, so target-dependent mods apply here.
-			var healthChangeType = healthModifierType == HealthModifierType.Attacker ? health.Decrease (Owner, Apply (health.Owner)) : health.Increase (Owner, Apply (health.Owner));
+			var healthChange = healthModifierType == HealthModifierType.Attacker ? health.Decrease (Owner, Apply (health.Owner)) : health.Increase (Owner, Apply (health.Owner));
 
-			var result = new HealthModResult { target = health, modifier = this, modifyResults = healthChangeType.healthChangeType };
+			var result = new HealthModResult { target = health, modifier = this, modifyResults = healthChange.healthChangeType };
 			Modified.Value = result;
 			return result;
 		}
