@@ -90,12 +90,12 @@ namespace CALDEZO
 			return healthChange.Where (hc => CanRaise (hc.healthChangeType)).Select (hc => hc.health.Owner);
 		}
 
-		public void AddEventFlag (HealthEventType hct) {
-			eventType = eventType | hct;
+		public void AddEventFlag (HealthEventType flag) {
+			eventType = eventType | flag;
 		}
 
-		public void RemoveEventFlag (HealthEventType hct) {
-			eventType = eventType & ~hct;
+		public void RemoveEventFlag (HealthEventType flag) {
+			eventType = eventType & ~flag;
 		}
 
 		void OnDestroy () {
