@@ -127,36 +127,36 @@ namespace CALDEZO
 
         private static ECS.Entity CreatePoolObject(this Pool pool)
         {
-            var go = pool.Instantiate();
+            var entity = pool.Instantiate();
             if (pool.Holder != null)
             {
-                go.WithParent(pool.Holder);
+                entity.WithParent(pool.Holder);
             }
 
-            return go;
+            return entity;
         }
 
         private static ECS.Entity CreatePoolObject(this Pool pool, Motion.Point pos, Quaternion rot)
         {
-            var go = pool.Instantiate(pos, rot);
+            var entity = pool.Instantiate(pos, rot);
             if (pool.Holder != null)
             {
-                go.WithParent(pool.Holder);
+                entity.WithParent(pool.Holder);
             }
 
-            return go;
+            return entity;
         }
 
         public static void DisableAll(this Pool pool)
         {
-            pool.Entities.ForEachDo(go => { go.gameObject.WithActiveFlag(false); });
+            pool.Entities.ForEachDo(e => { e.gameObject.WithActiveFlag(false); });
         }
 
         public static IEnumerable<ECS.Entity> FromActive(this Pool pool) =>
-            pool.Entities.Where(go => go.gameObject.activeSelf);
+            pool.Entities.Where(e => e.gameObject.activeSelf);
 
         public static IEnumerable<ECS.Entity> FromInactive(this Pool pool) =>
-            pool.Entities.Where(go => !go.gameObject.activeSelf);
+            pool.Entities.Where(e => !e.gameObject.activeSelf);
 
         public static Pool CreatePool(this MasterPool mp, Config config)
         {
