@@ -55,8 +55,7 @@ namespace CALDEZO
             {
                 foreach (var item in success.Catalog)
                 {
-                    var i = new CatalogItem(item);
-                    items.Add(i);
+                    items.Add(new CatalogItem(item));
                 }
             }, error =>
             {
