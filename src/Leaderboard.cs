@@ -8,11 +8,11 @@ public class Leaderboard : MonoBehaviour {
     public List<PlayerLeaderboardEntry> playerList;
     public void GetLeaderBoard(int startPos, string statisticName, int maxResultCount = 0)
     {
-        var requestResult = new GetLeaderboardRequest();
-        if (maxResultCount > 0) requestResult.MaxResultsCount = maxResultCount;
-        requestResult.StartPosition = startPos;
-        requestResult.StatisticName = statisticName;
-        PlayFabClientAPI.GetLeaderboard(requestResult,
+        var request = new GetLeaderboardRequest();
+        if (maxResultCount > 0) request.MaxResultsCount = maxResultCount;
+        request.StartPosition = startPos;
+        request.StatisticName = statisticName;
+        PlayFabClientAPI.GetLeaderboard(request,
             success =>
             {
                 Debug.Log(success.Leaderboard.Count);
