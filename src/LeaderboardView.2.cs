@@ -64,20 +64,19 @@ public class LeaderboardView : MonoBehaviour {
 			if(rank<3)
 			{
 				GameObject instantiatedView = Instantiate(LeaderboardPlayerSlotTopPrefab, VerticalBox.transform, false);
-				// This local hides the leaderboard field for the rest of this block.
-				LeaderboardPlayerSlotTop3View leaderboard = instantiatedView.GetComponent<LeaderboardPlayerSlotTop3View>();
-				leaderboard.PlayerRank.text = (rank+1).ToString();
-				leaderboard.RankImage.sprite = leaderboard.RankSprites[rank];
-				leaderboard.PlayerName.text = name;
-				leaderboard.Score.text = score.ToString();
+				LeaderboardPlayerSlotTop3View slot = instantiatedView.GetComponent<LeaderboardPlayerSlotTop3View>();
+				slot.PlayerRank.text = (rank+1).ToString();
+				slot.RankImage.sprite = slot.RankSprites[rank];
+				slot.PlayerName.text = name;
+				slot.Score.text = score.ToString();
 			}
 			else
 			{
 				GameObject instantiatedView = Instantiate(LeaderboardPlayerSlotPrefab, VerticalBox.transform, false);
-				LeaderboardPlayerSlot leaderboard = instantiatedView.GetComponent<LeaderboardPlayerSlot>();
-				leaderboard.PlayerRank.text = (rank+1).ToString();
-				leaderboard.PlayerName.text = name;
-				leaderboard.Score.text = score.ToString();
+				LeaderboardPlayerSlot slot = instantiatedView.GetComponent<LeaderboardPlayerSlot>();
+				slot.PlayerRank.text = (rank+1).ToString();
+				slot.PlayerName.text = name;
+				slot.Score.text = score.ToString();
 			}
         }
     }
