@@ -53,8 +53,7 @@ public class LeaderboardView : MonoBehaviour {
 		// If the leaderboard returns no entries, this wait never ends.
 		yield return new WaitUntil(()=> leaderboard.playerList.Count > 0);
 
-		List<PlayerLeaderboardEntry> playerList = leaderboard.playerList;
-        foreach (PlayerLeaderboardEntry player in playerList)
+        foreach (PlayerLeaderboardEntry player in leaderboard.playerList)
         {
 			int rank = player.Position;
 			string name = player.DisplayName;
