@@ -35,15 +35,15 @@ public class StatWithProgressBar : MonoBehaviour
         Debug.Log("STATS UPDATED!!!");
         // CustomData must hold statKey, statKey + "MaxLevel" and statKey + "Value"; a missing key
         // or non-numeric text throws.
-        int statLevelIntTest = int.Parse(item.CustomData[statKey]);
-        int statMaxLevelIntTest = int.Parse(item.CustomData[statKey + "MaxLevel"]);
+        int statLevelInt = int.Parse(item.CustomData[statKey]);
+        int statMaxLevelInt = int.Parse(item.CustomData[statKey + "MaxLevel"]);
         statName.text = statKey;
         statLevel.text = item.CustomData[statKey];
         statValue.text = item.CustomData[statKey + "Value"];
         statMaxLevel.text = item.CustomData[statKey + "MaxLevel"];
         // The cast avoids integer division; for example level 3 of max 4 gives 0.75. A max of 0
         // gives infinity or NaN.
-        statProgress.value = (float)statLevelIntTest / statMaxLevelIntTest;
+        statProgress.value = (float)statLevelInt / statMaxLevelInt;
     }
 
 }
