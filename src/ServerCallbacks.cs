@@ -273,9 +273,9 @@ public class ServerCallbacks : GlobalEventListener
         //If isBot set them to that
         if(isBot)
         {
-            string text = GetUniqueNameFromList();
-            GameLogic.gameData.state.PlayerScores[playerCount].PlayerNickname = text;
-            playerBehavior.state.PlayerInfo.PlayerNickname = text;
+            string botName = GetUniqueNameFromList();
+            GameLogic.gameData.state.PlayerScores[playerCount].PlayerNickname = botName;
+            playerBehavior.state.PlayerInfo.PlayerNickname = botName;
             playerBehavior.radar.SetBotDifficulty(botDif.ratio, botDif.displacement);
             playerBehavior.isBot = true;
         }
@@ -295,16 +295,16 @@ public class ServerCallbacks : GlobalEventListener
     public string GetUniqueNameFromList()
     {
         int index;
-        string text;
-        bool flag = true;        
+        string botName;
+        bool isUnused = true;        
         do {
             index = UnityEngine.Random.Range(0, nameList.Count());
-            text = nameList[index];
-            flag = !usedNames.Contains(text);
-        } while (!flag);
+            botName = nameList[index];
+            isUnused = !usedNames.Contains(botName);
+        } while (!isUnused);
 
-        usedNames.Add(text);
-        return text;
+        usedNames.Add(botName);
+        return botName;
     }
 
     public void HandlePickup(string instanceId)
@@ -489,20 +489,20 @@ public class ServerCallbacks : GlobalEventListener
         // Events that arrive before InitializeMatch sets container are dropped.
         if(container == null) return;
 
-        GameObject temp = Instantiate(container.PickUps[evnt.PickUpId], evnt.Position, evnt.Rotation);
+        GameObject pickUp = Instantiate(container.PickUps[evnt.PickUpId], evnt.Position, evnt.Rotation);
         
-        PickUpID pickUpId = temp.GetComponent<PickUpID>();
+        PickUpID pickUpId = pickUp.GetComponent<PickUpID>();
 
         if (pickUpId == null)
         {
             // The PickUpID can sit on a parent object; if neither object has one, the next line
             // throws.
-            pickUpId = temp.GetComponentInParent<PickUpID>();
+            pickUpId = pickUp.GetComponentInParent<PickUpID>();
         }
 
         pickUpId.Id = evnt.InstanceId;
         spawnedAmount++;
-        spawnedPickups.Add(temp);
+        spawnedPickups.Add(pickUp);
     }
 
     #endregion
