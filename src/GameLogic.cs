@@ -202,8 +202,8 @@ public static class GameLogic
         var locationsString = evnt.Locations.Replace("(", string.Empty).Replace(")", string.Empty);
         var locationsArray = locationsString.Split(',');
         var ids = evnt.InstanceId.Split(',');
-        currentPlayers.TryGetValue(evnt.DestroyedPlayer.gameObject, out var shark);
-        if (shark != null)
+        currentPlayers.TryGetValue(evnt.DestroyedPlayer.gameObject, out var player);
+        if (player != null)
         {
             List<float> transformPositions = new List<float>();
             List<Vector3> transforms = new List<Vector3>();
@@ -217,7 +217,7 @@ public static class GameLogic
             transforms.Add(new Vector3(transformPositions[0], transformPositions[1], transformPositions[2]));
             transforms.Add(new Vector3(transformPositions[3], transformPositions[4], transformPositions[5]));
             transforms.Add(new Vector3(transformPositions[6], transformPositions[7], transformPositions[8]));
-            shark.pickupDropper.SpawnPickups(transforms, ids);
+            player.pickupDropper.SpawnPickups(transforms, ids);
         }
     }
 
@@ -271,30 +271,30 @@ public static class GameLogic
         MonoBehaviour mono)
     {
         if (evnt.EntityToDisable.hasControl) Vibrations.FailureVibration();
-        currentPlayers.TryGetValue(evnt.EntityToDisable.gameObject, out var shark);
-        shark.sharkFoamTrail.Clear();
-        shark.sharkFoamTrail.enabled = false;
-        shark.sharkMouth.gameObject.SetActive(false);
+        currentPlayers.TryGetValue(evnt.EntityToDisable.gameObject, out var player);
+        player.sharkFoamTrail.Clear();
+        player.sharkFoamTrail.enabled = false;
+        player.sharkMouth.gameObject.SetActive(false);
         // The shark model is hidden a second later so its disappearance can still play, unless the
         // player has become the shark by then; the mouth is turned back on at the same time.
-        mono.StartCoroutine(DisableDelayed(shark));
-        shark.ships.SetActive(false);
-        shark.fisherman.SetActive(false);
-        if (!shark.entity.hasControl) shark.infoDisplay.SetActive(false);
-        if (shark.entity.hasControl)
+        mono.StartCoroutine(DisableDelayed(player));
+        player.ships.SetActive(false);
+        player.fisherman.SetActive(false);
+        if (!player.entity.hasControl) player.infoDisplay.SetActive(false);
+        if (player.entity.hasControl)
         {
             if (Match.usePlayerSkills)
-                shark.actionSlider.HideSlider();
+                player.actionSlider.HideSlider();
             Camera.main.fieldOfView = 65f;
-            shark.playerCanvas.Blood.GetComponent<CanvasGroup>().alpha = 0;
-            shark.paddleBoat.SetActive(!shark.sharkOnly);
-            shark.sharkShadow.SetActive(shark.sharkOnly);
-            shark.arrowBase.transform.localScale = shark.paddleBoat.transform.localScale;
-            shark.arrow.transform.localPosition = shark.arrowBoatPos;
-            if (shark.entity.hasControl && !evnt.FinalSeconds)
+            player.playerCanvas.Blood.GetComponent<CanvasGroup>().alpha = 0;
+            player.paddleBoat.SetActive(!player.sharkOnly);
+            player.sharkShadow.SetActive(player.sharkOnly);
+            player.arrowBase.transform.localScale = player.paddleBoat.transform.localScale;
+            player.arrow.transform.localPosition = player.arrowBoatPos;
+            if (player.entity.hasControl && !evnt.FinalSeconds)
             {
                 UiEvents selectedEvent = evnt.Eaten ? UiEvents.DisabledTroll : UiEvents.Disabled;
-                shark.playerCanvas.StartAnimation(selectedEvent, matchConfig.respawnTimer);
+                player.playerCanvas.StartAnimation(selectedEvent, matchConfig.respawnTimer);
             }
         }
 
@@ -302,33 +302,33 @@ public static class GameLogic
 
         // Maps BoatLevel to a wreck model: 0 up to firstBoatEvolution, 1 up to
         // secondBoatEvolution, otherwise 2.
-        bool isEvolved = shark.state.PlayerInfo.BoatLevel > matchConfig.firstBoatEvolution;
-        if (isEvolved && shark.state.PlayerInfo.BoatLevel <= matchConfig.secondBoatEvolution)
+        bool isEvolved = player.state.PlayerInfo.BoatLevel > matchConfig.firstBoatEvolution;
+        if (isEvolved && player.state.PlayerInfo.BoatLevel <= matchConfig.secondBoatEvolution)
         {
             boatLvl = 1;
         }
-        else if (isEvolved && shark.state.PlayerInfo.BoatLevel > matchConfig.secondBoatEvolution)
+        else if (isEvolved && player.state.PlayerInfo.BoatLevel > matchConfig.secondBoatEvolution)
         {
             boatLvl = 2;
         }
 
-        mono.StartCoroutine(SpawnShipWreck(shark.shipWreck, shark.transform.position, shark.transform.rotation, boatLvl,
-            shark.ships.transform.localScale.x));
-        shark.healthBar.gameObject.SetActive(false);
-        if (shark.entity.hasControl && !evnt.FinalSeconds)
+        mono.StartCoroutine(SpawnShipWreck(player.shipWreck, player.transform.position, player.transform.rotation, boatLvl,
+            player.ships.transform.localScale.x));
+        player.healthBar.gameObject.SetActive(false);
+        if (player.entity.hasControl && !evnt.FinalSeconds)
         {
-            shark.playerCanvas.StartAnimation(UiEvents.RespawnIn, 3);
+            player.playerCanvas.StartAnimation(UiEvents.RespawnIn, 3);
         }
-        else if (shark.entity.hasControl && evnt.FinalSeconds)
+        else if (player.entity.hasControl && evnt.FinalSeconds)
         {
-            shark.playerCanvas.StartAnimation(UiEvents.LastSeconds, 3);
+            player.playerCanvas.StartAnimation(UiEvents.LastSeconds, 3);
         }
 
 
         // Respawn runs as a coroutine on the caller, so it stops if that MonoBehaviour is
         // destroyed.
-        mono.StartCoroutine(EnableEntity(shark.entity, isServer, matchConfig));
-        return shark;
+        mono.StartCoroutine(EnableEntity(player.entity, isServer, matchConfig));
+        return player;
     }
 
     /// <summary>
