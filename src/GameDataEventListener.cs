@@ -359,8 +359,7 @@ public class GameDataEventListener : EntityEventListener<IGameState> {
         }
 
         //Get the top three and then display them locally
-        IOrderedEnumerable<KeyValuePair<string, int>> leadorder = leaderboard.OrderByDescending(entry => entry.Value);
-        return leadorder;
+        return leaderboard.OrderByDescending(entry => entry.Value);
     }
 
 

@@ -583,8 +583,7 @@ public class ServerCallbacks : GlobalEventListener
 
     public override void ControlOfEntityGained(BoltEntity entity)
     {
-        var cam = GameLogic.sceneRefs.FollowCam;
-        cam.TargettoFollow(entity.gameObject.transform);
+        GameLogic.sceneRefs.FollowCam.TargettoFollow(entity.gameObject.transform);
         
         joystick = GameLogic.sceneRefs.JoyStick;
 

@@ -117,8 +117,7 @@ public class SharkTargetBehavior : Bolt.EntityEventListener<ISharkState>
 		if(proj == null)
 			return;
 
-		BoltEntity projOwner = proj.owner;
-		PlayerBehavior playerEnt = projOwner?.GetComponent<PlayerBehavior>();
+		PlayerBehavior playerEnt = proj.owner?.GetComponent<PlayerBehavior>();
 
 		if (playerEnt == null)
 			return;
