@@ -32,7 +32,7 @@ public class SessionPoller : GlobalEventListener {
 
         foreach (var session in BoltNetwork.SessionList) 
         {
-            UdpSession photonSession = session.Value as UdpSession;
+            UdpSession photonSession = session.Value;
 
             if (photonSession.Source == UdpSessionSource.Photon) 
             {
