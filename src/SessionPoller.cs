@@ -41,7 +41,7 @@ public class SessionPoller : GlobalEventListener {
                 RoomProtocolToken token = p.GetProtocolToken() as RoomProtocolToken;
                 Debug.Log("Token null? - " + (token == null));
                 // The room size of 8 is written here, not read from the session.
-                Debug.Log(string.Format("Room: {0} / {1} - Name: {2} - Available: {3}", photonSession.ConnectionsCurrent, 8, photonSession.HostName, token?.status));
+                Debug.Log(string.Format("Room: {0} / {1} - Name: {2} - Available: {3}", photonSession.ConnectionsCurrent, Matchmaking.MaxPlayers, photonSession.HostName, token?.status));
             } else {
                 Debug.LogWarning("Not a photon session");
             }
