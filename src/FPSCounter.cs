@@ -11,7 +11,7 @@ using TMPro;
 public class FPSCounter : MonoBehaviour
 {
     private TextMeshProUGUI label;
-    private float[] lastFpsFloats;
+    private float[] lastFrameTimes;
 
     private int index;
 
@@ -20,7 +20,7 @@ public class FPSCounter : MonoBehaviour
     void Awake()
     {
         // sampleCount is read once here, and changes made after Awake are ignored.
-        lastFpsFloats = new float[sampleCount];
+        lastFrameTimes = new float[sampleCount];
         label = GetComponent<TextMeshProUGUI>();
     }
 
@@ -44,12 +44,12 @@ public class FPSCounter : MonoBehaviour
     {
         // Buffer slots stay at zero until the first pass fills them, which inflates the early
         // average. With 1 of 60 samples at 0.016 s, it reads about 3750.
-        lastFpsFloats[index] = Time.deltaTime;
+        lastFrameTimes[index] = Time.deltaTime;
         index++;
-        if (index >= lastFpsFloats.Length)
+        if (index >= lastFrameTimes.Length)
             index = 0;
 
         // Averages the frame times and then inverts them, rather than averaging FPS values.
-        return 1f / ((float)lastFpsFloats.Sum() / lastFpsFloats.Length);
+        return 1f / (lastFrameTimes.Sum() / lastFrameTimes.Length);
     }
 }
