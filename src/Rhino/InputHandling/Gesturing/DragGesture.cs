@@ -20,9 +20,9 @@ namespace Rhino.InputHandling.Gesturing {
 
 		void Awake() {
 			// Desktop devices read the mouse, and every other device type reads touches.
-			bool isEditor = SystemInfo.deviceType == DeviceType.Desktop;
+			bool isDesktop = SystemInfo.deviceType == DeviceType.Desktop;
 
-			if (isEditor) {
+			if (isDesktop) {
 				input = MouseInput;
 			} else {
 				input = TouchInput;
