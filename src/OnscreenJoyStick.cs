@@ -49,7 +49,7 @@ public class OnscreenJoyStick : MonoBehaviour
 
 	private Vector2 center;
 
-	private float tapDelta;
+	private float lastTapTime;
 
 	private Vector2 tapLocation;
 
@@ -137,7 +137,7 @@ public class OnscreenJoyStick : MonoBehaviour
 		JoyStickMoved(direction, percent);
 	}
 
-	private void OnPointerUp(Vector2 eventData)
+	private void OnPointerUp(Vector2 touchPos)
 	{
 		tapLocation = Vector2.zero;
 		Knob.rectTransform.position = rectTrans.position;
@@ -154,14 +154,14 @@ public class OnscreenJoyStick : MonoBehaviour
 		tapLocation = touchPos;
 
 		// A second press within 0.35 seconds of the previous one raises DoubleTapped before Tap.
-		if (Time.time - tapDelta < 0.35f)
+		if (Time.time - lastTapTime < 0.35f)
 		{
 			if (DoubleTapped != null)
 			{
 				DoubleTapped();
 			}
 		}
-		tapDelta = Time.time;
+		lastTapTime = Time.time;
 
 		if (Tap == null)
 		{
