@@ -12,14 +12,14 @@ public class OnDeathEvent : MonoBehaviour
         if (other.GetComponent<Radar>())
             return;
 
-        PlayerBehavior otherShark = other.GetComponentInParent<PlayerBehavior>();
+        PlayerBehavior otherPlayer = other.GetComponentInParent<PlayerBehavior>();
 
-        if (otherShark != null && otherShark.state.PlayerInfo.IsShark)
+        if (otherPlayer != null && otherPlayer.state.PlayerInfo.IsShark)
         {
             if (sharkDeathVFX != null)
                 Instantiate(sharkDeathVFX, transform.position, transform.rotation);
         }
-        else if (otherShark != null && !otherShark.state.PlayerInfo.IsDisabled)
+        else if (otherPlayer != null && !otherPlayer.state.PlayerInfo.IsDisabled)
         {
             if (boatDeathVFX != null)
                 Instantiate(boatDeathVFX, transform.position, transform.rotation);
