@@ -61,8 +61,7 @@ public static class BitConversions
     public static string ByteListToBase64(this List<byte> bytes)
     {
         // An empty byte list yields an empty string; every 3 bytes become 4 Base64 characters.
-        string settingString = Convert.ToBase64String(bytes.ToArray());
-        return settingString;
+        return Convert.ToBase64String(bytes.ToArray());
     }
 
     /// <summary>
@@ -77,8 +76,7 @@ public static class BitConversions
     public static List<byte> Base64ToByteList(this string str)
     {
         // Throws FormatException when the text is not valid Base64.
-        List<byte> bytes = Convert.FromBase64String(str).ToList();
-        return bytes.ToList();
+        return Convert.FromBase64String(str).ToList();
     }
 
     /// <summary>

@@ -31,10 +31,8 @@ public class Log
         {
             // Mobile player builds are the platforms where logging is suppressed outside debug
             // builds.
-            bool disabledPlatform = Application.platform == RuntimePlatform.IPhonePlayer ||
+            return Application.platform == RuntimePlatform.IPhonePlayer ||
                  Application.platform == RuntimePlatform.Android;
-
-            return disabledPlatform;
         }
     }
 

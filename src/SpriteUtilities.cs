@@ -14,7 +14,6 @@ public class SpriteUtilities {
 
 		Rect rec = new Rect(0, 0, texture.width, texture.height);
 		// Uses the whole texture with a bottom-left pivot.
-		Sprite spriteFromTexture = Sprite.Create (texture, rec, Vector2.zero);
-		return spriteFromTexture;
+		return Sprite.Create (texture, rec, Vector2.zero);
 	}
 }
