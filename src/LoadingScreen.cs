@@ -87,10 +87,7 @@ public class LoadingScreen : MonoBehaviour
             screenHolder.color = screenColor;
             // With start 1, alpha goes 1 - t * 0.75, reaching 0 at the end; the colour is applied
             // one frame behind this value.
-            var changeAmount = Mathf.Abs(start - timeElapsed * tweenSpeed);
-            
-            
-            screenColor.a =changeAmount;
+            screenColor.a = Mathf.Abs(start - timeElapsed * tweenSpeed);
             
             yield return null;
         }
