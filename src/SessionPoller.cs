@@ -40,7 +40,7 @@ public class SessionPoller : GlobalEventListener {
                 // The token can be null if the room sent none; status is then printed empty.
                 RoomProtocolToken token = p.GetProtocolToken() as RoomProtocolToken;
                 Debug.Log("Token null? - " + (token == null));
-                // The room size of 8 is written here, not read from the session.
+                // The room size is Matchmaking's MaxPlayers, not read from the session.
                 Debug.Log(string.Format("Room: {0} / {1} - Name: {2} - Available: {3}", photonSession.ConnectionsCurrent, Matchmaking.MaxPlayers, photonSession.HostName, token?.status));
             } else {
                 Debug.LogWarning("Not a photon session");
